@@ -1,0 +1,4 @@
+namespace DorreTor.ctrls
+{
+    public delegate void GetBack(System.IO.Stream s, bool a);
+}

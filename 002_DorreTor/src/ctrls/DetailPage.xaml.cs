@@ -1,0 +1,7 @@
+using System;
+
+namespace DorreTor.ctrls
+{
+    public delegate void Select(String str);
+
+}

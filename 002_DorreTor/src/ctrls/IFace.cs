@@ -1,0 +1,7 @@
+namespace DorreTor.ctrls
+{
+    public interface IFace
+    {
+        void Source();
+    }
+}

@@ -1,0 +1,41 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace DorreTor.ctrls
+{
+    /// <summary>
+    /// Receives the Tag of the menu button that was pressed.
+    /// </summary>
+    public delegate void MenuBack(string tag);
+
+    public partial class MenuControl : UserControl
+    {
+
+        MenuBack lr;
+        public event MenuBack _MenuBack
+        {
+            add
+            {
+                lr += value;
+            }
+            remove
+            {
+                lr -= value;
+            }
+        }
+
+        public MenuControl()
+        {
+            InitializeComponent();
+        }
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            Button button = sender as Button;
+            // Throws when no handler is attached or the button has no Tag.
+            lr(button.Tag.ToString());
+        }
+    }
+}

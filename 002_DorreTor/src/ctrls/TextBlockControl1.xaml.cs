@@ -1,0 +1,15 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace DorreTor.ctrls
+{
+    public partial class TextBlockControl1 : UserControl
+    {
+        public TextBlockControl1()
+        {
+            InitializeComponent();
+        }
+    }
+}

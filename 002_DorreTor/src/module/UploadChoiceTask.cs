@@ -1,0 +1,22 @@
+namespace DorreTor.module
+{
+    public enum UploadImgType
+    {
+        face,
+        image,
+        ir_image
+    }
+
+    public enum ImageType
+    {
+        Unknown,
+        Jepg,
+        Png,
+        Webp
+    }
+}
+
+namespace DorreTor.oauth
+{
+    public delegate void PostBackJson(string json);
+}

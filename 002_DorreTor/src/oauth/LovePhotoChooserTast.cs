@@ -1,0 +1,15 @@
+namespace DorreTor.oauth
+{
+    public delegate void ShareSuccess(bool b);
+
+    public enum ChooseType
+    {
+        Ignore,
+        SharePageBack,
+        ShareLoginBack,
+        LoveLoginBack,
+        UserPageExit,
+        ExitAndLogin,
+        UserPageChange
+    }
+}

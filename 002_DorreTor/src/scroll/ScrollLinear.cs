@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace DorreTor.scroll
+{
+    public delegate void UILoadAction(RoutedEventHandler loadedEventHandler);
+
+}

@@ -1,0 +1,9 @@
+namespace prirelor
+{
+    public class DefaultAnimation : ImageAnimation
+    {
+        public override void startAnimation()
+        {
+        }
+    }
+}

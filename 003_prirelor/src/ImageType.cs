@@ -1,0 +1,12 @@
+namespace prirelor
+{
+    public enum ImageType
+    {
+        Unknown = 0,
+        Jepg = 1,
+        Png = 2,
+        Webp = 3,
+        Webpx = 4
+
+    };
+}
