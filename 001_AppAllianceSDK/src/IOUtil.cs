@@ -10,7 +10,7 @@ namespace AppAllianceSDK
         {
             // The file name has one-second resolution, so two writes in the same second share a
             // name and FileMode.Create overwrites the first.
-            return "AppUnion\\" + filePrefix + DateTime.Now.ToString("yyyMMdd-HHmmss") + ".txt";
+            return "AppUnion/" + filePrefix + DateTime.Now.ToString("yyyMMdd-HHmmss") + ".txt";
         }
 
         public static void Write(string filePrefix, string content)
@@ -50,7 +50,7 @@ namespace AppAllianceSDK
 
                     // Any file whose name starts with the prefix matches; GetFileNames returns
                     // bare names, so the folder is added back before opening.
-                    string[] files = userStore.GetFileNames("AppUnion\\" + filePrefix + "*");
+                    string[] files = userStore.GetFileNames("AppUnion/" + filePrefix + "*");
                     if (files.Length <= 0)
                     {
                         return null;
@@ -60,7 +60,7 @@ namespace AppAllianceSDK
                     {
                         // Only one file is handled per call; the caller reads again after each
                         // successful send to take the rest.
-                        string fileName = "AppUnion\\" + files[0];
+                        string fileName = "AppUnion/" + files[0];
                         try
                         {
                             using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(fileName, FileMode.Open, userStore))

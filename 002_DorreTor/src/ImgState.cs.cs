@@ -1,7 +1,5 @@
 using DorreTor.api;
-using DorreTor.util;
 using System.Security.Cryptography;
-using DorreTor.api.@base;
 namespace DorreTor
 {
 	public class ImgState

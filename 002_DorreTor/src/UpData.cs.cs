@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DorreTor.api;
-using DorreTor.util;
 using DorreTor.module;
 using DorreTor.data;
 using System.Windows.Threading;
 using System.Windows;
 using System.Linq.Expressions;
-using DorreTor.api.@base;
 using DorreTor.oauth;
 
 namespace DorreTor

@@ -12,6 +12,8 @@ using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using WP7_ChangeTileSchedule.model;
+using DorreTor.api;
+using DorreTor.module;
 using System.IO.IsolatedStorage;
 
 namespace WP7_ChangeTileSchedule
@@ -515,7 +517,7 @@ namespace WP7_ChangeTileSchedule
             sb.Append("YOUR_SIGNATURE_SALT");
             // The signature is added to the same dictionary, so it is also sent in the request
             // body.
-            Params["sig"] = AutoWallScheduledTask.model.MD5.GetMd5String(sb.ToString()).ToLower(); ;
+            Params["sig"] = MD5.GetMd5String(sb.ToString()).ToLower(); ;
 
             // Values are escaped for the form body, but the signature was computed on the
             // unescaped values.

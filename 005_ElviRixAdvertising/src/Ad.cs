@@ -39,13 +39,13 @@ namespace ElviRix.Advertising
         {
             // No completion callback is passed, so the outcome of the click report is not observed
             // here.
-            Service.NorroNexServiceManager.AdvertisingService.ClickAd(this, applicationId, latitude, longitude, null);
+            Service.XLiveServiceManager.AdvertisingService.ClickAd(this, applicationId, latitude, longitude, null);
         }
 
         internal void Show(string applicationId, double latitude, double longitude)
         {
             // Reports a view of this ad; as with Click, no callback is passed.
-            Service.NorroNexServiceManager.AdvertisingService.ShowAd(this, applicationId, latitude, longitude, null);
+            Service.XLiveServiceManager.AdvertisingService.ShowAd(this, applicationId, latitude, longitude, null);
         }
     }
 }

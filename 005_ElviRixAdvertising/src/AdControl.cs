@@ -106,7 +106,7 @@ namespace ElviRix.Advertising
             }
         }
 
-        protected override void OnTap(GestureEventArgs e)
+        protected override void OnTap(System.Windows.Input.GestureEventArgs e)
         {
             base.OnTap(e);
             this.ClickAd();
@@ -983,7 +983,7 @@ namespace ElviRix.Advertising
                         }
                         catch { }
                     }
-                    if (item.ClickMethod == AdClickMethod.Uri)
+                    if (item.ClickMethod == AdClickMethod.WebPage)
                     {
                         try
                         {

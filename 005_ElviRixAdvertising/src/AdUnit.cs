@@ -72,7 +72,7 @@ namespace ElviRix.Advertising
 
             // The request is made for this unit and the callback receives the result;
             // applicationId itself is not passed on.
-            Service.NorroNexServiceManager.AdvertisingService.GetAds(this, callback);
+            Service.XLiveServiceManager.AdvertisingService.GetAds(this, callback);
         }
     }
 }

@@ -20,8 +20,8 @@ namespace ElviRix.Advertising
         internal void OnProcessCompleted(AsyncEventArgs eventArgs)
         {
             // Success is decided only by ErrorCode being zero; any other code marks the object
-            // Faulted.
-            ProcessStates = eventArgs.Result.ReturnValue ? AsyncProcessStates.Completed : AsyncProcessStates.Faulted;
+            // Failed.
+            ProcessStates = eventArgs.Result.ReturnValue ? AsyncProcessStates.Success : AsyncProcessStates.Failed;
         }
     }
 }

@@ -12,7 +12,6 @@ namespace DorreTor.ctrls
     /// <summary>
     /// Raised after a link tap or after the hide animation, so the host can close the overlay.
     /// </summary>
-    public delegate void Tap();
 
     public partial class ImageMain : UserControl
     {

@@ -8,7 +8,6 @@ namespace DorreTor.ctrls
     /// <summary>
     /// Receives the Tag of the menu button that was pressed.
     /// </summary>
-    public delegate void MenuBack(string tag);
 
     public partial class MenuControl : UserControl
     {

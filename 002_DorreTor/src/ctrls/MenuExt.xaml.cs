@@ -2,7 +2,5 @@ using System;
 
 namespace DorreTor.ctrls
 {
-    public delegate void SelChange(String tag);
-
     public delegate void Sel(string str);
 }

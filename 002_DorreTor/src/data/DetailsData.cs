@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using DorreTor.api;
-using DorreTor.control;
 using System.Collections.ObjectModel;
 using Microsoft.Phone.Shell;
 using DorreTor.lang;

@@ -9,10 +9,6 @@ using DorreTor.module;
 
 namespace DorreTor.data
 {
-    /// <summary>
-    /// Raised with the list type once that list has no next page URL.
-    /// </summary>
-    public delegate void UrlEmpty(GenType type);
 
     /// <summary>
     /// Paged data for the uploads, tags, follows and fans lists. All four lists share one Busy

@@ -23,6 +23,4 @@ namespace DorreTor.data
     public delegate void ComputerBack();
 
     public delegate void Empty(bool b);
-
-    public delegate void UrlEmpty(GenType type);
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ImgState;
 using System.Collections.ObjectModel;
 
 namespace DorreTor.data
@@ -9,18 +8,18 @@ namespace DorreTor.data
     {
         private bool vier = false;
 
-        public IList<ISte> list { get; set; }
+        public IList<ImgState.ISte> list { get; set; }
 
         public SilderData()
         {
             // Copies the shared list into a new collection, so page-side changes never alter the
             // stored "list"; with no stored list it stays empty.
-            list = new ObservableCollection<ISte>();
-            IList<ISte> myList =  App.Current.Get<IList<ISte>>("list");
+            list = new ObservableCollection<ImgState.ISte>();
+            IList<ImgState.ISte> myList =  App.Current.Get<IList<ImgState.ISte>>("list");
 
             if (myList == null)
                 return;
-            foreach (ISte item in myList)
+            foreach (ImgState.ISte item in myList)
             {
                 list.Add(item);
             }

@@ -1594,6 +1594,12 @@ namespace DorreTor.lang {
             }
         }
         
+        public static string Wait {
+            get {
+                return ResourceManager.GetString("Wait", resourceCulture);
+            }
+        }
+        
         public static string WelcomeLoading {
             get {
                 return ResourceManager.GetString("WelcomeLoading", resourceCulture);

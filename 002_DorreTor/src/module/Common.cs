@@ -18,11 +18,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using Coding4Fun.Toolkit.Controls;
-using DorreTor.abstracts;
 using DorreTor.api;
 using DorreTor.ctrls;
 using DorreTor.data;
-using DorreTor.db;
 using DorreTor.lang;
 using DorreTor.oauth;
 using Microsoft.Phone.Controls;
@@ -193,6 +191,14 @@ namespace DorreTor.module
                 i++;
             }
         }
+        /// <summary>
+        /// Counts the home feed's page requests in the setting "request_count".
+        /// </summary>
+        public static void RequestClick()
+        {
+            SettingHelper.AddOrUpdateValue("request_count", SettingHelper.GetValueOrDefault("request_count", 0) + 1);
+        }
+
         public static void RequestAnalyze()
         {
             if (App.Current.ApiStart != null && App.Current.ApiStart.stat != null)
@@ -1287,7 +1293,7 @@ namespace DorreTor.module
         /// 提示登录
         /// </summary>
         /// <param name="msg"></param>
-        public static void ShowLoginTips(string msg,IApplicationBar bar)
+        public static void ShowLoginTips(string msg,IApplicationBar bar = null)
         {
             try{
                 popup = new Popup();

@@ -84,7 +84,7 @@ namespace DorreTor.oauth
                 JsonTryParse.UpdateCookie(null);
             }
         }
-        public void Fav(ApiItem item, IApplicationBar bar)
+        public void Fav(ApiItem item, IApplicationBar bar = null)
         {
             if (!this.available())
             {

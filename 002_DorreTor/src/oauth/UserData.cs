@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DorreTor.api;
 
 namespace DorreTor.oauth
@@ -13,7 +14,7 @@ namespace DorreTor.oauth
         public string source { get; set; }
         public string cookie { get; set; }
         public int expires { get; set; }
-        public UserOAuth[] oauth { get; set; }
+        public List<UserOAuth> oauth { get; set; }
         public bool is_vip { get; set; }
         public VipInfo vip_info { get; set; }
         public class VipInfo
@@ -34,6 +35,19 @@ namespace DorreTor.oauth
         public string [] args { get; set; }
     }
     
+    /// <summary>
+    /// A login linked to the account (e.g. qq or weibo) with its token and the share targets it
+    /// offers.
+    /// </summary>
+    public class UserOAuth : Api
+    {
+        public string source { get; set; }
+        public string access_token { get; set; }
+        public string openid { get; set; }
+        public string oauth_url { get; set; }
+        public List<UserShare> share { get; set; }
+    }
+
     public class UserShare : Api
     {
         public int id { get; set; }

@@ -1,7 +1,6 @@
 using System.Windows;
 using DorreTor.data;
 using System.IO;
-using DorreTor.oauth.oauthViewModle;
 using DorreTor.module;
 using System.Runtime.Serialization.Json;
 using DorreTor.api;
