@@ -15,7 +15,6 @@ using Telerik.Windows.Controls;
 using DorreTor.api;
 using DorreTor.lang;
 using System.Windows.Markup;
-using DorreTor.prirelor;
 
 namespace DorreTor
 {

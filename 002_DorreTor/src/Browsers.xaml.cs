@@ -15,7 +15,6 @@ using DorreTor.module;
 using DorreTor.lang;
 using System.Windows.Media.Imaging;
 using Microsoft.Live;
-using DorreTor.api.SpecialApi;
 using System.Windows.Resources;
 using System.Windows.Markup;
 using System.Windows.Navigation;
@@ -368,7 +367,7 @@ namespace DorreTor
         private void specialList_ItemTap_1(object sender, ListBoxItemTapEventArgs e)
         {
             if (this.specialList.SelectedItem == null) return;
-            SpecialQ q = this.specialList.SelectedItem as SpecialQ;
+            SpecialApi.SpecialQ q = this.specialList.SelectedItem as SpecialApi.SpecialQ;
             DorreTor.module.Common.NaviToPage(string.Format("/Special.xaml?url={0}", Uri.EscapeDataString(q.detail)) + "&title=" + Uri.EscapeDataString(q.name));
         }
         /*Love*/

@@ -24,9 +24,7 @@ using DorreTor.oauth;
 using DorreTor.data;
 using DorreTor.ctrls;
 using System.Globalization;
-using DP.ElviRixWP7.Advertising;
 using System.Windows.Threading;
-using DP.BoomWP7.Core;
 using prirelor;
 
 namespace DorreTor
@@ -183,7 +181,7 @@ namespace DorreTor
             }
         }
 
-        protected override void OnRemovedFromJournal(JournalEntryRemovedEventArgs e)
+        protected override void OnRemovedFromJournal(System.Windows.Navigation.JournalEntryRemovedEventArgs e)
         {
             base.OnRemovedFromJournal(e);
             try
@@ -284,7 +282,7 @@ namespace DorreTor
             }
         }
 
-        private void gridImageText_Tap(object sender, GestureEventArgs e)
+        private void gridImageText_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             // isLap tracks whether the text panel is collapsed. Expanding sets every loaded item's
             // heights to "auto", and collapsing sets them back to "70" and "0", so all pictures
@@ -744,13 +742,13 @@ namespace DorreTor
                     var e = DateTime.Now.Day;
                     string sdd = e.ToString();
                     // The day of the month is padded to two digits, so 5 becomes "05".
-                    txtDateE.Text = MyStatic.GetMouth(Convert.ToInt32(DateTime.Now.Month.ToString())) + " " + (sdd.Length == 1 ? "0" + sdd.ToString() : sdd.ToString());
+                    txtDateE.Text = MyStatic.GetMouth(System.Convert.ToInt32(DateTime.Now.Month.ToString())) + " " + (sdd.Length == 1 ? "0" + sdd.ToString() : sdd.ToString());
                     txtTimeE.Text = DateTime.Now.ToShortTimeString().Split(new char[] { ' ' })[0]; ;
                 }
                 else
                 {
                     this.canvas.Visibility = System.Windows.Visibility.Visible;
-                    txtWeek.Text = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.DayNames[Convert.ToInt32(DateTime.Now.DayOfWeek)];
+                    txtWeek.Text = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.DayNames[System.Convert.ToInt32(DateTime.Now.DayOfWeek)];
                     txtDate.Text = DorreTor.data.Convert.Instance.ConvertMethod(DateTime.Now.ToShortDateString()).Substring(5);
                     string[] ts = DateTime.Now.ToShortTimeString().Split(new char[] { ' ' });
                     if (ts.Length == 1)
@@ -843,7 +841,7 @@ namespace DorreTor
         }
         #endregion
 
-        private void boomGrid_Tap_1(object sender, GestureEventArgs e)
+        private void boomGrid_Tap_1(object sender, System.Windows.Input.GestureEventArgs e)
         {
             if (!stop)
             {
@@ -864,7 +862,7 @@ namespace DorreTor
             }
         }
 
-        private void slideView_Tap_1(object sender, GestureEventArgs e)
+        private void slideView_Tap_1(object sender, System.Windows.Input.GestureEventArgs e)
         {
             // Taps do nothing on items that are not enterable, matching the hidden bar set in
             // ChangeEnable.
@@ -1100,7 +1098,7 @@ namespace DorreTor
             Common.UnLoadImg(sender);
         }
 
-        private void spCall_Tap(object sender, GestureEventArgs e)
+        private void spCall_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             ApiContact data = this.spCall.DataContext as ApiContact;
             if (data != null)
@@ -1126,7 +1124,7 @@ namespace DorreTor
             }
         }
 
-        private void ttGrid_Tap(object sender, GestureEventArgs e)
+        private void ttGrid_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             App.Current.Put("aoutu_url",item.author.info);
             Common.NaviToPage("/AouthPage.xaml");

@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using Microsoft.Phone.Controls;
 using System.Windows.Media.Animation;
 using Telerik.Windows.Controls;
-using DorreTor.tools;
 using System.Security.Cryptography;
 
 namespace DorreTor
@@ -98,7 +97,7 @@ namespace DorreTor
                         // The fingerprint is the MD5 hex followed by the SHA-1 hex with the dashes
                         // removed: 32 + 40 = 72 characters.
                         string checkStr = string.Empty;
-                        MD5 m5 = MD5.Create();
+                        DorreTor.module.MD5 m5 = DorreTor.module.MD5.Create();
                         checkStr += BitConverter.ToString(m5.ComputeHash(ms));
                         // The stream is rewound before each hash, and again by the time the upload
                         // uses it. ComputeHash reads to the end of the stream.

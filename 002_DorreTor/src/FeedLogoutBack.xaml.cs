@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Microsoft.Phone.Net.NetworkInformation;
 using System.Net.NetworkInformation;
-using MoreLang;
 using DorreTor.oauth;
 using DorreTor.scroll;
 namespace DorreTor

@@ -227,7 +227,7 @@ namespace DorreTor
             }
             var arg = this.userList.SelectedItem as OrderItem;
             // The profile page reads the user's info URL from "aoutu_url".
-            App.Current.Put<string>("aoutu_url", arg.info_url);
+            App.Current.Put("aoutu_url", arg.info_url);
             Common.NaviToPage("/AouthPage.xaml");
             this.userList.SelectedItem = null;
         }
@@ -250,7 +250,7 @@ namespace DorreTor
                 return;
             }
             var arg = this.fansList.SelectedItem as OrderItem;
-            App.Current.Put<string>("aoutu_url", arg.info_url);
+            App.Current.Put("aoutu_url", arg.info_url);
             Common.NaviToPage("/AouthPage.xaml");
             this.fansList.SelectedItem = null;
         }

@@ -202,7 +202,7 @@ namespace DorreTor
                                 AdUnitId = "YOUR_AD_UNIT_ID",
                                 ApplicationId = "YOUR_APPLICATION_ID",
                                 VerticalAlignment = System.Windows.VerticalAlignment.Bottom,
-                                Type = ElviRix.Advertising.AdType.Image,
+                                Type = ElviRix.Advertising.AdType.Banner,
                                 Margin = new System.Windows.Thickness(0, 5, 0, 0)
                             };
                             // The ad goes in at index 1 of advSp, after the existing first child.
@@ -320,7 +320,7 @@ namespace DorreTor
         private void EnableButns(bool enable)
         {
 
-            foreach (ApplicationBarButton appl in this.ApplicationBar.Buttons)
+            foreach (ApplicationBarIconButton appl in this.ApplicationBar.Buttons)
             {
                 appl.IsEnabled = enable;
             }
@@ -665,8 +665,8 @@ namespace DorreTor
             {
                 // When n2 is 0, the float division gives infinity or NaN. Convert.ToDecimal then
                 // throws, and the method returns 0.
-                decimal ds = Convert.ToDecimal((float.Parse(n1.ToString()) / float.Parse(n2.ToString())));
-                int ds2 = Convert.ToInt32(Math.Round(ds, 2) * 100);
+                decimal ds = System.Convert.ToDecimal((float.Parse(n1.ToString()) / float.Parse(n2.ToString())));
+                int ds2 = System.Convert.ToInt32(Math.Round(ds, 2) * 100);
                 return ds2;
             }
             catch
@@ -1232,7 +1232,7 @@ namespace DorreTor
                 App.Current.Put("tify", this.tify);
                 // If the badge content is not a number, the conversion throws and is caught.
                 // Navigation still takes place.
-                App.Current.Put("MsgCount", Convert.ToInt32(tify.Content));
+                App.Current.Put("MsgCount", System.Convert.ToInt32(tify.Content));
             }
             catch
             {

@@ -11,7 +11,6 @@ using Telerik.Windows.Controls;
 using System.IO.IsolatedStorage;
 using System.IO;
 using Coding4Fun.Toolkit.Controls;
-using DorreTor.cusControls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Tasks;
 

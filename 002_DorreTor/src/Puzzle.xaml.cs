@@ -99,7 +99,7 @@ namespace DorreTor
             }
         }
 
-        private void StackPanel_Tap_1(object sender, GestureEventArgs e)
+        private void StackPanel_Tap_1(object sender, System.Windows.Input.GestureEventArgs e)
         {
             window.IsOpen = false;
         }

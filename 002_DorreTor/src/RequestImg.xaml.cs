@@ -101,12 +101,12 @@ namespace DorreTor
         /// selection bumps the request or opens its thread.
         /// </summary>
         bool b;
-        private void Grid_Tap_1(object sender, GestureEventArgs e)
+        private void Grid_Tap_1(object sender, System.Windows.Input.GestureEventArgs e)
         {
             b = true;
         }
 
-        private void Grid_Tap_2(object sender, GestureEventArgs e)
+        private void Grid_Tap_2(object sender, System.Windows.Input.GestureEventArgs e)
         {
             b = false;
         }
@@ -138,7 +138,7 @@ namespace DorreTor
                     dt = lbQiutu.SelectedValue as ApiImageHelper.ImgData;
                     if (dt != null)
                     {
-                        App.Current.Put<ApiImageHelper.ImgData>("chat", dt);
+                        App.Current.Put("chat", dt);
                         Common.NaviToPage("/RequestImgChat.xaml");
                     }
                 }

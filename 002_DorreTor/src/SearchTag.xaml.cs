@@ -81,7 +81,7 @@ namespace DorreTor
                             AdUnitId = "YOUR_AD_UNIT_ID",
                             ApplicationId = "YOUR_APPLICATION_ID",
                             VerticalAlignment = VerticalAlignment.Bottom,
-                            Type = ElviRix.Advertising.AdType.NormalAd,
+                            Type = ElviRix.Advertising.AdType.Banner,
                         };
                         // Row 2 of LayoutRoot is the Auto row below the content, which keeps the
                         // ad at the bottom.
@@ -261,7 +261,7 @@ namespace DorreTor
         }
 
         //切换
-        private void Grid_Tap_1(object sender, GestureEventArgs e)
+        private void Grid_Tap_1(object sender, System.Windows.Input.GestureEventArgs e)
         {
             // The raw keyword is appended to the query without escaping, unlike the tag navigation
             // above.

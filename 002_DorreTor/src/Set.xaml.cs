@@ -6,7 +6,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using DorreTor.lang;
 using DorreTor.module;
-using DorreTor.Resources;
 
 namespace DorreTor
 {

@@ -1,5 +1,4 @@
 using Coding4Fun.Toolkit.Controls;
-using ImgState;
 using DorreTor.api;
 using DorreTor.data;
 using DorreTor.lang;
@@ -32,7 +31,7 @@ namespace DorreTor
   {
     private RegisType type;
     private SilderData data;
-    private ISte steItem;
+    private ImgState.ISte steItem;
     private ApplicationBarMenuItem menu;
     private Popup popup;
     internal Storyboard sb1;
@@ -98,7 +97,7 @@ namespace DorreTor
     {
       // Runs after every swipe, so the bar always follows the visible item rather than the one
       // chosen at open.
-      this.steItem = this.sliderView.SelectedItem as ISte;
+      this.steItem = this.sliderView.SelectedItem as ImgState.ISte;
       this.InitAppBar();
     }
 
@@ -233,7 +232,7 @@ namespace DorreTor
     /// Copies only the listed fields. share_id, image_id, status, reject, remove and vip_cloud are
     /// not carried over, so handlers that need them read steItem instead.
     /// </summary>
-    private ApiItem GetApiItem(ISte ste)
+    private ApiItem GetApiItem(ImgState.ISte ste)
     {
       return new ApiItem()
       {

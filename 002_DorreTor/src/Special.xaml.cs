@@ -13,7 +13,6 @@ using Telerik.Windows.Controls;
 using UmengSDK;
 using System.Data.Linq;
 using DorreTor.oauth;
-using DorreTor.helper;
 using ElviRix.Advertising;
 namespace DorreTor
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using DorreTor.adunion;
 using DorreTor.api;
 using DorreTor.module;
 using DorreTor.oauth;
@@ -12,8 +11,6 @@ using System.Collections.Generic;
 using System;
 using System.ComponentModel;
 using DorreTor.data;
-using DorreTor.util;
-using DorreTor.api.@base;
 using System.IO.IsolatedStorage;
 using Microsoft.Phone.Tasks;
 using System.IO;

@@ -11,11 +11,9 @@ using System.Collections.Generic;
 using DorreTor.oauth;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
-using DorreTor.util;
 using System.Security.Cryptography;
 using DorreTor.upload;
 using Coding4Fun.Toolkit.Controls;
-using DorreTor.api.@base;
 
 namespace DorreTor
 {
@@ -81,7 +79,7 @@ namespace DorreTor
 				ms.Seek(0, System.IO.SeekOrigin.Begin);
 
 				string file_uid = string.Empty;
-				var md5 = MD5.Create();
+				var md5 = DorreTor.module.MD5.Create();
 				file_uid += BitConverter.ToString(md5.ComputeHash(ms));
 				// The stream is rewound after each hash, because hashing reads to the end.
 				ms.Seek(0, System.IO.SeekOrigin.Begin);

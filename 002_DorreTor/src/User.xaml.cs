@@ -11,7 +11,6 @@ using System.Linq;
 using DorreTor.module;
 using System.Windows.Media.Animation;
 using DorreTor.lang;
-using DorreTor.models;
 using System.IO;
 using DorreTor.ctrls;
 

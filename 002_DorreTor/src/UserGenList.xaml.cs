@@ -34,7 +34,7 @@ namespace DorreTor
 
             Data = new UserGenData();
             DataContext = Data;
-            Data.urlEmpty += new UrlEmpty(Data_urlEmpty); 
+            Data.urlEmpty += new UserGenData.UrlEmpty(Data_urlEmpty); 
 
             // ap2 is set before any pivot item loads, so ApplicationBar is never null when InitBar
             // or CheckLimit run.
@@ -815,8 +815,8 @@ namespace DorreTor
         {
             try
             {
-                decimal d = Convert.ToDecimal(float.Parse(n1.ToString()) / float.Parse(n2.ToString()));
-                int result = Convert.ToInt32(Math.Round(d, 2) * 100);
+                decimal d = System.Convert.ToDecimal(float.Parse(n1.ToString()) / float.Parse(n2.ToString()));
+                int result = System.Convert.ToInt32(Math.Round(d, 2) * 100);
                 return result;
             }
             catch { }

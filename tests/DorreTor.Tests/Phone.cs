@@ -51,9 +51,7 @@ namespace DorreTor.Tests
             Store = Store.LoadDefault();
             server = StubServer.StartAsync(Store).Result;
             Port = new Uri(System.Linq.Enumerable.First(server.Urls)).Port;
-            var proxy = new WebProxy("http://127.0.0.1:" + Port);
-            WebRequest.DefaultWebProxy = proxy;
-            HttpClient.DefaultProxy = proxy;
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Port);
         }
 
         public static void StopServer()

@@ -8,7 +8,6 @@ using Microsoft.Phone.Controls;
 using System.Windows.Threading;
 using DorreTor.data;
 using System.IO.IsolatedStorage;
-using DorreTor.tools;
 using System.Windows.Resources;
 using DorreTor.lang;
 namespace DorreTor.ctrls

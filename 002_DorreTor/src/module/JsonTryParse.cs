@@ -18,13 +18,13 @@ namespace DorreTor.module
     /// Every method swallows errors and returns default(T), an empty string or null, so callers
     /// must check the result.
     /// </summary>
-    public class JsonTryParse
+    public static class JsonTryParse
     {
         static  SelChange _select;
         /// <summary>
         /// Null, empty or malformed json returns default(T), which is null for reference types.
         /// </summary>
-        public static T Parse<T>(string json)
+        public static T Parse<T>(this string json)
         {
             try
             {
@@ -42,7 +42,7 @@ namespace DorreTor.module
             return default(T);
         }
 
-        public static T Parse<T>(Stream stream)
+        public static T Parse<T>(this Stream stream)
         {
             try
             {

@@ -1,4 +1,5 @@
 using System;
+using DorreTor.api;
 using System.Net;
 using DorreTor.module;
 using System.IO;

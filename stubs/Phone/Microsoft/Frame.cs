@@ -34,6 +34,8 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<CancelEventArgs> BackKeyPress;
 
         protected virtual void OnBackKeyPress(CancelEventArgs e) { }
+        protected virtual void OnRemovedFromJournal(JournalEntryRemovedEventArgs e) { }
+        internal void CallRemovedFromJournal(JournalEntryRemovedEventArgs e) { OnRemovedFromJournal(e); }
         protected virtual void OnOrientationChanged(OrientationChangedEventArgs e) { }
 
         internal void CallBackKeyPress(CancelEventArgs e)
@@ -165,7 +167,9 @@ namespace Microsoft.Phone.Controls
             if (back.Count == 0) return null;
             var last = back[back.Count - 1];
             back.RemoveAt(back.Count - 1);
-            return new JournalEntry(last.uri);
+            var entry = new JournalEntry(last.uri);
+            last.page.CallRemovedFromJournal(new JournalEntryRemovedEventArgs(entry));
+            return entry;
         }
 
         /// <summary>The phone's back key: the page may cancel; otherwise go back, or leave the app
@@ -186,20 +190,10 @@ namespace Microsoft.Phone.Controls
             Page?.CallNavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/", UriKind.Absolute)) { NavigationMode = NavigationMode.New, IsNavigationInitiator = false });
         }
 
-        /// <summary>Back from tombstoning: a new page instance of the current uri (state was lost).</summary>
-        public void Reactivate(bool tombstoned)
+        /// <summary>Back from tombstoning (a new process): the page at uri is created anew.</summary>
+        public void Resume(Uri uri)
         {
-            if (current == null) return;
-            if (!tombstoned) { Page?.CallNavigatedTo(new NavigationEventArgs(Page, current) { NavigationMode = NavigationMode.Back, IsNavigationInitiator = false }); return; }
-            var state = Page?.State;
-            var type = ResolvePage(current);
-            var to = (PhoneApplicationPage)Activator.CreateInstance(type);
-            if (state != null) foreach (var kv in state) to.State[kv.Key] = kv.Value;
-            to.NavigationService = NavigationService;
-            to.NavigationContext = new NavigationContext(Query(current));
-            Content = to;
-            to.CallNavigatedTo(new NavigationEventArgs(to, current) { NavigationMode = NavigationMode.Back, IsNavigationInitiator = false });
-            to.RaiseLoaded();
+            if (uri != null) DoNavigate(uri, NavigationMode.Back, null);
         }
     }
 }

@@ -59,6 +59,7 @@ namespace Microsoft.Phone.Shell
         public Uri IconUri { get; set; }
     }
 
+    [System.Windows.Markup.ContentProperty("Buttons")]
     public class ApplicationBar : DependencyObject, IApplicationBar
     {
         public bool IsVisible { get; set; } = true;
@@ -104,11 +105,8 @@ namespace Microsoft.Phone.Shell
         public void RaiseDeactivated() { Deactivated?.Invoke(this, new DeactivatedEventArgs()); }
         public void RaiseClosing() { Closing?.Invoke(this, new ClosingEventArgs()); }
 
-        /// <summary>Tombstoning: a new service (the new process's) takes over the saved State.</summary>
-        public static void Restore(IDictionary<string, object> state)
-        {
-            new PhoneApplicationService { State = state };
-        }
+        /// <summary>Back from tombstoning: the new process's service takes over the saved State.</summary>
+        public void Adopt(IDictionary<string, object> state) { State = state; }
     }
 
     public class ProgressIndicator : DependencyObject

@@ -40,6 +40,15 @@ namespace Coding4Fun.Toolkit.Controls
         }
     }
 
+    public class Tile : System.Windows.Controls.Primitives.ButtonBase
+    {
+        public object Title { get; set; }
+        public int Columns { get; set; }
+        public int Rows { get; set; }
+    }
+
+    public class TileNotification : ContentControl { }
+
     public class MessagePrompt : PopUp<string, PopUpResult>
     {
         public string Title { get; set; }
@@ -70,8 +79,16 @@ namespace Coding4Fun.Toolkit.Controls
     }
 }
 
-namespace Coding4Fun.Toolkit.Controls.Common { }
-namespace Coding4Fun.Phone.Controls { }
+namespace Coding4Fun.Toolkit.Controls.Common
+{
+    public static class ApplicationSpace { }
+}
+namespace Coding4Fun.Phone.Controls
+{
+    /// <summary>The same prompts under the toolkit's older namespace.</summary>
+    public class MessagePrompt : Coding4Fun.Toolkit.Controls.MessagePrompt { }
+    public class ToastPrompt : Coding4Fun.Toolkit.Controls.ToastPrompt { }
+}
 
 namespace UmengSDK
 {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -20,7 +21,7 @@ namespace Telerik.Windows.Controls
 
     public class RadVirtualizingDataControlItem : ContentControl
     {
-        public object AssociatedDataItem { get { return DataContext; } }
+        public Telerik.Windows.Data.IDataSourceItem AssociatedDataItem { get { return new Telerik.Windows.Data.DataSourceItem(DataContext); } }
     }
 
     public class RadDataBoundListBoxItem : RadVirtualizingDataControlItem { public bool IsSelected { get; set; } }
@@ -44,10 +45,13 @@ namespace Telerik.Windows.Controls
         public bool IsPullToRefreshEnabled { get; set; }
         public bool IsCheckModeEnabled { get; set; }
         public bool IsCheckModeActive { get; set; }
-        public object EmptyContent { get; set; }
+        object emptycontent_;
+        public object EmptyContent { get { return emptycontent_; } set { (emptycontent_ as FrameworkElement)?.SetParent(null); emptycontent_ = value; (value as FrameworkElement)?.SetParent(this); } }
         public DataTemplate EmptyContentTemplate { get; set; }
-        public object ListHeaderContent { get; set; }
-        public object ListFooterContent { get; set; }
+        object listheadercontent_;
+        public object ListHeaderContent { get { return listheadercontent_; } set { (listheadercontent_ as FrameworkElement)?.SetParent(null); listheadercontent_ = value; (value as FrameworkElement)?.SetParent(this); } }
+        object listfootercontent_;
+        public object ListFooterContent { get { return listfootercontent_; } set { (listfootercontent_ as FrameworkElement)?.SetParent(null); listfootercontent_ = value; (value as FrameworkElement)?.SetParent(this); } }
         public DataTemplate ListHeaderTemplate { get; set; }
         public DataTemplate ListFooterTemplate { get; set; }
         public object DataVirtualizationItemContent { get; set; }
@@ -56,8 +60,8 @@ namespace Telerik.Windows.Controls
         public bool UseOptimizedManipulationRouting { get; set; }
         public double InitialOffset { get; set; }
         public event EventHandler<ListBoxItemTapEventArgs> ItemTap;
-        public event EventHandler DataRequested;
-        public event EventHandler RefreshRequested;
+        public event EventHandler<EventArgs> DataRequested;
+        public event EventHandler<EventArgs> RefreshRequested;
         public event EventHandler<ItemStateChangedEventArgs> ItemStateChanged;
         public event EventHandler<ListBoxItemStateChangedEventArgs> ItemCheckedStateChanged;
 
@@ -67,7 +71,26 @@ namespace Telerik.Windows.Controls
         /// <summary>The user reaches the end of the list: ask for more (OnDemand modes).</summary>
         public void RequestData()
         {
-            if (DataVirtualizationMode != DataVirtualizationMode.None) DataRequested?.Invoke(this, EventArgs.Empty);
+            if (DataVirtualizationMode == DataVirtualizationMode.OnDemandAutomatic || DataVirtualizationMode == DataVirtualizationMode.OnDemandManual)
+                DataRequested?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>An automatic on-demand list that is shown empty asks for its first items at once.</summary>
+        internal override void OnLoaded()
+        {
+            base.OnLoaded();
+            Dispatcher.BeginInvoke(() =>
+            {
+                if (IsLoaded && DataVirtualizationMode == DataVirtualizationMode.OnDemandAutomatic && CurrentItems().Count == 0)
+                    DataRequested?.Invoke(this, EventArgs.Empty);
+            });
+        }
+
+        internal override IEnumerable<DependencyObject> LogicalChildren()
+        {
+            foreach (var c in base.LogicalChildren()) yield return c;
+            foreach (var o in new[] { ListHeaderContent, ListFooterContent, EmptyContent })
+                if (o is DependencyObject d) yield return d;
         }
 
         public void Refresh() { RefreshRequested?.Invoke(this, EventArgs.Empty); }
@@ -87,7 +110,10 @@ namespace Telerik.Windows.Controls
         public void StopPullToRefreshLoading(bool showLastRefreshTime) { }
         public void StopPullToRefreshLoading(bool showLastRefreshTime, bool resetScrollPosition) { }
         public void BringIntoView(object item) { }
-        public IEnumerable<object> RealizedItems { get { return CurrentItems(); } }
+        public object[] RealizedItems { get { return ItemContainers.Select(c => c.DataContext).ToArray(); } }
+        public object SelectedValue { get { return SelectedItem; } set { SelectedItem = value; } }
+        public DependencyObject GetContainerFromIndex(int index) { return index >= 0 && index < ItemContainers.Count ? ItemContainers[index] : null; }
+        public DependencyObject GetContainerForItem(object item) { return ItemContainers.FirstOrDefault(c => Equals(c.DataContext, item)); }
         public IList CheckedItems { get; } = new List<object>();
     }
 
@@ -103,7 +129,7 @@ namespace Telerik.Windows.Controls
         public Orientation Orientation { get; set; }
         public DataTemplate OverlayContentTemplate { get; set; }
         public DataTemplate ItemPreviewTemplate { get; set; }
-        public event EventHandler<SlideViewItemStateChangedEventArgs> SlideAnimationCompleted;
+        public event EventHandler SlideAnimationCompleted;
         public event EventHandler SlideAnimationStarted;
         public event EventHandler<SlideViewItemStateChangedEventArgs> ItemStateChanged;
 
@@ -113,7 +139,7 @@ namespace Telerik.Windows.Controls
             int i = SelectedIndex + step, n = CurrentItems().Count;
             if (i < 0 || i >= n) return;
             SelectedIndex = i;
-            SlideAnimationCompleted?.Invoke(this, new SlideViewItemStateChangedEventArgs());
+            SlideAnimationCompleted?.Invoke(this, EventArgs.Empty);
         }
 
         System.Windows.Threading.DispatcherTimer slideShow;
@@ -129,7 +155,7 @@ namespace Telerik.Windows.Controls
                 int n = CurrentItems().Count;
                 if (n == 0) return;
                 SelectedIndex = (SelectedIndex + 1) % n;
-                SlideAnimationCompleted?.Invoke(this, new SlideViewItemStateChangedEventArgs());
+                SlideAnimationCompleted?.Invoke(this, EventArgs.Empty);
             };
             slideShow.Start();
         }
@@ -186,6 +212,7 @@ namespace Telerik.Windows.Controls
         public object Header { get; set; }
         public DataTemplate PopupItemTemplate { get; set; }
         public bool IsPopupOpen { get; set; }
+        public bool IsExpanded { get { return IsPopupOpen; } set { IsPopupOpen = value; } }
         public event EventHandler<Telerik.Windows.Controls.Primitives.SelectorItemClickEventArgs> ItemClick;
 
         /// <summary>The user picks item i from the popup.</summary>
@@ -197,7 +224,16 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadTextBox : TextBox { public object Watermark { get; set; } public object Header { get; set; } public bool ActionButtonVisibility { get; set; } }
+    public class RadTextBox : TextBox
+    {
+        public object Watermark { get; set; }
+        public object Header { get; set; }
+        public Visibility ActionButtonVisibility { get; set; }
+        public object ActionButtonCommand { get; set; }
+        public event EventHandler ActionButtonTap;
+        /// <summary>The user taps the box's action button.</summary>
+        public void TapActionButton() { ActionButtonTap?.Invoke(this, EventArgs.Empty); }
+    }
 
     public class RadContextMenu : ItemsControl
     {
@@ -225,9 +261,9 @@ namespace Telerik.Windows.Controls
 
     public static class RadSlideContinuumAnimation
     {
-        public static readonly DependencyProperty ApplicationHeaderElementProperty = DependencyProperty.RegisterAttached("ApplicationHeaderElement", typeof(bool), typeof(RadSlideContinuumAnimation), null);
-        public static void SetApplicationHeaderElement(DependencyObject e, bool v) { e.SetValue(ApplicationHeaderElementProperty, v); }
-        public static bool GetApplicationHeaderElement(DependencyObject e) { return (bool)e.GetValue(ApplicationHeaderElementProperty); }
+        public static readonly DependencyProperty ApplicationHeaderElementProperty = DependencyProperty.RegisterAttached("ApplicationHeaderElement", typeof(object), typeof(RadSlideContinuumAnimation), null);
+        public static void SetApplicationHeaderElement(DependencyObject e, object v) { e.SetValue(ApplicationHeaderElementProperty, v); }
+        public static object GetApplicationHeaderElement(DependencyObject e) { return e.GetValue(ApplicationHeaderElementProperty); }
     }
 
     public static class InteractionEffectManager
@@ -242,11 +278,26 @@ namespace Telerik.Windows.Controls
 {
     public static class EnumerableExtensions
     {
-        public static int Count(IEnumerable source)
+        public static int Count(this IEnumerable source)
         {
             int n = 0;
             if (source != null) foreach (var o in source) n++;
             return n;
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    public static class ElementTreeHelper
+    {
+        /// <summary>The first element of type T below parent, depth first.</summary>
+        public static T FindFirstElementInVisualTree<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            var fe = parent as FrameworkElement;
+            if (fe == null) return null;
+            foreach (var d in fe.Descendants()) if (d is T t) return t;
+            return null;
         }
     }
 }
@@ -260,4 +311,18 @@ namespace Telerik.Windows.Controls.Primitives
     }
 }
 
-namespace Telerik.Windows.Controls.Input { }
+namespace Telerik.Windows.Controls.Input
+{
+    public enum InputMode { Default }
+}
+
+namespace Telerik.Windows.Data
+{
+    public interface IDataSourceItem { object Value { get; } }
+
+    internal class DataSourceItem : IDataSourceItem
+    {
+        public DataSourceItem(object value) { Value = value; }
+        public object Value { get; }
+    }
+}

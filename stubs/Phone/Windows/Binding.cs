@@ -89,11 +89,18 @@ namespace System.Windows.Data
                 }
             }
             if (!ok) v = Binding.FallbackValue;
-            else if (v == null && Binding.TargetNullValue != null) v = Binding.TargetNullValue;
-            if (Binding.Converter != null)
-                v = Binding.Converter.Convert(v, property.PropertyType, Binding.ConverterParameter, CultureInfo.CurrentCulture);
-            else if (Binding.StringFormat != null && v != null)
-                v = string.Format("{0:" + Binding.StringFormat.Trim('{', '}').Replace("0:", "") + "}", v);
+            else
+            {
+                if (v == null && Binding.TargetNullValue != null) v = Binding.TargetNullValue;
+                if (Binding.Converter != null)
+                    v = Binding.Converter.Convert(v, property.PropertyType, Binding.ConverterParameter, CultureInfo.CurrentCulture);
+                else if (Binding.StringFormat != null && v != null)
+                    v = string.Format("{0:" + Binding.StringFormat.Trim('{', '}').Replace("0:", "") + "}", v);
+            }
+            // A value of the wrong type fails the binding, as Silverlight's does: the default shows.
+            try { v = Markup.ValueConverter.Convert(v, property.PropertyType); }
+            catch (Exception) { v = null; }
+            if (v != null && !property.PropertyType.IsInstanceOfType(v) && !(Nullable.GetUnderlyingType(property.PropertyType)?.IsInstanceOfType(v) ?? false)) v = null;
             if (v == null && property.PropertyType.IsValueType) v = property.Metadata.DefaultValue;
             Updating = true;
             try { target.SetLocal(property, v); }

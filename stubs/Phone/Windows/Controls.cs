@@ -374,6 +374,7 @@ namespace System.Windows.Controls
         public double ScrollableHeight { get; set; }
         public double ScrollableWidth { get; set; }
         public double ExtentHeight { get; set; }
+        public double ExtentWidth { get; set; }
         public double ViewportHeight { get { return ActualHeight; } }
         public double ViewportWidth { get { return ActualWidth; } }
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
@@ -513,6 +514,7 @@ namespace System.Windows.Controls
         protected virtual void OnNavigatedTo(Navigation.NavigationEventArgs e) { }
         protected virtual void OnNavigatedFrom(Navigation.NavigationEventArgs e) { }
         protected virtual void OnNavigatingFrom(Navigation.NavigatingCancelEventArgs e) { }
+
         internal void CallNavigatedTo(Navigation.NavigationEventArgs e) { OnNavigatedTo(e); }
         internal void CallNavigatedFrom(Navigation.NavigationEventArgs e) { OnNavigatedFrom(e); }
         internal void CallNavigatingFrom(Navigation.NavigatingCancelEventArgs e) { OnNavigatingFrom(e); }

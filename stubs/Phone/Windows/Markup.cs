@@ -25,6 +25,11 @@ namespace System.Windows.Markup
         public string Name { get; }
     }
 
+    public class XamlException : Exception
+    {
+        public XamlException(string message, Exception inner) : base(message, inner) { }
+    }
+
     public static class XamlReader
     {
         const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
@@ -38,7 +43,7 @@ namespace System.Windows.Markup
         /// <summary>Builds the tree that the XAML describes; its root holds the name scope.</summary>
         public static object Load(string xaml)
         {
-            var root = XElement.Parse(xaml, LoadOptions.None);
+            var root = XElement.Parse(xaml, LoadOptions.SetLineInfo);
             var ctx = new Context { Component = null };
             return ctx.Build(root, null);
         }
@@ -46,7 +51,7 @@ namespace System.Windows.Markup
         /// <summary>Fills an existing object (an x:Class component) from its XAML.</summary>
         internal static void LoadInto(object component, string xaml)
         {
-            var root = XElement.Parse(xaml, LoadOptions.None);
+            var root = XElement.Parse(xaml, LoadOptions.SetLineInfo);
             var ctx = new Context { Component = component };
             ctx.Fill(component, root);
         }
@@ -93,8 +98,26 @@ namespace System.Windows.Markup
             }
             if (found == null && (ns.EndsWith("mscorlib") || ns.Contains("clr-namespace:System;")))
                 found = Type.GetType("System." + name);
+            if (found == null && LoadReferences()) return ResolveType(ns, name);
             lock (typeCache) typeCache[key] = found;
             return found;
+        }
+
+        static bool referencesLoaded;
+
+        /// <summary>Loads the assemblies the loaded ones reference (once), so their types can be found.</summary>
+        static bool LoadReferences()
+        {
+            if (referencesLoaded) return false;
+            referencesLoaded = true;
+            lock (typeCache) typeCache.Clear();
+            var seen = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic));
+            while (queue.Count > 0)
+                foreach (var r in queue.Dequeue().GetReferencedAssemblies())
+                    if (seen.Add(r.Name))
+                        try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { }
+            return true;
         }
 
         /// <summary>Sets a member by name (property or attached property) from a value or XAML text.</summary>
@@ -186,7 +209,7 @@ namespace System.Windows.Markup
             public object Build(XElement e, object parent)
             {
                 var t = ResolveType(e.Name.NamespaceName == "" ? Presentation : e.Name.NamespaceName, e.Name.LocalName);
-                if (t == null) throw new InvalidOperationException("XAML: unknown element " + e.Name);
+                if (t == null) throw new XamlException("XAML line " + ((System.Xml.IXmlLineInfo)e).LineNumber + ": unknown element " + e.Name, null);
                 if (t == typeof(string)) return e.Value;
                 if (t.IsPrimitive || t == typeof(double)) return ValueConverter.Convert(e.Value, t);
                 if (typeof(FrameworkTemplate).IsAssignableFrom(t)) return Template(t, e);
@@ -237,7 +260,7 @@ namespace System.Windows.Markup
                                 continue;
                             }
                             var child = Build(c, o);
-                            var key = c.Attribute(XName.Get("Key", X))?.Value;
+                            var key = c.Attribute(XName.Get("Key", X))?.Value ?? c.Attribute(XName.Get("Name", X))?.Value;
                             if (o is ResourceDictionary rd) { rd[key ?? KeyOf(child)] = child; continue; }
                             if (o is Setter && child != null) { ((Setter)o).Value = child; continue; }
                             children.Add(child);
@@ -269,6 +292,15 @@ namespace System.Windows.Markup
 
             void Property(object o, XElement pe)
             {
+                try { PropertyCore(o, pe); }
+                catch (Exception ex) when (!(ex is XamlException))
+                {
+                    throw new XamlException("XAML line " + ((System.Xml.IXmlLineInfo)pe).LineNumber + " <" + pe.Name.LocalName + ">: " + ex.Message, ex);
+                }
+            }
+
+            void PropertyCore(object o, XElement pe)
+            {
                 var name = pe.Name.LocalName;
                 var owner = name.Substring(0, name.IndexOf('.'));
                 var prop = name.Substring(name.IndexOf('.') + 1);
@@ -276,7 +308,9 @@ namespace System.Windows.Markup
                 foreach (var c in pe.Elements())
                 {
                     var v = Build(c, o);
-                    var key = c.Attribute(XName.Get("Key", X))?.Value;
+                    // In a resource dictionary an element's x:Name is its key when it has no x:Key.
+                    var key = c.Attribute(XName.Get("Key", X))?.Value
+                              ?? (prop == "Resources" ? c.Attribute(XName.Get("Name", X))?.Value : null);
                     values.Add(key != null ? new KeyValuePair<object, object>(key, v) : v);
                 }
                 var ownerType = ResolveType(pe.Name.NamespaceName, owner);
@@ -320,6 +354,15 @@ namespace System.Windows.Markup
             }
 
             void Attribute(object o, XAttribute a, XElement e)
+            {
+                try { AttributeCore(o, a, e); }
+                catch (Exception ex) when (!(ex is XamlException))
+                {
+                    throw new XamlException("XAML line " + ((System.Xml.IXmlLineInfo)e).LineNumber + " <" + e.Name.LocalName + " " + a.Name.LocalName + "=\"" + a.Value + "\">: " + ex.Message, ex);
+                }
+            }
+
+            void AttributeCore(object o, XAttribute a, XElement e)
             {
                 if (a.IsNamespaceDeclaration) return;
                 var ns = a.Name.NamespaceName;
@@ -506,7 +549,7 @@ namespace System.Windows.Markup
                 return value;
             }
             if (t == typeof(string)) return value.ToString();
-            if (t.IsEnum && value is IConvertible) return Enum.ToObject(t, value);
+            if (t.IsEnum && value is IConvertible && !(value is bool)) return Enum.ToObject(t, value);
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(t) && t != typeof(string)) return System.Convert.ChangeType(value, t, inv);
             if (typeof(Brush).IsAssignableFrom(t) && value is Color c) return new SolidColorBrush(c);
             return value;

@@ -107,3 +107,15 @@ namespace System.IO.IsolatedStorage
         }
     }
 }
+
+namespace System.Net
+{
+    /// <summary>The phone's URL and HTML encoding helpers; the framework's WebUtility does the work.</summary>
+    public static class HttpUtility
+    {
+        public static string UrlEncode(string url) { return WebUtility.UrlEncode(url); }
+        public static string UrlDecode(string url) { return WebUtility.UrlDecode(url); }
+        public static string HtmlEncode(string html) { return WebUtility.HtmlEncode(html); }
+        public static string HtmlDecode(string html) { return WebUtility.HtmlDecode(html); }
+    }
+}

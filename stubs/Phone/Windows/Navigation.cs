@@ -37,6 +37,12 @@ namespace System.Windows.Navigation
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
     public delegate void NavigationStoppedEventHandler(object sender, NavigationEventArgs e);
 
+    public sealed class JournalEntryRemovedEventArgs : EventArgs
+    {
+        public JournalEntryRemovedEventArgs(JournalEntry entry) { Entry = entry; }
+        public JournalEntry Entry { get; }
+    }
+
     public sealed class NavigationContext
     {
         public NavigationContext(IDictionary<string, string> query) { QueryString = query; }

@@ -13,6 +13,9 @@ namespace System.Windows.Threading
         readonly List<DispatcherTimer> timers = new List<DispatcherTimer>();
         Thread owner;
 
+        /// <summary>How many queued items and timer ticks have run (the host waits for it to settle).</summary>
+        public long Executed { get; private set; }
+
         /// <summary>Unhandled exceptions of queued work go here (the host reports them).</summary>
         public static event Action<Exception> UnhandledException;
 
@@ -26,6 +29,9 @@ namespace System.Windows.Threading
         {
             lock (queue) { queue.Enqueue(a); Monitor.PulseAll(queue); }
         }
+
+        /// <summary>The running timers (the host waits for the ones about to tick).</summary>
+        public IList<DispatcherTimer> Timers { get { lock (queue) return timers.ToArray(); } }
 
         internal void AddTimer(DispatcherTimer t) { lock (queue) { if (!timers.Contains(t)) timers.Add(t); Monitor.PulseAll(queue); } }
         internal void RemoveTimer(DispatcherTimer t) { lock (queue) timers.Remove(t); }
@@ -60,6 +66,7 @@ namespace System.Windows.Threading
                         }
                     }
                 }
+                Executed++;
                 try
                 {
                     if (next != null) next();
@@ -68,7 +75,8 @@ namespace System.Windows.Threading
                 catch (Exception e)
                 {
                     if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
-                    if (!Application.RaiseUnhandled(e)) UnhandledException?.Invoke(e);
+                    Application.RaiseUnhandled(e);
+                    UnhandledException?.Invoke(e);
                 }
                 if (DateTime.UtcNow >= end && !untilIdle) return;
             }
@@ -78,6 +86,9 @@ namespace System.Windows.Threading
     public class DispatcherTimer
     {
         internal DateTime due;
+        /// <summary>When it ticks next (UTC), and how often it has ticked.</summary>
+        public DateTime Due { get { return due; } }
+        public long Ticks { get; private set; }
         public TimeSpan Interval { get; set; }
         public bool IsEnabled { get; private set; }
         public event EventHandler Tick;
@@ -98,6 +109,7 @@ namespace System.Windows.Threading
         internal void Fire()
         {
             due = DateTime.UtcNow + (Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1));
+            Ticks++;
             Tick?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -4,7 +4,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using DorreTor.api;
 using DorreTor.module;
-using DorreTor.oauth.Reflection;
 
 namespace DorreTor.oauth.oauthXaml
 {
