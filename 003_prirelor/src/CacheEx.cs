@@ -6,6 +6,23 @@ namespace prirelor
     public class CacheEx
     {
         public static IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
+
+        /// <summary>
+        /// A hash of text that is the same in every run, as the phone's string hash is, so that a
+        /// file cached under it is found again on the next start.
+        /// </summary>
+        public static int Hash(string text)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in text)
+                {
+                    h = (h ^ c) * 16777619;
+                }
+                return h;
+            }
+        }
         public static string[] getFolder(string folder)
         {
             if (!file.DirectoryExists(folder))

@@ -69,7 +69,7 @@ namespace prirelor
                             {
                                 CacheEx.file.CreateDirectory(folder);
                             }
-                            string file = Path.Combine(folder,url.GetHashCode().ToString());
+                            string file = Path.Combine(folder,CacheEx.Hash(url).ToString());
                             using (IsolatedStorageFileStream isoFileStream = new IsolatedStorageFileStream(file, FileMode.OpenOrCreate, CacheEx.file))
                             {
                                 fileStream.CopyTo(isoFileStream);

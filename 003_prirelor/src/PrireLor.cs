@@ -157,7 +157,7 @@ namespace prirelor
     
         private static bool setImage(JPage current)
         {
-            String local_file = CacheEx.getFile(arg.folder, current.show_image.GetHashCode().ToString());
+            String local_file = CacheEx.getFile(arg.folder, CacheEx.Hash(current.show_image).ToString());
             return setImage(local_file);
         }
 
@@ -286,7 +286,7 @@ namespace prirelor
                     JPage jpage = null;
                     foreach (JPage pag in _Pages)
                     {
-                        string ff = pag.show_image.GetHashCode().ToString();
+                        string ff = CacheEx.Hash(pag.show_image).ToString();
                         if (ff.Equals(folder))
                         {
                             jpage = pag;

@@ -79,7 +79,7 @@ namespace DorreTor.Stubs.PhoneHost
         }
 
         /// <summary>Starts the app as the phone does: Launching, then the manifest's default page.</summary>
-        public void Start()
+        public void Start(bool settle = true)
         {
             Dispatcher.Current.Own();
             Dispatcher.UnhandledException += e => Say("error: " + e.GetType().Name + ": " + e.Message + At(e));
@@ -89,7 +89,7 @@ namespace DorreTor.Stubs.PhoneHost
             PhoneApplicationService.Current.RaiseLaunching();
             var page = manifest.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
             Frame.Navigate(new Uri("/" + page, UriKind.Relative));
-            Settle();
+            if (settle) Settle();
         }
 
         static string At(Exception e)
@@ -150,7 +150,7 @@ namespace DorreTor.Stubs.PhoneHost
                 foreach (var t in Dispatcher.Current.Timers)
                 {
                     if (!ticks.TryGetValue(t, out var n)) { ticks[t] = n = t.Ticks; }
-                    if (t.Ticks == n && t.Due <= DateTime.UtcNow.AddMilliseconds(7000)) waiting = true;
+                    if (t.Ticks == n && t.Due <= DateTime.UtcNow.AddMilliseconds(2500)) waiting = true;
                 }
                 if (!waiting) break;
             }
@@ -449,9 +449,22 @@ namespace DorreTor.Stubs.PhoneHost
             PhoneApplicationService.Current.RaiseDeactivated();
             Frame.Deactivate();
             IsolatedStorageSettings.ApplicationSettings.Save();
-            tombstone = PhoneApplicationService.Current.State;
+            // The process ends: what survives is the State, serialized as the phone does.
+            tombstone = PhoneApplicationService.Current.State.ToDictionary(kv => kv.Key, kv => Tombstoned(kv.Value));
             tombstonedUri = Frame.CurrentSource;
             Say("deactivated (tombstoned)");
+        }
+
+        static object Tombstoned(object value)
+        {
+            if (value == null) return null;
+            var s = new System.Runtime.Serialization.DataContractSerializer(value.GetType());
+            using (var ms = new MemoryStream())
+            {
+                s.WriteObject(ms, value);
+                ms.Position = 0;
+                return s.ReadObject(ms);
+            }
         }
 
         /// <summary>Back from tombstoning: a new process, a new App, the service's saved State, the last page anew.</summary>

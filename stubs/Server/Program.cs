@@ -128,6 +128,9 @@ namespace DorreTor.Stubs.Server
         static readonly object LogLock = new();
         public static void Log(string line) { lock (LogLock) Console.WriteLine(line); }
 
+        /// <summary>Every request received, as logged (for in-process tests).</summary>
+        public static readonly List<string> Requests = new();
+
         // ---- certificate ----
         static X509Certificate2 MakeCertificate()
         {
@@ -263,6 +266,7 @@ namespace DorreTor.Stubs.Server
             foreach (var f in req.Files) log.Append($" | {f.Key}=<file {f.Value.Length} bytes>");
             if (req.Body.Length > 0) log.Append(" | body: ").Append(req.Body);
             Log(log.ToString());
+            lock (Requests) Requests.Add(log.ToString());
 
             Reply reply;
             try

@@ -68,6 +68,10 @@ namespace DorreTor.Stubs.Server
         // ---- prirelor (003): one current campaign, its image, view/click stats ----
         const string Ads = "http://api.adserver.example";
 
+        /// <summary>Whether a campaign runs now, and how its link opens (a test may change them).</summary>
+        public static bool Campaign = true;
+        public static string CampaignLinkType = "1";
+
         static Reply Prirelor(Req r)
         {
             if (r.Path == "/wp_v1.php")
@@ -75,6 +79,7 @@ namespace DorreTor.Stubs.Server
                 Count("adserver pages");
                 int w = Size(r.Q("screen_width"), 480), h = Size(r.Q("screen_height"), 800);
                 long now = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;   // the SDK's own clock
+                if (!Campaign) return Reply.Json(new { url = "", pages = new object[0] });
                 return Reply.Json(new
                 {
                     url = "",
@@ -85,7 +90,8 @@ namespace DorreTor.Stubs.Server
                             id = 1, app_id = 1, title = "欢迎使用 DorreTor", type = 1,
                             network = new { is_wifi = true, is_3g = true, is_2g = true },
                             show_mode = 0, load_type = 0, statable = 1, clickable = 1,
-                            click_data = new { type = "url", link = new { type = "web", url = Ads + "/landing.html?id=1" }, custom = "", callback = 0 },
+                            // link type "1" opens in the app's web page, "2" in the phone's browser
+                            click_data = new { type = "link", link = new { type = CampaignLinkType, url = Ads + "/landing.html?id=1" }, custom = "", callback = 0 },
                             status = 1, start_time = now - 86400, end_time = now + 30 * 86400,
                             show_image = $"{Ads}/image/1.jpg?w={w}&h={h}",
                             stat = new { view = Ads + "/stat.php?t=view&id=1", click = Ads + "/stat.php?t=click&id=1" },

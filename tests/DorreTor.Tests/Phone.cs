@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Threading.Tasks;
 using System.Windows.Threading;
 using DorreTor.Stubs.Server;
 using Microsoft.AspNetCore.Builder;
@@ -14,50 +14,106 @@ using Xunit;
 namespace DorreTor.Tests
 {
     /// <summary>
-    /// What every test stands on: a fresh phone storage, the stand-in server in-process as the
-    /// proxy, and the UI thread pumped by the test.
+    /// What every test stands on: the stand-in server in-process (one for the run, reached as the
+    /// proxy), a fresh phone storage, and the phone itself with the app, pumped by the test.
     /// </summary>
     public static class Phone
     {
         static readonly string root = Path.Combine(Path.GetTempPath(), "dorretor-tests-" + Environment.ProcessId);
+        static readonly Proxy proxy = new Proxy();
         static WebApplication server;
         public static Store Store { get; private set; }
-        public static int Port { get; private set; }
+        public static StringWriter Output { get; private set; } = new StringWriter();
+
+        /// <summary>Points every request at the server's port, which a test may change.</summary>
+        class Proxy : IWebProxy
+        {
+            public int Port;
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { return new Uri("http://127.0.0.1:" + Port); }
+            public bool IsBypassed(Uri host) { return host.IsLoopback; }
+        }
 
         static Phone()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
-            Microsoft.Xna.Framework.Media.MediaLibrary.Folder = Path.Combine(root, "Pictures");
+            Stubs.PhoneHost.Phone.UseStorage(root);
+            var cert = Path.Combine(root, "cert.pem");
+            Environment.SetEnvironmentVariable("SSL_CERT_FILE", cert);
+            Store = Store.LoadDefault();
+            server = StubServer.StartAsync(Store, 0, null, cert).Result;
+            proxy.Port = new Uri(server.Urls.First()).Port;
+            HttpClient.DefaultProxy = proxy;
         }
 
-        /// <summary>A fresh install: empty storage, a new store on the server.</summary>
+        /// <summary>A fresh install: empty storage.</summary>
         public static void Reset()
         {
             var iso = IsolatedStorageFile.GetUserStoreForApplication();
-            foreach (var f in iso.GetFileNames("*")) iso.DeleteFile(f);
-            foreach (var d in iso.GetDirectoryNames("*")) Directory.Delete(Path.Combine(RootOf(iso), d), true);
+            Empty(iso, "");
             IsolatedStorageSettings.Reset();
-            StartServer();
+            Online = true;
         }
 
-        static string RootOf(IsolatedStorageFile iso)
+        static void Empty(IsolatedStorageFile iso, string dir)
         {
-            return (string)typeof(IsolatedStorageFile).GetProperty("RootDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(iso);
+            foreach (var f in iso.GetFileNames(Path.Combine(dir, "*"))) iso.DeleteFile(Path.Combine(dir, f));
+            foreach (var d in iso.GetDirectoryNames(Path.Combine(dir, "*")))
+            {
+                Empty(iso, Path.Combine(dir, d));
+                iso.DeleteDirectory(Path.Combine(dir, d));
+            }
         }
 
-        public static void StartServer()
+        /// <summary>False points the phone at a port where nothing listens (the server is down).</summary>
+        public static bool Online
         {
-            server?.StopAsync().Wait();
-            Store = Store.LoadDefault();
-            server = StubServer.StartAsync(Store).Result;
-            Port = new Uri(System.Linq.Enumerable.First(server.Urls)).Port;
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Port);
+            set { proxy.Port = value ? new Uri(server.Urls.First()).Port : 9; }
         }
 
-        public static void StopServer()
+        /// <summary>A fresh install started: the app on its first page, the home feed loaded.</summary>
+        public static Stubs.PhoneHost.Phone Start()
         {
-            server?.StopAsync().Wait();
-            server = null;
+            Reset();
+            return Launch();
+        }
+
+        /// <summary>Starts the app again on the storage it has (a second start).</summary>
+        public static Stubs.PhoneHost.Phone Launch()
+        {
+            Output = new StringWriter();
+            var phone = new Stubs.PhoneHost.Phone(typeof(App).Assembly, Output);
+            phone.Start();
+            return phone;
+        }
+
+        /// <summary>
+        /// Runs the phone in a process of its own (a real start: no state left from earlier starts
+        /// in this process) on the given storage, pipes it the commands and returns what it printed.
+        /// </summary>
+        public static string RunProcess(string storage, params string[] commands)
+        {
+            var port = new Uri(server.Urls.First()).Port;
+            var psi = new System.Diagnostics.ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            psi.ArgumentList.Add(typeof(Stubs.PhoneHost.Phone).Assembly.Location);
+            psi.ArgumentList.Add(typeof(App).Assembly.Location);
+            psi.ArgumentList.Add("--storage");
+            psi.ArgumentList.Add(storage);
+            psi.Environment["http_proxy"] = psi.Environment["https_proxy"] = "http://127.0.0.1:" + port;
+            psi.Environment["SSL_CERT_FILE"] = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+            using (var p = System.Diagnostics.Process.Start(psi))
+            {
+                var output = p.StandardOutput.ReadToEndAsync();
+                foreach (var c in commands) p.StandardInput.WriteLine(c);
+                p.StandardInput.WriteLine("quit");
+                p.StandardInput.Close();
+                Assert.True(p.WaitForExit(120000), "the phone did not quit");
+                return output.Result;
+            }
         }
 
         /// <summary>Runs the UI thread until the condition holds (or fails after the timeout).</summary>

@@ -69,7 +69,7 @@ namespace DorreTor.ctrls
 
                     // The cache key is the URL string's hash code. A matching hash is taken to
                     // mean the locally saved image belongs to this URL.
-                    Int64 code = App.Current.ApiRoot.user.bgimage.GetHashCode();
+                    Int64 code = prirelor.CacheEx.Hash(App.Current.ApiRoot.user.bgimage);
                     // The hash was stored as Int32 and is compared here against an Int64 widening
                     // of the same hash. On first run the default of 0 is returned, so the download
                     // branch is taken unless the hash happens to be 0.
@@ -118,7 +118,7 @@ namespace DorreTor.ctrls
                                         // The hash is recorded only after the bytes are saved, so
                                         // a failed download or save leaves the old key and the
                                         // next load tries again.
-                                        SettingHelper.AddOrUpdateValue<Int32>("bgimage", App.Current.ApiRoot.user.bgimage.GetHashCode());
+                                        SettingHelper.AddOrUpdateValue<Int32>("bgimage", prirelor.CacheEx.Hash(App.Current.ApiRoot.user.bgimage));
                                     }
                                 }
                             }

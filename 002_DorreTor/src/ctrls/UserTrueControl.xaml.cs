@@ -35,7 +35,7 @@ namespace DorreTor.ctrls
                     if (App.Current.ApiRoot.user.bgimage != null)
                     {
                         //根据网址得到hashcode
-                        var hashCode = App.Current.ApiRoot.user.bgimage.GetHashCode();
+                        var hashCode = prirelor.CacheEx.Hash(App.Current.ApiRoot.user.bgimage);
                         // The saved hash only matches while the address string is unchanged,
                         // letting the cached picture be used instead of a download.
                         if (SettingHelper.GetValueOrDefault<int>("bgimage", 0) == hashCode)
@@ -71,7 +71,7 @@ namespace DorreTor.ctrls
                                             Common.HandleUserData(sb1, new string[] { "save" });
                                             // The hash is stored only after the save, so a failed
                                             // download leaves the cache marked as out of date.
-                                            SettingHelper.AddOrUpdateValue("bgimage", App.Current.ApiRoot.user.bgimage.GetHashCode());
+                                            SettingHelper.AddOrUpdateValue("bgimage", prirelor.CacheEx.Hash(App.Current.ApiRoot.user.bgimage));
                                         }
                                     }
                                 }

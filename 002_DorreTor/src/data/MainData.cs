@@ -466,9 +466,9 @@ namespace DorreTor.data
                                 // differs from the last stored one, so each notice is shown once.
                                 // GetHashCode of a string is not guaranteed stable across
                                 // runtimes, so the same image may reappear after an update.
-                                if ((list.image_text != null) && (SettingHelper.GetValueOrDefault<int>("NoTips_ImgMain", 0) != list.image_text.image_text.image.GetHashCode()))
+                                if ((list.image_text != null) && (SettingHelper.GetValueOrDefault<int>("NoTips_ImgMain", 0) != prirelor.CacheEx.Hash(list.image_text.image_text.image)))
                                 {
-                                    SettingHelper.AddOrUpdateValue<int>("NoTips_ImgMain", list.image_text.image_text.image.GetHashCode());
+                                    SettingHelper.AddOrUpdateValue<int>("NoTips_ImgMain", prirelor.CacheEx.Hash(list.image_text.image_text.image));
                                     App.Current.Put("item", list.image_text);
                                     if (this.urlEmpty != null)
                                     {
