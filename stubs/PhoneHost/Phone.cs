@@ -144,7 +144,7 @@ namespace DorreTor.Stubs.PhoneHost
             {
                 Dispatcher.Current.Pump(TimeSpan.FromMilliseconds(30));
                 long now = Dispatcher.Current.Executed;
-                if (now != last) { last = now; quietSince = DateTime.UtcNow; continue; }
+                if (now != last || Dispatcher.PendingRequests > 0) { last = now; quietSince = DateTime.UtcNow; continue; }
                 if ((DateTime.UtcNow - quietSince).TotalMilliseconds < quietMs) continue;
                 bool waiting = false;
                 foreach (var t in Dispatcher.Current.Timers)

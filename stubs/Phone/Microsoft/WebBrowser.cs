@@ -77,6 +77,7 @@ namespace Microsoft.Phone.Controls
         {
             int gen = ++generation;
             var d = Dispatcher;
+            System.Windows.Threading.Dispatcher.RequestStarted();
             http.SendAsync(req).ContinueWith(t =>
             {
                 string body = null; Uri final = req.RequestUri; Exception err = null;
@@ -90,6 +91,7 @@ namespace Microsoft.Phone.Controls
                 catch (Exception e) { err = e.InnerException ?? e; }
                 d.BeginInvoke(() =>
                 {
+                    System.Windows.Threading.Dispatcher.RequestEnded();
                     if (gen != generation) return;
                     if (err != null && body == null)
                     {

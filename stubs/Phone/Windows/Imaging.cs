@@ -92,8 +92,10 @@ namespace System.Windows.Media.Imaging
             var d = Dispatcher;
             if (u.IsAbsoluteUri && (u.Scheme == "http" || u.Scheme == "https"))
             {
+                System.Windows.Threading.Dispatcher.RequestStarted();
                 http.GetByteArrayAsync(u).ContinueWith(t => d.BeginInvoke(() =>
                 {
+                    System.Windows.Threading.Dispatcher.RequestEnded();
                     if (uri != u) return;
                     if (t.IsFaulted) { Failed(t.Exception.InnerException); return; }
                     try { Decode(t.Result); }

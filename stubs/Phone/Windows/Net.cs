@@ -119,8 +119,13 @@ namespace System.Net
         static IAsyncResult Start(Func<object> work, AsyncCallback callback, object state)
         {
             var r = new Result { AsyncState = state };
+            Dispatcher.RequestStarted();
             r.Task = System.Threading.Tasks.Task.Run(work);
-            r.Task.ContinueWith(_ => callback?.Invoke(r));
+            r.Task.ContinueWith(_ =>
+            {
+                try { callback?.Invoke(r); }
+                finally { Dispatcher.RequestEnded(); }
+            });
             return r;
         }
 

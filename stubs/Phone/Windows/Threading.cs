@@ -13,6 +13,13 @@ namespace System.Windows.Threading
         readonly List<DispatcherTimer> timers = new List<DispatcherTimer>();
         Thread owner;
 
+        static int pendingRequests;
+
+        /// <summary>Network requests under way (the host waits for them too).</summary>
+        public static int PendingRequests { get { return pendingRequests; } }
+        internal static void RequestStarted() { Interlocked.Increment(ref pendingRequests); }
+        internal static void RequestEnded() { Interlocked.Decrement(ref pendingRequests); }
+
         /// <summary>How many queued items and timer ticks have run (the host waits for it to settle).</summary>
         public long Executed { get; private set; }
 
