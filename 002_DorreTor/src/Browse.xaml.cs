@@ -225,7 +225,7 @@ namespace DorreTor
             {
                 return;
             }
-            SpecialApi select = this.specialList.SelectedItem as SpecialApi;
+            SpecialApi.SpecialQ select = this.specialList.SelectedItem as SpecialApi.SpecialQ;
 
             NavigationService.Navigate(new Uri(string.Format("/Special.xaml?url={0}",Uri.EscapeDataString(select.detail)) + "&title=" + Uri.EscapeDataString(select.name), UriKind.Relative));
             // The selection is cleared so the same entry can be chosen again later.

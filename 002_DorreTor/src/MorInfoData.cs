@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Runtime.Serialization.Json;
 using UmengSDK;
 using System.IO;
+using System.Text;
 namespace DorreTor
 {
     /// <summary>
@@ -83,12 +84,12 @@ namespace DorreTor
             {
                 MyStatic.WaitState(AppResource.Wait, 0);
                 string url = item.detail;
-                HttpHelper.Request(url, (HttpWebRequest request, HttpWebResponse response, object[] args) =>
+                HttpHelper.Request(url, (HttpWebRequest request, string response, object[] args) =>
                 {
                     bool all = true;
                     if (response != null)
                     {
-                        using (Stream s = response.GetResponseStream())
+                        using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response)))
                         {
                             //json
                             DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(ApiDetail));

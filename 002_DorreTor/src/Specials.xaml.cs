@@ -40,7 +40,7 @@ namespace DorreTor
             {
                 return;
             }
-            SpecialApi special = specialList.SelectedItem as SpecialApi;
+            SpecialApi.SpecialQ special = specialList.SelectedItem as SpecialApi.SpecialQ;
             // Both the detail URL and the name are escaped so they survive as query values, and
             // the selection is reset so the same topic can be opened again.
             NavigationService.Navigate(new Uri(string.Format("/Special.xaml?url={0}", Uri.EscapeDataString(special.detail))+"&title="+Uri.EscapeDataString(special.name), UriKind.Relative)); specialList.SelectedIndex = -1; //表示并没选择任何项

@@ -115,7 +115,7 @@ namespace DorreTor
         private void ChangeImgBack()
         {
 
-            ChooseControl cc = new ChooseControl(ApplicationBar);
+            ChooseControl cc = new ChooseControl();
             Popup popup = new Popup();
             popup.Child = cc;
             popup.IsOpen = true;

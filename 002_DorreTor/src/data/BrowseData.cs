@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Text;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using DorreTor.api;
@@ -14,7 +15,7 @@ namespace DorreTor.data
     /// </summary>
     public class BrowseData : NotifyBaseClass
     {
-        public IList<SpecialApi> Specials { get; set; }
+        public IList<SpecialApi.SpecialQ> Specials { get; set; }
         public IList<TagItem> TagList { get; set; }
         public ImageCollection Tops { get; set; }
         public TagCollection Everyday { get; set; }
@@ -53,7 +54,7 @@ namespace DorreTor.data
         public BrowseData()
         {
             TagList = new ObservableCollection<TagItem>();
-            Specials = new ObservableCollection<SpecialApi>();
+            Specials = new ObservableCollection<SpecialApi.SpecialQ>();
             Everyday = new TagCollection();
             Tops = new ImageCollection();
             Luckies = new ImageCollection();
@@ -85,13 +86,13 @@ namespace DorreTor.data
             if (!String.IsNullOrEmpty(url))
             {
                 string xurl = url;
-                HttpHelper.Request(xurl, (HttpWebRequest request, HttpWebResponse response, object[] args) =>
+                HttpHelper.Request(xurl, (HttpWebRequest request, string response, object[] args) =>
                 {
 
                     if (response != null)
                     {
                         //处理返回数据
-                        using (Stream s = response.GetResponseStream())
+                        using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(response)))
                         {
                             //json
                             DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(TagItem[]));
@@ -133,12 +134,12 @@ namespace DorreTor.data
             // after a response arrives.
             this.SearchEmpty = false;
             this.Busy = true;
-            HttpHelper.Request(url, (HttpWebRequest rq, HttpWebResponse rs, object[] arg) =>
+            HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
                 if (rs != null)
                 {
                     //处理返回数据
-                    using (Stream s = rs.GetResponseStream())
+                    using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(rs)))
                     {
                         //json
                         DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(TagItem[]));
@@ -169,16 +170,16 @@ namespace DorreTor.data
                 return;
             }
             this.Busy = true;
-            HttpHelper.Request(url, (HttpWebRequest rq, HttpWebResponse rs, object[] arg) =>
+            HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
                 if (rs != null)
                 {
                     //处理返回数据
-                    using (Stream s = rs.GetResponseStream())
+                    using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(rs)))
                     {
                         //json
-                        DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(SpecialApi[]));
-                        SpecialApi[] list = js.ReadObject(s) as SpecialApi[];
+                        DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(SpecialApi.SpecialQ[]));
+                        SpecialApi.SpecialQ[] list = js.ReadObject(s) as SpecialApi.SpecialQ[];
                         System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
                             foreach (var item in list)
@@ -205,12 +206,12 @@ namespace DorreTor.data
             // counted.
             UmengSDK.UmengAnalytics.onEvent("104", "试试手气");
             this.Busy = true;
-            HttpHelper.Request(url, (HttpWebRequest rq, HttpWebResponse rs, object[] arg) =>
+            HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
                 if (rs != null)
                 {
                     //处理返回数据
-                    using (Stream s = rs.GetResponseStream())
+                    using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(rs)))
                     {
                         //json
                         DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(ApiList));
@@ -239,12 +240,12 @@ namespace DorreTor.data
             // Logged on every page load, including scroll paging, not just the first open.
             UmengSDK.UmengAnalytics.onEvent("104", "收藏排行");
             this.Busy = true;
-            HttpHelper.Request(url, (HttpWebRequest rq, HttpWebResponse rs, object[] arg) =>
+            HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
                 if (rs != null)
                 {
                     //处理返回数据
-                    using (Stream s = rs.GetResponseStream())
+                    using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(rs)))
                     {
                         //json
                         DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(ApiList));
@@ -278,12 +279,12 @@ namespace DorreTor.data
             }
             UmengSDK.UmengAnalytics.onEvent("104", "排行榜");
             this.Busy = true;
-            HttpHelper.Request(url, (HttpWebRequest rq, HttpWebResponse rs, object[] arg) =>
+            HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
                 if (rs != null)
                 {
                     //处理返回数据
-                    using (Stream s = rs.GetResponseStream())
+                    using (Stream s = new MemoryStream(Encoding.UTF8.GetBytes(rs)))
                     {
                         //json
                         DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(ApiList));

@@ -319,6 +319,24 @@ namespace DorreTor.data
             return false;
         }
 
+        public ApiItem Current { get { return list[current]; } }
+        public bool HasNext { get { return current < list.Count - 1; } }
+        public bool HasPrev { get { return current > 0; } }
+
+        /// <summary>
+        /// Shows item from items; Next and Prev step through the list, each showing its item.
+        /// </summary>
+        public void InitList(IList<ApiItem> items, ApiItem item)
+        {
+            list = items;
+            current = items.IndexOf(item);
+            request();
+        }
+
+        public void Next() { current++; App.Current.Put("item", Current); request(); }
+        public void Prev() { current--; App.Current.Put("item", Current); request(); }
+        public void RequestInfo() { RequestInfo(Current); }
+
         public string NextUrl { get; set; }
         //请求  大量
         public void RequestNextData()

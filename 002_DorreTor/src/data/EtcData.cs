@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using System.IO;
+using System.Text;
 using System.Net;
 using DorreTor.api;
 using System;
@@ -41,7 +42,7 @@ namespace DorreTor.data
         {
             get
             {
-                return App.Current.ApiRoot.status;
+                return App.Current.ApiRoot.filter;
             }
         }
 
@@ -137,11 +138,11 @@ namespace DorreTor.data
         /// touched through the dispatcher. If response is null nothing is posted and Busy stays
         /// true, which blocks every later request.
         /// </summary>
-        private void HttpComplate(HttpWebRequest request, HttpWebResponse response, object[] args)
+        private void HttpComplate(HttpWebRequest request, string response, object[] args)
         {
             if (response != null)
             {
-                using (Stream file = response.GetResponseStream())
+                using (Stream file = new MemoryStream(Encoding.UTF8.GetBytes(response)))
                 {
                     switch ((RequestType)args[0])
                     {

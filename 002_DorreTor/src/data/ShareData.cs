@@ -137,6 +137,7 @@ namespace DorreTor.data
                 }
             }}
         public string Title { get; set; }
+        public int Vis { get; set; }
 
 
     }

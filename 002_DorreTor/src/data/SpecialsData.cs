@@ -12,11 +12,11 @@ namespace DorreTor.data
     /// </summary>
     public class SpecialsData:NotifyBaseClass
     {
-        public IList<SpecialApi> Specials { get; set; }
+        public IList<SpecialApi.SpecialQ> Specials { get; set; }
 
         public SpecialsData()
         {
-            Specials = new ObservableCollection<SpecialApi>();
+            Specials = new ObservableCollection<SpecialApi.SpecialQ>();
         }
 
         public void requestSpecial()

@@ -1,3 +1,5 @@
+using System.IO.IsolatedStorage;
+
 namespace DorreTor.module
 {
     /// <summary>
@@ -7,5 +9,18 @@ namespace DorreTor.module
     /// </summary>
     public class SettingHelper : prirelor.Settings
     {
+        /// <summary>
+        /// The phone's settings store, where settings were kept before (MainPage moves its entries
+        /// into the files above); only the obsolete TileSettingHelper still reads it.
+        /// </summary>
+        protected static IsolatedStorageSettings settings
+        {
+            get { return IsolatedStorageSettings.ApplicationSettings; }
+        }
+
+        protected static void Save()
+        {
+            settings.Save();
+        }
     }
 }

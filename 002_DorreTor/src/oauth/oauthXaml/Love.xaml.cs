@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.IO;
+using System.Text;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -100,7 +101,7 @@ namespace DorreTor.oauth.oauthXaml
                 {
                     if (request != null)
                     {
-                        using (Stream stream = response.GetResponseStream())
+                        using (Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(response)))
                         {
                             ApiSync data = stream.Parse<ApiSync>();
                             if (data.sync)
@@ -110,7 +111,7 @@ namespace DorreTor.oauth.oauthXaml
                                 {
                                     if (rs != null)
                                     {
-                                        using (Stream iestream = rp.GetResponseStream())
+                                        using (Stream iestream = new MemoryStream(Encoding.UTF8.GetBytes(rp)))
                                         {
                                             ApiSync dta = iestream.Parse<ApiSync>();
                                             // The list is handed to the UI thread because

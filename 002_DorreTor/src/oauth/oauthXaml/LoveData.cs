@@ -1,6 +1,7 @@
 using System.Windows;
 using DorreTor.data;
 using System.IO;
+using System.Text;
 using DorreTor.module;
 using System.Runtime.Serialization.Json;
 using DorreTor.api;
@@ -25,7 +26,7 @@ namespace DorreTor.oauth.oauthXaml
         public LoveData()
         {
             Data = new ImageCollection();
-            Data.Url = App.Current.ApiRoot.user.love;
+            Data.Url = App.Current.ApiRoot.user.favorites;
             request(Data.Url);
             LoveScrollCommand = new ScrollViewerMonitor.DelegateCommand((obj) =>
             {
@@ -56,7 +57,7 @@ namespace DorreTor.oauth.oauthXaml
             {
                 if (request != null)
                 {
-                    using (Stream stream = response.GetResponseStream())
+                    using (Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(response)))
                     {
                         DataContractJsonSerializer ser=new DataContractJsonSerializer(typeof(ApiLove));
                         ApiLove apilove = ser.ReadObject(stream) as ApiLove;

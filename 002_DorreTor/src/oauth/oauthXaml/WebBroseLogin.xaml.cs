@@ -34,7 +34,7 @@ namespace DorreTor.oauth.oauthXaml
             switch (e.NavigationMode)
             {
                 case NavigationMode.New:
-                    sn = new ScriptNotify(this, this.webBrowser, NavigationService);
+                    sn = new ScriptNotify(this, this.webBrowser);
                     string tag = this.NavigationContext.QueryString["tag"];
                     switch (tag)
                     {
