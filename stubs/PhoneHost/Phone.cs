@@ -27,7 +27,7 @@ namespace DorreTor.Stubs.PhoneHost
     {
         public const string Help = "commands: show | tap NAME | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | " +
             "appbar TEXT | back | answer ok|cancel | choose FILE | submit BROWSER field=value... | drag NAME X Y DX DY | " +
-            "flick NAME VX VY | hold NAME | deactivate | activate | agent | tiles | pictures | wait MS | quit";
+            "flick NAME VX VY | hold NAME | deactivate | activate | agent | tiles | tile N | pictures | wait MS | quit";
 
         readonly Assembly app;
         readonly TextWriter output;
@@ -206,6 +206,7 @@ namespace DorreTor.Stubs.PhoneHost
                 case "activate": Activate(); return;
                 case "agent": Agent(); return;
                 case "tiles": Tiles(); return;
+                case "tile": LaunchTile(int.Parse(a[0])); return;
                 case "pictures": Pictures(); return;
                 case "wait": Dispatcher.Current.Pump(TimeSpan.FromMilliseconds(int.Parse(a[0]))); return;
                 case "quit": Quit(); return;
@@ -280,6 +281,9 @@ namespace DorreTor.Stubs.PhoneHost
                 var containers = list.ItemContainers;
                 s += " items=" + containers.Count;
                 for (int i = 0; i < containers.Count && i < 30; i++) s += "\n    [" + i + "] " + Summary(containers[i]);
+                // An empty Telerik list shows its EmptyContentTemplate (a message, say).
+                if (containers.Count == 0 && e is Telerik.Windows.Controls.RadDataBoundListBox rl && rl.EmptyContentTemplate?.LoadContent() is FrameworkElement empty)
+                    s += " empty: " + Summary(empty);
             }
             return s;
         }
@@ -499,6 +503,19 @@ namespace DorreTor.Stubs.PhoneHost
                 Say("tile " + t.NavigationUri + (d == null ? " " + t.Data : ": title=" + d.Title + " count=" + d.Count + " image=" + d.BackgroundImage +
                     " back=" + d.BackTitle + " " + d.BackContent + " " + d.BackBackgroundImage));
             }
+        }
+
+        /// <summary>The user taps tile N (as `tiles` lists them): the app is closed and starts anew at the tile's page.</summary>
+        void LaunchTile(int n)
+        {
+            var tile = ShellTile.ActiveTiles.ElementAtOrDefault(n) ?? throw new ArgumentException("no tile " + n);
+            PhoneApplicationService.Current?.RaiseClosing();
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            IsolatedStorageSettings.Reset();
+            CreateApp();
+            PhoneApplicationService.Current.RaiseLaunching();
+            var page = manifest.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
+            Frame.Navigate(tile.NavigationUri.OriginalString == "/" ? new Uri("/" + page, UriKind.Relative) : tile.NavigationUri);
         }
 
         void Pictures()

@@ -82,9 +82,11 @@ namespace DorreTor.Stubs.Server
                         {
                             d["slider"] = s.Specials.Where(x => x.Slider).Select(x => new
                             {
-                                type = "special", name = x.Name, detail = U("special", "id", x.Id),
-                                analyze = U("stat", "what", "slider", "id", x.Id), image = Cover(x, 480, 240), url = "",
+                                type = x.Url == "" ? "special" : "url", name = x.Name, detail = U("special", "id", x.Id),
+                                analyze = U("stat", "what", "slider", "id", x.Id), image = Cover(x, 480, 240), url = x.Url,
                             }).ToList();
+                            var notice = s.Articles.LastOrDefault(x => x.Notice && s.Pic(x.Wallpaper) != null);
+                            if (notice != null) d["image_text"] = Story(notice);
                             d["adv_text"] = s.Specials.Where(x => !x.Slider).Select(x => new { name = x.Name, detail = U("special", "id", x.Id), image = Cover(x, 120, 120) }).ToList();
                         }
                         return Reply.Json(d);
@@ -108,7 +110,7 @@ namespace DorreTor.Stubs.Server
                     }
                 case "specials":
                     {
-                        var (items, link) = Pager(s.Specials.AsEnumerable().Reverse());
+                        var (items, link) = Pager(s.Specials.Where(x => x.Url == "").Reverse());
                         return Reply.Json(new { link, data = items.Select(x => new { name = x.Name, image = Cover(x, 480, 240), detail = U("special", "id", x.Id), description = x.Description }).ToList() });
                     }
                 case "special":
@@ -144,13 +146,7 @@ namespace DorreTor.Stubs.Server
                 case "image_text":
                     {
                         var (items, link) = Pager(s.Articles.OrderByDescending(x => x.Date, StringComparer.Ordinal));
-                        var data = items.Where(x => s.Pic(x.Wallpaper) != null).Select(x =>
-                        {
-                            var w = s.Pic(x.Wallpaper);
-                            var d = Item(w);
-                            d["image_text"] = new { start_date = x.Date, group_id = w.Id.ToString(), image = Images(w).big, info_text = x.Text, urls = x.Links.Select(l => new { name = l.Name, link = l.Url }).ToList() };
-                            return d;
-                        }).ToList();
+                        var data = items.Where(x => s.Pic(x.Wallpaper) != null).Select(Story).ToList();
                         return Reply.Json(new { name = "每日一帖", tid = "", followed = false, data, link });
                     }
                 case "number":
@@ -613,6 +609,15 @@ namespace DorreTor.Stubs.Server
             return d;
         }
 
+        /// <summary>An image-text story: the ApiItem of its wallpaper with its image_text.</summary>
+        Dictionary<string, object> Story(Article x)
+        {
+            var w = s.Pic(x.Wallpaper);
+            var d = Item(w);
+            d["image_text"] = new { start_date = x.Date, group_id = w.Id.ToString(), image = Images(w).big, info_text = x.Text, urls = x.Links.Select(l => new { name = l.Name, link = l.Url }).ToList() };
+            return d;
+        }
+
         /// <summary>ImgState.ISte: an ApiItem with its upload state.</summary>
         Dictionary<string, object> Ste(Wallpaper w)
         {
@@ -685,7 +690,8 @@ namespace DorreTor.Stubs.Server
             int color = Id("color"), tag = Id("tag");
             var inCat = s.Public.Where(w => c != null && w.Category == c.Id).ToList();
             var all = inCat.Where(w => (color == 0 || w.Color == color) && (tag == 0 || w.Tags.Contains(tag)));
-            all = r.Q("order") == "hot" ? all.OrderByDescending(w => w.Downloads).ThenBy(w => w.Id) : all.OrderByDescending(w => w.Date, StringComparer.Ordinal).ThenByDescending(w => w.Id);
+            // The category's own URL (and its tags' and colours') fills the hot list; url.newest the newest.
+            all = r.Q("order") != "newest" ? all.OrderByDescending(w => w.Downloads).ThenBy(w => w.Id) : all.OrderByDescending(w => w.Date, StringComparer.Ordinal).ThenByDescending(w => w.Id);
             var (items, link) = Pager(all);
             int tid = c?.Id ?? 0;
             object[] Filter() => new object[] { "tid", tid }.Concat(color > 0 ? new object[] { "color", color } : None).Concat(tag > 0 ? new object[] { "tag", tag } : None).ToArray();
@@ -696,7 +702,9 @@ namespace DorreTor.Stubs.Server
                 link, data = items.Select(Item).ToList(),
                 tags = inCat.SelectMany(w => w.Tags).GroupBy(t => t).OrderByDescending(g => g.Count()).Take(10).Select(g => s.TagById(g.Key)).Where(t => t != null)
                             .Select(t => new { tid = t.Id, name = t.Name, url = U("cate", "tid", tid, "tag", t.Id), total = inCat.Count(w => w.Tags.Contains(t.Id)).ToString(), image = Cover(inCat.Where(w => w.Tags.Contains(t.Id)), 160, 160) }).ToList(),
-                colorlist = s.Colors.Select(x => new { id = x.Id, name = x.Name, url = U("cate", "tid", tid, "color", x.Id) }).ToList(),
+                // The first entry is "all colours" (List puts its tabs back for it).
+                colorlist = new[] { new { id = 0, name = "全部", url = U("cate", "tid", tid) } }
+                            .Concat(s.Colors.Select(x => new { id = x.Id, name = x.Name, url = U("cate", "tid", tid, "color", x.Id) })).ToList(),
                 color = s.Colors.FirstOrDefault(x => x.Id == color)?.Name ?? "",
             };
         }

@@ -32,7 +32,8 @@ namespace DorreTor.Stubs.Server
         public string Key => "w" + (Id * 7919 + 104729).ToString("x");
     }
 
-    public class Special { public int Id; public string Name = "", Description = ""; public List<int> Wallpapers = new(); public bool Slider; }
+    /// <summary>A topic; a banner (Slider) with a Url opens that web page instead.</summary>
+    public class Special { public int Id; public string Name = "", Description = "", Url = ""; public List<int> Wallpapers = new(); public bool Slider; }
     public class Link { public string Name = "", Url = ""; }
     public class OAuthBinding { public string Source = "", AccessToken = "", Openid = ""; }
     public class TagMark { public int Wallpaper, Tag; }
@@ -55,7 +56,8 @@ namespace DorreTor.Stubs.Server
     public class Post { public int User; public string Content = "", Created = ""; }   // User 0 = staff
     public class Feedback { public int Id, User, Device, Status; public string Content = "", Contact = "", Created = ""; public List<Post> Replies = new(); }
     public class ImageRequest { public int Id, User; public string Content = "", Created = ""; public List<int> Tops = new(); public List<Post> Replies = new(); }
-    public class Article { public int Id, Wallpaper; public string Date = "", Text = ""; public List<Link> Links = new(); }
+    /// <summary>An image-text story; a Notice is also shown over the home feed.</summary>
+    public class Article { public int Id, Wallpaper; public string Date = "", Text = ""; public List<Link> Links = new(); public bool Notice; }
     public class Score { public string Image = "", Player = ""; public int Type, Step, Time; }
     public class Settings
     {

@@ -297,6 +297,11 @@ namespace DorreTor.data
                 key = "requestImg"
             });
             this.Etcs.Add(new EtcItem { 
+                Image = "/icon/browsers/tuwen.png",
+                Title = "图文并茂",
+                key = ""
+            });
+            this.Etcs.Add(new EtcItem { 
                 Image = "/icon/more/ir_search.png",
                 Title = "以图搜图",
                 key = "SImg"

@@ -117,7 +117,8 @@ namespace Microsoft.Phone.Controls
         {
             var from = Page;
             var navigating = new NavigatingCancelEventArgs(source, mode);
-            Navigating?.Invoke(this, navigating);
+            // As Silverlight's Frame, which hands on its NavigationService's events, sender included.
+            Navigating?.Invoke(NavigationService, navigating);
             from?.CallNavigatingFrom(navigating);
             if (navigating.Cancel) return;
             PhoneApplicationPage to = existing;
@@ -149,7 +150,7 @@ namespace Microsoft.Phone.Controls
             to.NavigationContext = new NavigationContext(Query(source));
             Content = to;
             var e2 = new NavigationEventArgs(to, source) { NavigationMode = mode };
-            Navigated?.Invoke(this, e2);
+            Navigated?.Invoke(NavigationService, e2);
             to.CallNavigatedTo(e2);
             to.RaiseLoaded();
         }
@@ -177,8 +178,10 @@ namespace Microsoft.Phone.Controls
         public bool PressBack()
         {
             var e = new CancelEventArgs();
-            Page?.CallBackKeyPress(e);
-            if (e.Cancel) return true;
+            var page = Page;
+            page?.CallBackKeyPress(e);
+            // A page that went back itself (GoBack in OnBackKeyPress) is not gone back from twice.
+            if (e.Cancel || Page != page) return true;
             if (back.Count == 0) return false;
             GoBack();
             return true;

@@ -133,6 +133,21 @@ namespace Telerik.Windows.Controls
         public event EventHandler SlideAnimationStarted;
         public event EventHandler<SlideViewItemStateChangedEventArgs> ItemStateChanged;
 
+        /// <summary>The view always shows an item: the first, once there are items and none is selected.</summary>
+        protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue) { ShowFirst(); }
+        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e) { ShowFirst(); }
+        void ShowFirst() { if (SelectedItem == null && CurrentItems().Count > 0) SelectedIndex = 0; }
+
+        /// <summary>A tap on an item is a tap on the item shown (the user swiped to it).</summary>
+        protected override DependencyObject GetContainerForItemOverride() { return new SlideViewItem(); }
+        class SlideViewItem : ContentControl
+        {
+            internal override void OnGesture(string name, System.Windows.Input.GestureEventArgs e)
+            {
+                if (name == "Tap" && Parent is RadSlideView v) v.SelectedItem = DataContext;
+            }
+        }
+
         /// <summary>The user swipes to the next (+1) or previous (-1) item.</summary>
         public void Swipe(int step)
         {

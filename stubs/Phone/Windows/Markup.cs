@@ -378,7 +378,7 @@ namespace System.Windows.Markup
                 if (name.Contains('.'))
                 {
                     var owner = name.Substring(0, name.IndexOf('.'));
-                    var ownerType = ResolveType(ns == "" ? (e.GetNamespaceOfPrefix("")?.NamespaceName ?? Presentation) : ns, owner)
+                    var ownerType = ResolveType(ns == "" ? e.GetDefaultNamespace().NamespaceName : ns, owner)
                                     ?? ResolveType(Presentation, owner);
                     if (ownerType != null) SetAttached(o, ownerType, name.Substring(name.IndexOf('.') + 1), value);
                     return;
