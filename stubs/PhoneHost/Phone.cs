@@ -25,7 +25,7 @@ namespace DorreTor.Stubs.PhoneHost
 {
     public class Phone
     {
-        public const string Help = "commands: show | tap NAME | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | " +
+        public const string Help = "commands: show | tap NAME | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | key NAME KEY | action NAME | " +
             "appbar TEXT | back | answer ok|cancel | choose FILE | submit BROWSER field=value... | drag NAME X Y DX DY | " +
             "flick NAME VX VY | hold NAME | deactivate | activate | agent | tiles | tile N | pictures | wait MS | quit";
 
@@ -195,6 +195,8 @@ namespace DorreTor.Stubs.PhoneHost
                 case "scroll": ((Telerik.Windows.Controls.RadDataBoundListBox)Find(a[0])).RequestData(); return;
                 case "pivot": ((Selector)Find(a[0])).SelectedIndex = int.Parse(a[1]); return;
                 case "text": SetText(Find(a[0]), line.Substring(line.IndexOf(a[0], 5) + a[0].Length).TrimStart()); return;
+                case "action": ((Telerik.Windows.Controls.RadTextBox)Find(a[0])).TapActionButton(); return;
+                case "key": ((UIElement)Find(a[0])).RaiseKey((Key)Enum.Parse(typeof(Key), a[1], true)); return;
                 case "appbar": AppBar(line.Substring(7).Trim()); return;
                 case "back": Back(); return;
                 case "answer": Answer(a.Length > 0 && a[0] == "ok"); return;

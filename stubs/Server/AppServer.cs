@@ -181,6 +181,7 @@ namespace DorreTor.Stubs.Server
                 case "ir_search":
                     {
                         if (!r.Files.ContainsKey("image")) return Reply.Json(new { state = 1, info = "没有收到图片", count = "", error = "没有收到图片" });
+                        s.IrPictures.Add(r.Files["image"]);
                         var (iw, ih) = Jpeg.Size(r.Files["image"]);
                         var like = s.Public.OrderBy(w => Math.Abs((double)w.Width / Math.Max(1, w.Height) - (double)Math.Max(1, iw) / Math.Max(1, ih))).ThenByDescending(w => w.Downloads);
                         return Reply.Json(ListOf((like.Take(PageSize), NoLink), "相似壁纸", "", false));

@@ -88,6 +88,7 @@ namespace DorreTor.Stubs.Server
         [JsonIgnore] public List<Score> Scores = new();
         [JsonIgnore] public List<Dictionary<string, string>> PushRegistrations = new();
         [JsonIgnore] public List<string> Purchases = new();
+        [JsonIgnore] public List<byte[]> IrPictures = new();   // pictures sent to search by image
         [JsonIgnore] public readonly object Sync = new();
 
         static readonly JsonSerializerOptions SeedJson = new()

@@ -246,8 +246,8 @@ namespace Telerik.Windows.Controls
         public Visibility ActionButtonVisibility { get; set; }
         public object ActionButtonCommand { get; set; }
         public event EventHandler ActionButtonTap;
-        /// <summary>The user taps the box's action button.</summary>
-        public void TapActionButton() { ActionButtonTap?.Invoke(this, EventArgs.Empty); }
+        /// <summary>The user taps the box's action button: the focus goes from the box to the button, then the tap.</summary>
+        public void TapActionButton() { RaiseLostFocus(); ActionButtonTap?.Invoke(this, EventArgs.Empty); }
     }
 
     public class RadContextMenu : ItemsControl

@@ -108,6 +108,8 @@ namespace System.Windows
                 (name == "Down" ? el.MouseLeftButtonDown : el.MouseLeftButtonUp)?.Invoke(el, e);
         }
 
+        public void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
+
         public void RaiseKey(Key key)
         {
             var e = new KeyEventArgs { Key = key, OriginalSource = this };
