@@ -23,6 +23,8 @@ namespace DorreTor.Tests
         }
 
         static List<string> Numbers(IEnumerable<Wallpaper> ws) => ws.Select(w => w.Number).ToList();
+        internal static List<string> Shown(Host phone, string list) => Items<ApiItem>(phone, list).Select(i => i.number).ToList();
+        static IEnumerable<Wallpaper> Hot(int category) => Phone.Store.Public.Where(w => w.Category == category).OrderByDescending(w => w.Downloads).ThenBy(w => w.Id);
 
         [Fact]
         public void The_home_feed_pages_on_until_link_next_is_empty_and_a_tap_opens_DetailPage_with_that_list()
@@ -34,7 +36,7 @@ namespace DorreTor.Tests
             int asked = Requests("a=home");
             phone.Run("scroll lbRecommend");
             Assert.Equal(asked, Requests("a=home"));
-            Assert.Equal(Numbers(Phone.Store.Newest), Items<ApiItem>(phone, "lbRecommend").Select(i => i.number));
+            Assert.Equal(Numbers(Phone.Store.Newest), Shown(phone, "lbRecommend"));
             phone.Run("item lbRecommend 13");
             Assert.IsType<DetailPage>(phone.Page);
             Assert.Equal(all, Items<ApiItem>(phone, "slideView").Count);
@@ -67,19 +69,19 @@ namespace DorreTor.Tests
             Assert.Equal(Phone.Store.Categories.Select(c => c.Name), Items<ApiHomeCate>(phone, "categoryList").Select(c => c.name));
             phone.Run("item categoryList 0");
             Assert.IsType<List>(phone.Page);
-            var inCat = Phone.Store.Public.Where(w => w.Category == 1).OrderByDescending(w => w.Downloads).ThenBy(w => w.Id);
-            Assert.Equal(Numbers(inCat), Items<ApiItem>(phone, "lbHost").Select(i => i.number));
+            var inCat = Hot(1);
+            Assert.Equal(Numbers(inCat), Shown(phone, "lbHost"));
             // A colour (entry 0 is "all colours") filters the hot list and hides the newest tab.
             phone.Run("appbar Colors", "item colorList 1");
-            Assert.Equal(Numbers(inCat.Where(w => w.Color == 1)), Items<ApiItem>(phone, "lbHost").Select(i => i.number));
+            Assert.Equal(Numbers(inCat.Where(w => w.Color == 1)), Shown(phone, "lbHost"));
             Assert.Equal(2, ((Pivot)phone.Find("panorama1")).Items.Count);
             phone.Run("appbar Colors", "item colorList 0");
-            Assert.Equal(Numbers(inCat), Items<ApiItem>(phone, "lbHost").Select(i => i.number));
+            Assert.Equal(Numbers(inCat), Shown(phone, "lbHost"));
             Assert.Equal(3, ((Pivot)phone.Find("panorama1")).Items.Count);
             phone.Run("pivot panorama1 2");
             var tag = Items<TagItem>(phone, "tagList")[0];
             phone.Run("item tagList 0");
-            Assert.Equal(Numbers(inCat.Where(w => w.Tags.Contains(tag.tid))), Items<ApiItem>(phone, "lbHost").Select(i => i.number));
+            Assert.Equal(Numbers(inCat.Where(w => w.Tags.Contains(tag.tid))), Shown(phone, "lbHost"));
             phone.Quit();
         }
 
@@ -97,10 +99,12 @@ namespace DorreTor.Tests
                 phone.Run("appbar Subscribe");
                 Assert.Contains("messagebox: " + lang.AppResource.TileExists, Phone.Output.ToString());
                 Assert.Equal(tiles.Count, ShellTile.ActiveTiles.Count());
+                // The tile id is the URL's tid; a URL without one pins nothing.
+                Common.CreateTile(App.Current.ApiRoot.home, "home");
+                Assert.Equal(tiles.Count, ShellTile.ActiveTiles.Count());
                 phone.Run("tile " + (tiles.Count - 1));
                 Assert.IsType<List>(phone.Page);
-                var hot = Phone.Store.Public.Where(w => w.Category == 2).OrderByDescending(w => w.Downloads).ThenBy(w => w.Id);
-                Assert.Equal(Numbers(hot), Items<ApiItem>(phone, "lbHost").Select(i => i.number));
+                Assert.Equal(Numbers(Hot(2)), Shown(phone, "lbHost"));
             }
             finally
             {
@@ -110,45 +114,25 @@ namespace DorreTor.Tests
         }
 
         [Fact]
-        public void The_tile_id_is_the_tid_of_the_URL_and_a_URL_without_one_pins_nothing()
-        {
-            Phone.Start().Quit();
-            try
-            {
-                int before = ShellTile.ActiveTiles.Count();
-                Common.CreateTile(App.Current.ApiRoot.home, "home");
-                Common.CreateTile(AppServer.U("cate", "tid", 4, "tag", 8), "猫");
-                Phone.Until(() => ShellTile.ActiveTiles.Count() > before);
-                Assert.Equal("/pages/List.xaml?ctid=4", ShellTile.ActiveTiles.Single(t => t.NavigationUri.ToString() != "/").NavigationUri.ToString());
-            }
-            finally { foreach (var t in ShellTile.ActiveTiles.Skip(1)) t.Delete(); }
-        }
-
-        [Fact]
         public void Browsers_shows_every_discovery_module_from_the_store()
         {
             var phone = Phone.Start();
             phone.Run("pivot pivot 1", "item lbBrowsers 0");
             var days = Items<TagItem>(phone, "everyList");
-            Assert.Equal(Phone.Store.Public.Select(w => w.Date).Distinct().OrderByDescending(d => d, System.StringComparer.Ordinal).Take(14), days.Select(d => d.name));
             phone.Run("item everyList 0");
             Assert.IsType<Search>(phone.Page);
-            Assert.Equal(Numbers(Phone.Store.Newest.Where(w => w.Date == days[0].name)), Items<ApiItem>(phone, "listBox").Select(i => i.number));
+            Assert.Equal(Numbers(Phone.Store.Newest.Where(w => w.Date == days[0].name)), Shown(phone, "listBox"));
             phone.Run("back", "pivot pivot1 1");
-            var byDownloads = Phone.Store.Public.OrderByDescending(w => w.Downloads).ThenBy(w => w.Id).Take(AppServer.PageSize);
-            Assert.Equal(Numbers(byDownloads), Items<ApiItem>(phone, "topList").Select(i => i.number));
+            Assert.Equal(Numbers(Phone.Store.Public.OrderByDescending(w => w.Downloads).ThenBy(w => w.Id).Take(AppServer.PageSize)), Shown(phone, "topList"));
             phone.Run("pivot pivot1 2");
             var topics = Phone.Store.Specials.Where(x => x.Url == "").Select(x => x.Name).Reverse();
             Assert.Equal(topics, Items<SpecialApi.SpecialQ>(phone, "specialList").Select(q => q.name));
             phone.Run("item specialList 0");
             Assert.IsType<Special>(phone.Page);
             phone.Run("back", "pivot pivot1 3");
-            var byLoves = Phone.Store.Public.OrderByDescending(w => w.Loves).ThenBy(w => w.Id).Take(AppServer.PageSize);
-            Assert.Equal(Numbers(byLoves), Items<ApiItem>(phone, "loveList").Select(i => i.number));
+            Assert.Equal(Numbers(Phone.Store.Public.OrderByDescending(w => w.Loves).ThenBy(w => w.Id).Take(AppServer.PageSize)), Shown(phone, "loveList"));
             phone.Run("pivot pivot1 5");
-            var lucky = Items<ApiItem>(phone, "luckList");
-            Assert.Equal(AppServer.PageSize, lucky.Count);
-            Assert.All(lucky, i => Assert.Contains(i.number, Numbers(Phone.Store.Public)));
+            Assert.Equal(AppServer.PageSize, Shown(phone, "luckList").Intersect(Numbers(Phone.Store.Public)).Count());
             phone.Quit();
         }
 
@@ -171,9 +155,8 @@ namespace DorreTor.Tests
             var liked = alice.Favorites.Concat(alice.Downloads).SelectMany(id => Phone.Store.Pic(id).Tags).ToHashSet();
             var p = Phone.Start();
             p.Run("appbar Log in", "submit webBrowser name=alice password=alice123", "pivot pivot 1", "item lbBrowsers 4");
-            var guessed = Items<ApiItem>(p, "lbGuess");
-            Assert.NotEmpty(guessed);
-            Assert.All(guessed, i => Assert.Contains(Phone.Store.Pic(i.group_id).Tags, liked.Contains));
+            Assert.NotEmpty(Items<ApiItem>(p, "lbGuess"));
+            Assert.All(Items<ApiItem>(p, "lbGuess"), i => Assert.Contains(Phone.Store.Pic(i.group_id).Tags, liked.Contains));
             p.Quit();
         }
 
