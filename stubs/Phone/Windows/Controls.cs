@@ -437,6 +437,8 @@ namespace System.Windows.Controls
         {
             foreach (var c in containers) { c.SetParent(null); c.RaiseUnloaded(); }
             containers.Clear();
+            // With an ItemsSource, Items holds its items (as on the phone, read through Items).
+            if (ItemsSource != null) { Items.Clear(); foreach (var o in ItemsSource) Items.Add(o); }
             foreach (var item in CurrentItems())
             {
                 var c = GetContainerForItemOverride() as FrameworkElement;
