@@ -42,10 +42,10 @@ namespace DorreTor
         {
             switch (str)
             {
-                case "help":
+                case "0":
                     Common.NaviToPage("/Helper.xaml?tag=more");
                     break;
-                case "login":
+                case "3":
                     // Only an unsigned user is sent to the login page; a signed-in user stays on
                     // this page.
                     if (!App.Current.oAuth.available())
@@ -54,12 +54,12 @@ namespace DorreTor
                         return;
                     }
                     break;
-                case "update":
+                case "1":
                     MarketplaceDetailTask detailTask = new MarketplaceDetailTask();
                     detailTask.ContentType = MarketplaceContentType.Applications;
                     detailTask.Show();
                     break;
-                case "request":
+                case "2":
                     if (App.Current.oAuth.available())
                     {
                         Common.NaviToPage("/RequestImg.xaml");
