@@ -188,12 +188,13 @@ namespace DorreTor
 
         private void AdControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Signed-in VIP accounts get the ad control hidden.
+            // Signed-in VIP accounts get the ad control taken out (a collapsed one shows itself
+            // again with its first ad).
             if (App.Current.oAuth.available())
             {
                 if (App.Current.oAuth.oAuth.is_vip)
                 {
-                    (sender as AdControl).Visibility = Visibility.Collapsed;
+                    ((Panel)(sender as AdControl).Parent).Children.Remove(sender as AdControl);
                 }
             }
         }

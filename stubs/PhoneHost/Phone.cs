@@ -25,7 +25,7 @@ namespace DorreTor.Stubs.PhoneHost
 {
     public class Phone
     {
-        public const string Help = "commands: show | tap NAME | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | key NAME KEY | action NAME | " +
+        public const string Help = "commands: show | tap NAME [LINK] | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | key NAME KEY | action NAME | " +
             "appbar TEXT | back | answer ok|cancel | choose FILE | submit BROWSER field=value... | drag NAME X Y DX DY | " +
             "flick NAME VX VY | hold NAME | deactivate | activate | agent | tiles | tile N | pictures | wait MS | quit";
 
@@ -189,7 +189,11 @@ namespace DorreTor.Stubs.PhoneHost
             switch (cmd)
             {
                 case "show": Say(Show()); return;
-                case "tap": Tap(Find(a[0])); return;
+                case "tap":
+                    // tap BROWSER LINK: the user taps a link in the page the browser shows.
+                    if (a.Length > 1 && Find(a[0]) is WebBrowser page) page.FollowLink(line.Substring(line.IndexOf(a[0], 3) + a[0].Length).Trim());
+                    else Tap(Find(a[0]));
+                    return;
                 case "hold": (Find(a[0]) as UIElement).RaiseGesture("Hold", new System.Windows.Input.GestureEventArgs()); Listener(a[0])?.RaiseHold(Find(a[0]), new Point()); return;
                 case "item": Item(a); return;
                 case "scroll": ((Telerik.Windows.Controls.RadDataBoundListBox)Find(a[0])).RequestData(); return;
@@ -277,6 +281,7 @@ namespace DorreTor.Stubs.PhoneHost
             var text = Text(e);
             if (!string.IsNullOrEmpty(text)) s += " \"" + text + "\"";
             if (e is Image img && img.Source is BitmapImage b && b.UriSource != null) s += " " + b.UriSource;
+            if (e is WebBrowser web && web.Source != null) s += " " + web.Source;
             if (e is Selector sel && sel.SelectedIndex >= 0) s += " selected=" + sel.SelectedIndex;
             if (e is ItemsControl list && !(e is Pivot))
             {

@@ -1,7 +1,8 @@
 // Stand-in for the phone's WebBrowser control (Microsoft.Phone.Controls): Navigate loads the page
-// over HTTP (through the proxy) and raises Navigating/Navigated/LoadCompleted; each
-// window.external.notify('…') in a loaded page raises ScriptNotify with its argument; the host can
-// submit the page's form (the user typing into it). No HTML is rendered and no script is run.
+// over HTTP (through the proxy), or from isolated storage for a relative uri, and raises
+// Navigating/Navigated/LoadCompleted; each window.external.notify('…') in a loaded page raises
+// ScriptNotify with its argument; the host can submit the page's form (the user typing into it)
+// or follow one of its links (the user tapping it). No HTML is rendered and no script is run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,7 +60,8 @@ namespace Microsoft.Phone.Controls
             var nav = new NavigatingEventArgs(uri);
             Navigating?.Invoke(this, nav);
             if (nav.Cancel) return;
-            if (!uri.IsAbsoluteUri || (uri.Scheme != "http" && uri.Scheme != "https")) return;
+            if (!uri.IsAbsoluteUri) { LoadStored(uri); return; }
+            if (uri.Scheme != "http" && uri.Scheme != "https") return;
             var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
             if (postData != null) req.Content = new ByteArrayContent(postData);
             foreach (var line in (additionalHeaders ?? "").Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
@@ -100,6 +102,25 @@ namespace Microsoft.Phone.Controls
                     }
                     Shown(final, body);
                 });
+            });
+        }
+
+        /// <summary>A relative uri is a page in the app's isolated storage, as on the phone.</summary>
+        void LoadStored(Uri uri)
+        {
+            int gen = ++generation;
+            string html = null;
+            try
+            {
+                using (var iso = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                using (var r = new System.IO.StreamReader(iso.OpenFile(uri.OriginalString, System.IO.FileMode.Open))) html = r.ReadToEnd();
+            }
+            catch (Exception) { }
+            Dispatcher.BeginInvoke(() =>
+            {
+                if (gen != generation) return;
+                if (html == null) NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(uri, new System.IO.FileNotFoundException(uri.OriginalString)));
+                else Shown(uri, html);
             });
         }
 
@@ -150,6 +171,18 @@ namespace Microsoft.Phone.Controls
                 Navigate(action, Encoding.UTF8.GetBytes(body), "Content-Type: application/x-www-form-urlencoded");
             else
                 Navigate(new Uri(action.GetLeftPart(UriPartial.Path) + "?" + body));
+        }
+
+        /// <summary>The user taps the page's link whose text (or address) contains the given text.</summary>
+        public void FollowLink(string text)
+        {
+            foreach (Match m in Regex.Matches(Html, @"<a\b[^>]*href\s*=\s*(?:""([^""]*)""|'([^']*)')[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+            {
+                var href = WebUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
+                var label = WebUtility.HtmlDecode(Regex.Replace(m.Groups[3].Value, "<[^>]*>", "")).Trim();
+                if (label.Contains(text) || href.Contains(text)) { Navigate(new Uri(Source, href)); return; }
+            }
+            throw new InvalidOperationException("The page has no link " + text);
         }
 
         public object InvokeScript(string scriptName, params string[] args) { return null; }
