@@ -573,8 +573,20 @@ namespace DorreTor.Stubs.Server
         Dictionary<string, object> ListOf((IEnumerable<Wallpaper> items, object link) page, string name, string tid, bool followed) => new()
         {
             ["name"] = name, ["tid"] = tid, ["followed"] = followed, ["data"] = page.items.Select(Item).ToList(),
-            ["link"] = page.link, ["clickto"] = None,
+            ["link"] = page.link, ["clickto"] = Clickto(int.TryParse(tid, out int t) ? new[] { t } : new int[0]),
         };
+
+        /// <summary>ApiClickto[]: the house ads of these tags.</summary>
+        List<object> Clickto(IEnumerable<int> tags) => s.Promos.Where(p => p.Tags.Intersect(tags).Any()).Select(p =>
+        {
+            var app = s.Apps.FirstOrDefault(a => a.Id == p.App);
+            return (object)new
+            {
+                analyze = U("stat", "what", "clickto", "id", p.Id),
+                apps = app == null ? null : new { name = app.Title, title = app.Title, wp7_store = app.PhoneAppId, wp7_app = "" },
+                urls = p.Url == "" ? None : new object[] { new { name = p.Name, link = p.Url, key = "url", from = "" } },
+            };
+        }).ToList();
 
         static int Grey(Wallpaper w) => 64 + w.Id * 37 % 128;
         static string Blank(int w, int h, int g) => U("img", "w", w, "h", h, "g", g % 256);
@@ -596,7 +608,7 @@ namespace DorreTor.Stubs.Server
             var d = new Dictionary<string, object>
             {
                 ["enterable"] = true, ["key"] = w.Key, ["group_id"] = w.Id, ["number"] = w.Number, ["image"] = img,
-                ["dlview"] = U("dlview", "id", w.Id), ["detail"] = U("detail", "id", w.Id), ["clickto"] = None,
+                ["dlview"] = U("dlview", "id", w.Id), ["detail"] = U("detail", "id", w.Id), ["clickto"] = Clickto(w.Tags),
                 ["user"] = new
                 {
                     addtag = U("addtag", "id", w.Id),

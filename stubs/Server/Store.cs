@@ -51,6 +51,8 @@ namespace DorreTor.Stubs.Server
 
     public class Album { public int Id, User; public string Name = ""; public bool Cloud; }
     public class App { public int Id; public string Title = "", Info = "", Type = "", PhoneAppId = ""; }
+    /// <summary>A house ad ("clickto") shown with the wallpapers of its tags: an app of Apps, or a web page.</summary>
+    public class Promo { public int Id, App; public List<int> Tags = new(); public string Name = "", Url = ""; }
     public class Goods { public int Id, Days; public string Title = "", Desc = "", Price = ""; }
     public class Message { public string Id = "", Title = "", Content = "", ShowTime = ""; }
     public class Post { public int User; public string Content = "", Created = ""; }   // User 0 = staff
@@ -76,6 +78,7 @@ namespace DorreTor.Stubs.Server
         public List<User> Users = new();
         public List<Album> Albums = new();
         public List<App> Apps = new();
+        public List<Promo> Promos = new();
         public List<Goods> Goods = new();
         public List<Message> Messages = new();
         public List<Feedback> Feedback = new();
