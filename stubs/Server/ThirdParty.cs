@@ -119,6 +119,11 @@ namespace DorreTor.Stubs.Server
         // ---- ElviRix (005): the unit's ad list (XML), ad content, show and click ----
         const string Elvi = "https://ad.example";
 
+        /// <summary>The unit's rotation interval in seconds, and one more &lt;Ad&gt; element for the
+        /// unit's list (a test may change them).</summary>
+        public static int ElviRixInterval = 60;
+        public static string ElviRixExtraAd = "";
+
         static Reply ElviRix(Req r)
         {
             switch (r.Path)
@@ -127,12 +132,12 @@ namespace DorreTor.Stubs.Server
                     Count("elvirix ads");
                     string unit = WebUtility.HtmlEncode(r.Q("UnitId") ?? "");
                     var x = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><AdsResponse>");
-                    x.Append($"<Unit AdType=\"Banner\" AutoRefreshInterval=\"60\" IsAutoCollapse=\"false\" IsDebug=\"false\" IsAutoRefresh=\"true\"><Tag>{unit}</Tag></Unit><Ads>");
+                    x.Append($"<Unit AdType=\"Banner\" AutoRefreshInterval=\"{ElviRixInterval}\" IsAutoCollapse=\"false\" IsDebug=\"false\" IsAutoRefresh=\"true\"><Tag>{unit}</Tag></Unit><Ads>");
                     x.Append($"<Ad AdId=\"1001\" AdType=\"Banner\" Width=\"480\" Height=\"80\"><Content ContentType=\"Image\">{Elvi}/content/1001.jpg</Content>");
                     x.Append($"<Click Method=\"WebPage\">{Elvi}/landing/1001.html</Click><Tag>image ad</Tag></Ad>");
                     x.Append($"<Ad AdId=\"1002\" AdType=\"Banner\" Width=\"480\" Height=\"80\"><Content ContentType=\"Html\">{Elvi}/content/1002.html</Content>");
-                    x.Append($"<Click Method=\"WebPage\">{Elvi}/landing/1002.html</Click><Tag>html ad</Tag></Ad>");
-                    x.Append("</Ads></AdsResponse>");
+                    x.Append("<Click Method=\"StorePage\">8f3b2a10-0000-4000-8000-000000000002</Click><Tag>html ad</Tag></Ad>");
+                    x.Append(ElviRixExtraAd).Append("</Ads></AdsResponse>");
                     return Reply.Xml(x.ToString());
                 case "/ad/show":
                 case "/ad/click":
