@@ -7,7 +7,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -36,7 +38,7 @@ namespace DorreTor.Stubs.PhoneHost
         Application application;
         IDictionary<string, object> tombstone;
         Uri tombstonedUri;
-        int toasts, shellToasts;
+        int toasts, shellToasts, popups;
 
         /// <summary>Where the input comes from when no line is queued (the console).</summary>
         public Func<string> ReadLine;
@@ -159,6 +161,9 @@ namespace DorreTor.Stubs.PhoneHost
 
         void Report()
         {
+            lock (Popup.Shown)
+                for (; popups < Popup.Shown.Count; popups++)
+                    if (Popup.Shown[popups].Child is FrameworkElement c && Summary(c) is var text && text != Describe(c.DataContext)) Say("popup: " + text);
             lock (Coding4Fun.Toolkit.Controls.ToastPrompt.Shown)
                 for (; toasts < Coding4Fun.Toolkit.Controls.ToastPrompt.Shown.Count; toasts++)
                     Say("toast: " + Coding4Fun.Toolkit.Controls.ToastPrompt.Shown[toasts]);
@@ -254,9 +259,13 @@ namespace DorreTor.Stubs.PhoneHost
             sb.AppendLine("page " + Frame?.CurrentSource + " (" + page?.GetType().FullName + ")");
             foreach (var root in Roots())
             {
-                if (root != page) sb.AppendLine("open " + Describe(root));
-                foreach (var e in root.Descendants().Where(x => !string.IsNullOrEmpty(x.Name)))
-                    sb.AppendLine("  " + Element(e));
+                if (root != page) sb.AppendLine("open " + Describe(root) + (string.Join(" | ", Loose(root)) is var shown && shown != "" ? " \"" + shown + "\"" : ""));
+                foreach (var e in root.Descendants())
+                {
+                    if (!string.IsNullOrEmpty(e.Name)) sb.AppendLine("  " + Element(e));
+                    // A user control's texts outside its named elements.
+                    else if (e is UserControl && !Hidden(e) && string.Join(" | ", Loose(e)) is var t && t != "") sb.AppendLine("  (" + e.GetType().Name + ") \"" + t + "\"");
+                }
             }
             if (page?.ApplicationBar != null && page.ApplicationBar.IsVisible)
             {
@@ -287,7 +296,8 @@ namespace DorreTor.Stubs.PhoneHost
             {
                 var containers = list.ItemContainers;
                 s += " items=" + containers.Count;
-                for (int i = 0; i < containers.Count && i < 30; i++) s += "\n    [" + i + "] " + Summary(containers[i]);
+                for (int i = 0; i < containers.Count && i < 30; i++) s += "
+    [" + i + "] " + Summary(containers[i]) + (list is Telerik.Windows.Controls.RadDataBoundListBox r && r.CheckedItems.Contains(containers[i].DataContext) ? " (checked)" : "");
                 // An empty Telerik list shows its EmptyContentTemplate (a message, say).
                 if (containers.Count == 0 && e is Telerik.Windows.Controls.RadDataBoundListBox rl && rl.EmptyContentTemplate?.LoadContent() is FrameworkElement empty)
                     s += " empty: " + Summary(empty);
@@ -303,7 +313,22 @@ namespace DorreTor.Stubs.PhoneHost
                 case TextBox t: return t.Text;
                 case ContentControl c when c.Content is string str: return str;
                 case ContentControl c when c.Content != null && !(c.Content is UIElement): return c.Content.ToString();
+                case WebBrowser w: return Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(w.Html, @"<(script|title)\b.*?</\1>", "", RegexOptions.Singleline), "<[^>]*>", " ")), @"\s+", " ").Trim();
+                case Coding4Fun.Toolkit.Controls.Tile t: return t.Title?.ToString();
+                // A named panel with nothing named inside: the texts it shows.
+                case Panel p when !p.Descendants().Any(d => !string.IsNullOrEmpty(d.Name)): return string.Join(" | ", Loose(p));
                 default: return null;
+            }
+        }
+
+        /// <summary>The texts shown inside an element that no named element inside it holds.</summary>
+        static IEnumerable<string> Loose(FrameworkElement e)
+        {
+            foreach (var t in e.Descendants().OfType<TextBlock>())
+            {
+                bool named = false;
+                for (FrameworkElement x = t; x != e && x != null && !named; x = x.Parent as FrameworkElement) named = !string.IsNullOrEmpty(x.Name);
+                if (!named && !Hidden(t) && !string.IsNullOrWhiteSpace(t.Text)) yield return t.Text.Trim();
             }
         }
 
@@ -315,7 +340,7 @@ namespace DorreTor.Stubs.PhoneHost
             foreach (var d in container.Descendants())
             {
                 if (Hidden(d)) continue;
-                var x = d is TextBlock tb ? tb.Text : null;
+                var x = d is TextBlock tb ? tb.Text : d is Coding4Fun.Toolkit.Controls.Tile tile ? tile.Title?.ToString() : null;
                 if (!string.IsNullOrWhiteSpace(x)) texts.Add(x.Trim());
                 else if (d is Image img && img.Source is BitmapImage b && b.UriSource != null && texts.Count < 8) texts.Add(b.UriSource.ToString());
             }

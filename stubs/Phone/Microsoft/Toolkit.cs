@@ -28,18 +28,29 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
         public event EventHandler<PivotItemEventArgs> UnloadedPivotItem;
 
+        bool shown;
+
         public Pivot()
         {
-            SelectionChanged += (s, e) =>
-            {
-                if (SelectedItem is PivotItem p) { LoadingPivotItem?.Invoke(this, new PivotItemEventArgs(p)); LoadedPivotItem?.Invoke(this, new PivotItemEventArgs(p)); }
-            };
+            SelectionChanged += (s, e) => { if (shown) Load(SelectedItem); };
         }
 
+        void Load(object item)
+        {
+            if (item is PivotItem p) { LoadingPivotItem?.Invoke(this, new PivotItemEventArgs(p)); LoadedPivotItem?.Invoke(this, new PivotItemEventArgs(p)); }
+        }
+
+        /// <summary>Shown, the pivot loads its first item; an item selected before then is moved to next.</summary>
         internal override void OnLoaded()
         {
             base.OnLoaded();
-            if (SelectedIndex < 0 && CurrentItems().Count > 0) SelectedIndex = 0;
+            if (shown) return;
+            shown = true;
+            var items = CurrentItems();
+            if (items.Count == 0) return;
+            if (SelectedIndex < 0) { SelectedIndex = 0; return; }
+            if (SelectedIndex > 0) Load(items[0]);
+            Load(SelectedItem);
         }
     }
 

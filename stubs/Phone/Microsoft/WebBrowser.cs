@@ -185,7 +185,17 @@ namespace Microsoft.Phone.Controls
             throw new InvalidOperationException("The page has no link " + text);
         }
 
-        public object InvokeScript(string scriptName, params string[] args) { return null; }
+        /// <summary>Each InvokeScript call, as name(args…), for the host and tests to see.</summary>
+        public readonly List<string> Invoked = new List<string>();
+
+        /// <summary>No script runs: eval of String(document.title) answers the page's title; other calls answer null.</summary>
+        public object InvokeScript(string scriptName, params string[] args)
+        {
+            Invoked.Add(scriptName + "(" + string.Join(", ", args ?? new string[0]) + ")");
+            if (scriptName == "eval" && args?.Length == 1 && args[0] == "String(document.title)")
+                return WebUtility.HtmlDecode(Regex.Match(Html, @"<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups[1].Value);
+            return null;
+        }
         public string SaveToString() { return Html; }
         public void ClearCookiesAsync() { }
     }

@@ -44,7 +44,9 @@ namespace Telerik.Windows.Controls
         public bool IsAsyncBalanceEnabled { get; set; }
         public bool IsPullToRefreshEnabled { get; set; }
         public bool IsCheckModeEnabled { get; set; }
-        public bool IsCheckModeActive { get; set; }
+        bool checkMode;
+        /// <summary>Leaving check mode unchecks every item.</summary>
+        public bool IsCheckModeActive { get { return checkMode; } set { checkMode = value; if (!value) CheckedItems.Clear(); } }
         object emptycontent_;
         public object EmptyContent { get { return emptycontent_; } set { (emptycontent_ as FrameworkElement)?.SetParent(null); emptycontent_ = value; (value as FrameworkElement)?.SetParent(this); } }
         public DataTemplate EmptyContentTemplate { get; set; }
@@ -101,6 +103,13 @@ namespace Telerik.Windows.Controls
             for (var el = e.OriginalSource as FrameworkElement; el != null && el != this; el = el.Parent as FrameworkElement)
                 if (el is RadDataBoundListBoxItem item && ItemContainers.Contains(item))
                 {
+                    if (IsCheckModeActive)
+                    {
+                        // In check mode a tap checks or unchecks the item.
+                        if (CheckedItems.Contains(item.DataContext)) CheckedItems.Remove(item.DataContext); else CheckedItems.Add(item.DataContext);
+                        ItemCheckedStateChanged?.Invoke(this, new ListBoxItemStateChangedEventArgs());
+                        return;
+                    }
                     SelectedItem = item.DataContext;
                     ItemTap?.Invoke(this, new ListBoxItemTapEventArgs(item));
                     return;

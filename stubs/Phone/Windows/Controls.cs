@@ -583,10 +583,12 @@ namespace System.Windows.Controls.Primitives
 
         /// <summary>The popups open now (the host shows them).</summary>
         public static readonly List<Popup> Open = new List<Popup>();
+        /// <summary>Every popup opened so far, in order (the host reports each, however briefly it stays).</summary>
+        public static readonly List<Popup> Shown = new List<Popup>();
 
         void OpenChanged(bool open)
         {
-            if (open) { if (!Open.Contains(this)) Open.Add(this); (Child as FrameworkElement)?.RaiseLoaded(); Opened?.Invoke(this, EventArgs.Empty); }
+            if (open) { if (!Open.Contains(this)) Open.Add(this); lock (Shown) Shown.Add(this); (Child as FrameworkElement)?.RaiseLoaded(); Opened?.Invoke(this, EventArgs.Empty); }
             else { Open.Remove(this); Closed?.Invoke(this, EventArgs.Empty); }
         }
 
