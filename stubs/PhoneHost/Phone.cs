@@ -249,6 +249,12 @@ namespace DorreTor.Stubs.PhoneHost
                 var d = root.Descendants().FirstOrDefault(x => x.Name == name);
                 if (d != null) return d;
             }
+            // An element nobody named (a prompt's text box, say): the first of that type on top.
+            foreach (var root in Roots())
+            {
+                var d = root.Descendants().FirstOrDefault(x => string.IsNullOrEmpty(x.Name) && x.GetType().Name == name && !Hidden(x) && !(x is Control c && !c.IsEnabled));
+                if (d != null) return d;
+            }
             throw new ArgumentException("nothing named " + name + " on the screen");
         }
 
@@ -340,7 +346,7 @@ namespace DorreTor.Stubs.PhoneHost
             foreach (var d in container.Descendants())
             {
                 if (Hidden(d)) continue;
-                var x = d is TextBlock tb ? tb.Text : d is Coding4Fun.Toolkit.Controls.Tile tile ? tile.Title?.ToString() : null;
+                var x = d is TextBlock tb ? tb.Text : d is TextBox tx ? tx.Text : d is Coding4Fun.Toolkit.Controls.Tile tile ? tile.Title?.ToString() : null;
                 if (!string.IsNullOrWhiteSpace(x)) texts.Add(x.Trim());
                 else if (d is Image img && img.Source is BitmapImage b && b.UriSource != null && texts.Count < 8) texts.Add(b.UriSource.ToString());
             }
@@ -389,7 +395,9 @@ namespace DorreTor.Stubs.PhoneHost
             if (n < 0 || n >= containers.Count) throw new ArgumentException(a[0] + " has " + containers.Count + " items");
             FrameworkElement target = containers[n];
             if (a.Length > 2)
-                target = target.Descendants().FirstOrDefault(d => d.Name == a[2]) ?? throw new ArgumentException("item " + n + " has nothing named " + a[2]);
+                target = target.Descendants().FirstOrDefault(d => d.Name == a[2])
+                         ?? target.Descendants().FirstOrDefault(d => string.IsNullOrEmpty(d.Name) && (Text(d) == a[2] || d.GetType().Name == a[2]))   // a button by its text or type
+                         ?? throw new ArgumentException("item " + n + " has nothing named " + a[2]);
             Tap(target);
         }
 
@@ -465,8 +473,13 @@ namespace DorreTor.Stubs.PhoneHost
             var start = new Point(double.Parse(a[1]), double.Parse(a[2]));
             var delta = new Point(double.Parse(a[3]), double.Parse(a[4]));
             var listener = Listener(a[0]);
-            if (listener != null) listener.RaiseDrag(el, start, delta);
-            else el.RaiseManipulation(start, delta, new Point());
+            if (listener != null) { listener.RaiseDrag(el, start, delta); return; }
+            // A finger down, moved and lifted: the mouse events, then the manipulation.
+            var end = new Point(start.X + delta.X, start.Y + delta.Y);
+            el.RaiseMouse("Down", new MouseButtonEventArgs { Position = start });
+            el.RaiseMouse("Move", new MouseButtonEventArgs { Position = end });
+            el.RaiseMouse("Up", new MouseButtonEventArgs { Position = end });
+            el.RaiseManipulation(start, delta, new Point());
         }
 
         void Flick(string[] a)

@@ -342,7 +342,7 @@ namespace DorreTor.Stubs.Server
                 {
                     Id = NextId(Wallpapers, x => x.Id), Author = u.Id, Album = a.Id, Cloud = a.Cloud,
                     Width = w > 0 ? w : 480, Height = h > 0 ? h : 800, Data = jpeg, FileUid = fileUid ?? "",
-                    Date = Today, Name = a.Name, Status = 1,
+                    Date = Today, Name = a.Name, Status = 0,   // in review until approved
                     Number = (Wallpapers.Select(x => int.TryParse(x.Number, out int n) ? n : 0).DefaultIfEmpty(100000).Max() + 1).ToString(),
                 };
                 foreach (var t in tags ?? Enumerable.Empty<string>()) { var tag = TagNamed(t); if (tag != null && !p.Tags.Contains(tag.Id)) p.Tags.Add(tag.Id); }

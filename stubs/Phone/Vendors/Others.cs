@@ -53,7 +53,13 @@ namespace Coding4Fun.Toolkit.Controls
     {
         public string Title { get; set; }
         public string Message { get; set; }
-        public object Body { get; set; }
+        object body;
+        public object Body { get { return body; } set { (body as FrameworkElement)?.SetParent(null); body = value; (value as FrameworkElement)?.SetParent(this); } }
+        internal override IEnumerable<DependencyObject> LogicalChildren()
+        {
+            foreach (var c in base.LogicalChildren()) yield return c;
+            if (body is DependencyObject d) yield return d;
+        }
         public bool IsCancelVisible { get; set; }
         public List<Button> ActionPopUpButtons { get; } = new List<Button>();
         /// <summary>The user answers: ok or cancel.</summary>

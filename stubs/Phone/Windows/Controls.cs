@@ -312,7 +312,7 @@ namespace System.Windows.Controls
         public event RoutedEventHandler PasswordChanged;
     }
 
-    public class Image : FrameworkElement
+    public partial class Image : FrameworkElement
     {
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image),
             new PropertyMetadata((d, e) => ((Image)d).SourceChanged(e.NewValue as ImageSource)));
@@ -323,12 +323,28 @@ namespace System.Windows.Controls
 
         void SourceChanged(ImageSource s)
         {
+            if (s is WriteableBitmap w) Fit(w);
             if (s is BitmapImage b)
             {
-                b.ImageOpened += (o, e) => ImageOpened?.Invoke(this, e);
+                b.ImageOpened += (o, e) => { Fit(b); ImageOpened?.Invoke(this, e); };
                 b.ImageFailed += (o, e) => ImageFailed?.Invoke(this, e);
                 if (b.PixelWidth > 0) ImageOpened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
             }
+        }
+    }
+
+    partial class Image
+    {
+        /// <summary>The one result of layout the app reads from an image: its rendered size, the
+        /// picture fitted by Stretch into its own size or else the size its parent gives.</summary>
+        void Fit(BitmapSource b)
+        {
+            if (Source != b || b.PixelWidth <= 0 || b.PixelHeight <= 0) return;
+            double w = double.IsNaN(Width) ? (Parent as FrameworkElement)?.ActualWidth ?? 480 : Width;
+            double h = double.IsNaN(Height) ? (Parent as FrameworkElement)?.ActualHeight ?? 800 : Height;
+            double k = Math.Min(w / b.PixelWidth, h / b.PixelHeight);
+            RenderSize = Stretch == Stretch.None ? new Size(b.PixelWidth, b.PixelHeight)
+                : Stretch == Stretch.Uniform ? new Size(b.PixelWidth * k, b.PixelHeight * k) : new Size(w, h);
         }
     }
 

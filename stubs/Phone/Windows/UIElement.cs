@@ -105,7 +105,8 @@ namespace System.Windows
         {
             e.OriginalSource = e.OriginalSource ?? this;
             for (UIElement el = this; el != null && !e.Handled; el = el.Parent as UIElement)
-                (name == "Down" ? el.MouseLeftButtonDown : el.MouseLeftButtonUp)?.Invoke(el, e);
+                if (name == "Move") el.MouseMove?.Invoke(el, e);
+                else (name == "Down" ? el.MouseLeftButtonDown : el.MouseLeftButtonUp)?.Invoke(el, e);
         }
 
         public void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
