@@ -253,7 +253,8 @@ namespace DorreTor.Tests
             Notify(web, "{\"method\":\"confirm\",\"args\":[\"继续?\",\"cbc\"]}");
             Notify(web, "{\"method\":\"toast\",\"args\":[\"你好\"]}");
             Notify(web, "{\"method\":\"no_such_method\",\"args\":[]}");
-            phone.Run("wait 100");
+            Notify(web, "{\"method\":\"http_get\",\"args\":[\"" + AppServer.U("version") + "\",\"cbh\"]}");
+            Phone.Until(() => web.Invoked.Any(s => s.StartsWith("cbh({") && s.Contains("version_code")));
             Assert.Contains("cbv(39)", web.Invoked);
             Assert.Contains(web.Invoked, s => s.StartsWith("cbd(") && s.Contains("\"client_id\":\"1003\""));
             Assert.Contains("cbc(1)", web.Invoked);
