@@ -302,8 +302,7 @@ namespace DorreTor.Stubs.PhoneHost
             {
                 var containers = list.ItemContainers;
                 s += " items=" + containers.Count;
-                for (int i = 0; i < containers.Count && i < 30; i++) s += "
-    [" + i + "] " + Summary(containers[i]) + (list is Telerik.Windows.Controls.RadDataBoundListBox r && r.CheckedItems.Contains(containers[i].DataContext) ? " (checked)" : "");
+                for (int i = 0; i < containers.Count && i < 30; i++) s += "\n    [" + i + "] " + Summary(containers[i]) + (list is Telerik.Windows.Controls.RadDataBoundListBox r && r.CheckedItems.Contains(containers[i].DataContext) ? " (checked)" : "");
                 // An empty Telerik list shows its EmptyContentTemplate (a message, say).
                 if (containers.Count == 0 && e is Telerik.Windows.Controls.RadDataBoundListBox rl && rl.EmptyContentTemplate?.LoadContent() is FrameworkElement empty)
                     s += " empty: " + Summary(empty);

@@ -14,6 +14,8 @@ using Xunit;
 
 namespace DorreTor.Tests
 {
+    using User = DorreTor.Stubs.Server.User;
+
     /// <summary>What the account jobs share: a user of their own, signed in through the me tab.</summary>
     static class Account
     {

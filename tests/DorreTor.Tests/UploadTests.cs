@@ -10,6 +10,8 @@ using Xunit;
 
 namespace DorreTor.Tests
 {
+    using User = DorreTor.Stubs.Server.User;
+
     /// <summary>Uploads into albums, and the VIP's private albums.</summary>
     public class UploadTests
     {

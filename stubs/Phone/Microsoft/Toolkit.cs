@@ -28,29 +28,24 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
         public event EventHandler<PivotItemEventArgs> UnloadedPivotItem;
 
-        bool shown;
-
         public Pivot()
         {
-            SelectionChanged += (s, e) => { if (shown) Load(SelectedItem); };
+            SelectionChanged += (s, e) =>
+            {
+                if (SelectedItem is PivotItem p) { LoadingPivotItem?.Invoke(this, new PivotItemEventArgs(p)); LoadedPivotItem?.Invoke(this, new PivotItemEventArgs(p)); }
+            };
+            // Until another is selected the pivot is on its first item: removing that one moves it to the next.
+            Items.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove && e.OldStartingIndex == 0 && SelectedIndex < 0 && CurrentItems().Count > 0)
+                    SelectedIndex = 0;
+            };
         }
 
-        void Load(object item)
-        {
-            if (item is PivotItem p) { LoadingPivotItem?.Invoke(this, new PivotItemEventArgs(p)); LoadedPivotItem?.Invoke(this, new PivotItemEventArgs(p)); }
-        }
-
-        /// <summary>Shown, the pivot loads its first item; an item selected before then is moved to next.</summary>
         internal override void OnLoaded()
         {
             base.OnLoaded();
-            if (shown) return;
-            shown = true;
-            var items = CurrentItems();
-            if (items.Count == 0) return;
-            if (SelectedIndex < 0) { SelectedIndex = 0; return; }
-            if (SelectedIndex > 0) Load(items[0]);
-            Load(SelectedItem);
+            if (SelectedIndex < 0 && CurrentItems().Count > 0) SelectedIndex = 0;
         }
     }
 
