@@ -297,6 +297,9 @@ namespace DorreTor.Stubs.PhoneHost
             if (!string.IsNullOrEmpty(text)) s += " \"" + text + "\"";
             if (e is Image img && img.Source is BitmapImage b && b.UriSource != null) s += " " + b.UriSource;
             if (e is WebBrowser web && web.Source != null) s += " " + web.Source;
+            // The text of the page it shows, on a line of its own.
+            if (e is WebBrowser w && Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(w.Html, @"<(script|title)\b.*?</\1>", "", RegexOptions.Singleline), "<[^>]*>", " ")), @"\s+", " ").Trim() is var page && page != "")
+                s += "\n    page: " + page;
             if (e is Selector sel && sel.SelectedIndex >= 0) s += " selected=" + sel.SelectedIndex;
             if (e is ItemsControl list && !(e is Pivot))
             {
@@ -318,7 +321,6 @@ namespace DorreTor.Stubs.PhoneHost
                 case TextBox t: return t.Text;
                 case ContentControl c when c.Content is string str: return str;
                 case ContentControl c when c.Content != null && !(c.Content is UIElement): return c.Content.ToString();
-                case WebBrowser w: return Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(w.Html, @"<(script|title)\b.*?</\1>", "", RegexOptions.Singleline), "<[^>]*>", " ")), @"\s+", " ").Trim();
                 case Coding4Fun.Toolkit.Controls.Tile t: return t.Title?.ToString();
                 // A named panel with nothing named inside: the texts it shows.
                 case Panel p when !p.Descendants().Any(d => !string.IsNullOrEmpty(d.Name)): return string.Join(" | ", Loose(p));
