@@ -117,7 +117,8 @@ namespace DorreTor
 
         /// <summary>
         /// Picker index to stored hours: 0→1, 1→2, 2→6, 3→12, 4→24, 5→0. Option 5 is the only one
-        /// that sets Opti to 0; every other choice sets it to 1.
+        /// that sets Opti to 0 and removes the periodic task; every other choice sets it to 1 (the
+        /// task is registered again when the page or the app next opens).
         /// </summary>
         private void anPick_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
         {
@@ -144,6 +145,7 @@ namespace DorreTor
                     case 5:
                         SettingHelper.AddOrUpdateValue<int>("timeType", 0);
                         Data.Opti = 0;
+                        Common.RemoveTask();
                         break;
                 }
             }

@@ -27,7 +27,7 @@ namespace DorreTor.Stubs.PhoneHost
 {
     public class Phone
     {
-        public const string Help = "commands: show | tap NAME [LINK] | item LIST N [NAME] | scroll LIST | pivot NAME N | text NAME VALUE | key NAME KEY | action NAME | " +
+        public const string Help = "commands: show | tap NAME [LINK] | item LIST N [NAME|TEXT] | scroll LIST | pivot NAME N | text NAME VALUE | key NAME KEY | action NAME | " +
             "appbar TEXT | back | answer ok|cancel | choose FILE | submit BROWSER field=value... | drag NAME X Y DX DY | " +
             "flick NAME VX VY | hold NAME | deactivate | activate | agent | tiles | tile N | pictures | wait MS | quit";
 
@@ -535,7 +535,9 @@ namespace DorreTor.Stubs.PhoneHost
             var agent = manifest.Descendants("BackgroundServiceAgent").First();
             var asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == agent.Attribute("Source").Value)
                       ?? Assembly.Load(agent.Attribute("Source").Value);
-            var task = ScheduledActionService.Find(agent.Attribute("Name").Value) as ScheduledTask ?? new PeriodicTask(agent.Attribute("Name").Value);
+            // The OS runs only an agent whose task the app has registered.
+            var task = ScheduledActionService.GetActions<ScheduledTask>().FirstOrDefault();
+            if (task == null) { Say("agent: no scheduled task registered"); return; }
             var instance = (ScheduledTaskAgent)Activator.CreateInstance(asm.GetType(agent.Attribute("Type").Value));
             Say("agent: " + task.Name);
             instance.Invoke(task);

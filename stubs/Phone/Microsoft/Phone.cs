@@ -89,8 +89,11 @@ namespace Microsoft.Phone.Net.NetworkInformation
 
     public class NetworkInterfaceInfo
     {
-        public NetworkInterfaceType InterfaceType { get { return NetworkInterfaceType.Wireless80211; } }
-        public NetworkInterfaceSubType InterfaceSubtype { get { return NetworkInterfaceSubType.WiFi; } }
+        /// <summary>The phone's network: Wi-Fi (a test may put the phone on a cellular one).</summary>
+        public static NetworkInterfaceType Type = NetworkInterfaceType.Wireless80211;
+        public static NetworkInterfaceSubType SubType = NetworkInterfaceSubType.WiFi;
+        public NetworkInterfaceType InterfaceType { get { return Type; } }
+        public NetworkInterfaceSubType InterfaceSubtype { get { return SubType; } }
         public string InterfaceName { get { return "Wi-Fi"; } }
         public string Description { get { return "Wi-Fi"; } }
     }
@@ -118,10 +121,10 @@ namespace Microsoft.Phone.Net.NetworkInformation
         public static string CellularMobileOperator { get { return ""; } }
         public static event EventHandler<NetworkNotificationEventArgs> NetworkAvailabilityChanged { add { } remove { } }
 
-        /// <summary>No DNS here: answers at once that the name was reached over Wi-Fi.</summary>
+        /// <summary>No DNS here: answers at once (before returning) over the phone's network.</summary>
         public static void ResolveHostNameAsync(DnsEndPoint endPoint, NameResolutionCallback callback, object context)
         {
-            System.Threading.ThreadPool.QueueUserWorkItem(_ => callback(new NameResolutionResult(endPoint.Host, context)));
+            callback(new NameResolutionResult(endPoint.Host, context));
         }
     }
 

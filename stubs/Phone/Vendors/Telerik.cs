@@ -157,6 +157,16 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>A flick to the left swipes on, to the right back (the host's `flick`).</summary>
+        public RadSlideView()
+        {
+            ManipulationCompleted += (s, e) =>
+            {
+                double vx = e.FinalVelocities.LinearVelocity.X;
+                if (vx != 0) { e.Handled = true; Swipe(vx < 0 ? 1 : -1); }
+            };
+        }
+
         /// <summary>The user swipes to the next (+1) or previous (-1) item.</summary>
         public void Swipe(int step)
         {
@@ -262,7 +272,10 @@ namespace Telerik.Windows.Controls
     public class RadContextMenu : ItemsControl
     {
         public bool IsOpen { get; set; }
-        public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu), null);
+        public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu),
+            new PropertyMetadata((d, e) => (d as FrameworkElement)?.AttachMenu(e.NewValue as FrameworkElement)));
+        /// <summary>The menu opens over the page: a tap on its items goes no further.</summary>
+        internal override void OnGesture(string name, System.Windows.Input.GestureEventArgs e) { e.Handled = true; }
         public static void SetContextMenu(DependencyObject e, RadContextMenu m) { e.SetValue(ContextMenuProperty, m); }
         public static RadContextMenu GetContextMenu(DependencyObject e) { return (RadContextMenu)e.GetValue(ContextMenuProperty); }
     }

@@ -257,7 +257,17 @@ namespace System.Windows
 
         public virtual void OnApplyTemplate() { }
 
-        internal override IEnumerable<DependencyObject> InheritanceChildren() { return LogicalChildren(); }
+        internal override IEnumerable<DependencyObject> InheritanceChildren() { return contextMenu == null ? LogicalChildren() : System.Linq.Enumerable.Append(LogicalChildren(), contextMenu); }
+
+        /// <summary>A context menu attached to this element: below it in the tree (it shares the
+        /// element's DataContext, and the host reaches its items as the user does by holding).</summary>
+        FrameworkElement contextMenu;
+        internal void AttachMenu(FrameworkElement menu)
+        {
+            contextMenu?.SetParent(null);
+            contextMenu = menu;
+            menu?.SetParent(this);
+        }
 
         /// <summary>The children in the tree (content, panel children, template root...).</summary>
         internal virtual IEnumerable<DependencyObject> LogicalChildren() { yield break; }
@@ -265,7 +275,7 @@ namespace System.Windows
         /// <summary>All elements below this one, depth first.</summary>
         public IEnumerable<FrameworkElement> Descendants()
         {
-            foreach (var c in new List<DependencyObject>(LogicalChildren()))
+            foreach (var c in new List<DependencyObject>(InheritanceChildren()))
                 if (c is FrameworkElement f)
                 {
                     yield return f;
