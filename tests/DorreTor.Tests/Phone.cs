@@ -34,11 +34,15 @@ namespace DorreTor.Tests
             public bool IsBypassed(Uri host) { return host.IsLoopback; }
         }
 
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int setenv(string name, string value, int overwrite);
+
         static Phone()
         {
             Stubs.PhoneHost.Phone.UseStorage(root);
             var cert = Path.Combine(root, "cert.pem");
             Environment.SetEnvironmentVariable("SSL_CERT_FILE", cert);
+            setenv("SSL_CERT_FILE", cert, 1);   // OpenSSL reads the process's own environment, which the line above leaves alone on Unix
             Store = Store.LoadDefault();
             server = StubServer.StartAsync(Store, 0, null, cert).Result;
             proxy.Port = new Uri(server.Urls.First()).Port;

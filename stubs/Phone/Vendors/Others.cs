@@ -29,7 +29,19 @@ namespace Coding4Fun.Toolkit.Controls
         public System.Windows.Media.Brush Overlay { get; set; }
         /// <summary>The prompts open now (the host shows them and answers).</summary>
         public static readonly List<object> Open = new List<object>();
-        public virtual void Show() { IsOpen = true; lock (Open) Open.Add(this); RaiseLoaded(); }
+        public virtual void Show()
+        {
+            IsOpen = true;
+            lock (Open) Open.Add(this);
+            RaiseLoaded();
+            // As the toolkit's dialog service does, a navigation of the app closes the prompt.
+            if (Application.Current?.RootVisual is Microsoft.Phone.Controls.PhoneApplicationFrame frame)
+            {
+                System.Windows.Navigation.NavigatedEventHandler closing = null;
+                closing = (s, e) => { frame.Navigated -= closing; Hide(); };
+                frame.Navigated += closing;
+            }
+        }
         public virtual void Hide() { Close(default(T), default(TPopUpResult)); }
         protected void Close(T result, TPopUpResult r)
         {
