@@ -787,7 +787,7 @@ namespace DorreTor.Stubs.Server
             }
             if (r.IsPost && r.F("ctid") != null)
             {
-                var tids = (r.F("ctid") ?? "").Trim('[', ']').Split(',').Select(x => int.TryParse(x.Trim(), out int i) ? i : 0);
+                var tids = (r.F("ctid") ?? "").Trim('[', ']').Split(',').Select(x => int.TryParse(x.Trim().Trim('"'), out int i) ? i : 0);   // [1] from the app, ["1"] from the agent
                 return Reply.Json(tids.Select(t => s.Categories.FirstOrDefault(c => c.Id == t)).Where(c => c != null)
                     .Select(c => new { ctid = c.Id.ToString(), data = Standard(c.Name, s.Newest.Where(w => w.Category == c.Id)) }).ToList());
             }

@@ -74,6 +74,16 @@ namespace DorreTor.Tests
             set { proxy.Port = value ? new Uri(server.Urls.First()).Port : 9; }
         }
 
+        static System.Net.Sockets.TcpListener stalled;
+
+        /// <summary>Points the phone at a server that takes each request and never answers (a
+        /// stalled network) until Online is set again.</summary>
+        public static void Stall()
+        {
+            if (stalled == null) { stalled = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); stalled.Start(); }
+            proxy.Port = ((IPEndPoint)stalled.LocalEndpoint).Port;
+        }
+
         /// <summary>A fresh install started: the app on its first page, the home feed loaded.</summary>
         public static Stubs.PhoneHost.Phone Start()
         {
