@@ -17,7 +17,7 @@ namespace DorreTor.Tests
     public class DetailTests
     {
         /// <summary>A new user of the server (a VIP only through the store, as a test may make one).</summary>
-        internal static User NewUser(bool vip = false)
+        internal static Stubs.Server.User NewUser(bool vip = false)
         {
             var u = Phone.Store.Register("t" + Guid.NewGuid().ToString("N").Substring(0, 10), "pw").user;
             if (vip) Phone.Store.SetVip(u.Id, true, "2030-01-31");
@@ -25,7 +25,7 @@ namespace DorreTor.Tests
         }
 
         /// <summary>A fresh start, signed in through the app's login page.</summary>
-        internal static Stubs.PhoneHost.Phone SignedIn(User u)
+        internal static Stubs.PhoneHost.Phone SignedIn(Stubs.Server.User u)
         {
             var phone = Phone.Start();
             phone.Run("appbar Log in", "submit webBrowser name=" + u.Name + " password=pw");
