@@ -293,6 +293,7 @@ namespace DorreTor.Stubs.PhoneHost
         string Element(FrameworkElement e)
         {
             var s = e.Name + " " + e.GetType().Name + (Hidden(e) ? " (hidden)" : "");
+            if (e.Parent is Canvas && e.ReadLocalValue(Canvas.LeftProperty) is double x && e.GetValue(Canvas.TopProperty) is double y) s += " at " + x + "," + y;
             var text = Text(e);
             if (!string.IsNullOrEmpty(text)) s += " \"" + text + "\"";
             if (e is Image img && img.Source is BitmapImage b && b.UriSource != null) s += " " + b.UriSource;
@@ -379,12 +380,18 @@ namespace DorreTor.Stubs.PhoneHost
         void Tap(object target)
         {
             var el = target as UIElement ?? throw new ArgumentException("cannot tap " + target);
+            // The finger comes down on it and lifts.
+            el.RaiseMouse("Down", new MouseButtonEventArgs());
+            el.RaiseMouse("Up", new MouseButtonEventArgs());
             el.RaiseGesture("Tap", new System.Windows.Input.GestureEventArgs { OriginalSource = el });
         }
 
         GestureListener Listener(string name)
         {
-            return Find(name) is DependencyObject d ? d.GetValue(GestureService.GestureListenerProperty) as GestureListener : null;
+            // The toolkit's listener hears the touches on its element and on everything inside it.
+            for (var d = Find(name) as DependencyObject; d != null; d = (d as UIElement)?.Parent)
+                if (d.GetValue(GestureService.GestureListenerProperty) is GestureListener l) return l;
+            return null;
         }
 
         void Item(string[] a)
@@ -474,8 +481,9 @@ namespace DorreTor.Stubs.PhoneHost
             var start = new Point(double.Parse(a[1]), double.Parse(a[2]));
             var delta = new Point(double.Parse(a[3]), double.Parse(a[4]));
             var listener = Listener(a[0]);
-            if (listener != null) { listener.RaiseDrag(el, start, delta); return; }
-            // A finger down, moved and lifted: the mouse events, then the manipulation.
+            // The listener of the element or of one it sits in hears the drag; the element itself
+            // feels a finger down, moved and lifted: the mouse events, then the manipulation.
+            listener?.RaiseDrag(el, start, delta);
             var end = new Point(start.X + delta.X, start.Y + delta.Y);
             el.RaiseMouse("Down", new MouseButtonEventArgs { Position = start });
             el.RaiseMouse("Move", new MouseButtonEventArgs { Position = end });
@@ -487,9 +495,10 @@ namespace DorreTor.Stubs.PhoneHost
         {
             var el = (UIElement)Find(a[0]);
             var v = new Point(double.Parse(a[1]), double.Parse(a[2]));
+            el.RaiseMouse("Down", new MouseButtonEventArgs());
             var listener = Listener(a[0]);
-            if (listener != null) listener.RaiseFlick(el, v);
-            else el.RaiseManipulation(new Point(), new Point(Math.Sign(v.X) * 100, Math.Sign(v.Y) * 100), v);
+            listener?.RaiseFlick(el, v);
+            el.RaiseManipulation(new Point(), new Point(Math.Sign(v.X) * 100, Math.Sign(v.Y) * 100), v);
         }
 
         // ---- what the OS does ----

@@ -1,7 +1,8 @@
 // Stand-ins for the other vendor DLLs: Coding4Fun's prompts (they ask the host, which answers
 // from its input), UmengSDK (analytics: records events; its Gzip hands on to
 // System.IO.Compression), Microsoft.Live (sign-in and SkyDrive: a plain stand-in that keeps the
-// uploaded file), and XNA's media library (the phone's Pictures folder), dispatcher and sound.
+// uploaded file), and XNA's media library (the phone's Pictures folder), dispatcher, sound and
+// TitleContainer (the files installed with the app, in its folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -207,6 +208,15 @@ namespace Microsoft.Live
 namespace Microsoft.Xna.Framework
 {
     public static class FrameworkDispatcher { public static void Update() { } }
+
+    public static class TitleContainer
+    {
+        public static Stream OpenStream(string name)
+        {
+            var dir = Path.GetDirectoryName(System.Windows.Application.AppAssembly.Location);
+            return File.OpenRead(Path.Combine(dir, name.Replace('\\', '/')));
+        }
+    }
 }
 
 namespace Microsoft.Xna.Framework.Audio

@@ -68,6 +68,13 @@ namespace System.Windows.Media.Animation
             if (target == null && name != null) target = scope?.FindName(name) as DependencyObject;
             var path = (GetTargetProperty(t) ?? GetTargetProperty(this))?.Path;
             if (target == null || path == null) return;
+            // A path made from a property itself (an attached one such as Canvas.Left included).
+            if ((GetTargetProperty(t) ?? GetTargetProperty(this)).Parameter is DependencyProperty dp)
+            {
+                var final = t.FinalValue(target.GetValue(dp));
+                if (final != DependencyProperty.UnsetValue) target.SetValue(dp, final);
+                return;
+            }
             // "(UIElement.RenderTransform).(CompositeTransform.TranslateX)" or "Opacity"
             var parts = path.Replace("(", "").Replace(")", "").Split('.');
             object o = target;

@@ -37,6 +37,10 @@ namespace System.Windows.Controls
         {
             base.InsertItem(index, item);
             (item as FrameworkElement)?.SetParent(owner);
+            // A named element added at run time joins the name scope it now sits in.
+            if (item is FrameworkElement f && !string.IsNullOrEmpty(f.Name) && f.nameScope == null)
+                for (DependencyObject p = owner; p is FrameworkElement e; p = e.Parent)
+                    if (e.nameScope != null) { if (e.FindName(f.Name) == null) e.RegisterName(f.Name, f); break; }
         }
         protected override void SetItem(int index, UIElement item)
         {
