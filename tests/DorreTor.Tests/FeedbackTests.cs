@@ -23,7 +23,7 @@ namespace DorreTor.Tests
 
         static T[] Items<T>(Stubs.PhoneHost.Phone phone, string list) => ((ItemsControl)phone.Find(list)).CurrentItems().Cast<T>().ToArray();
 
-        static string[] Messages() => Popup.Open.Select(p => ((p.Child as ctrls.MsgControl)?.FindName("txtMsg") as TextBlock)?.Text).Where(t => t != null).ToArray();
+        static string[] Messages() => Popup.Shown.ToArray().Select(p => ((p.Child as ctrls.MsgControl)?.FindName("txtMsg") as TextBlock)?.Text).Where(t => t != null).ToArray();
 
         [Fact]
         public void Feedback_is_refused_empty_sent_shown_in_the_history_answered_in_its_thread_and_closed()
