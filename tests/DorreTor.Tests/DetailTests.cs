@@ -115,7 +115,7 @@ namespace DorreTor.Tests
             phone.Run("item lbRecommend 3");
             u.Favorites.Add(Pic().Id);   // favoured meanwhile on another phone
             phone.Run("appbar Favorite");
-            Assert.Equal("已经收藏过了", Text(phone, "txtMsg"));
+            Assert.Equal("已经收藏过了", Phone.LastMessage());
             Assert.False(Item().user.love.status);
             Assert.Contains(phone.Page.ApplicationBar.Buttons.Cast<Microsoft.Phone.Shell.ApplicationBarIconButton>(), b => b.Text == "Favorite");
         }
@@ -132,7 +132,7 @@ namespace DorreTor.Tests
             Assert.Equal(pic.Tags.Select(t => Phone.Store.TagById(t).Name), Texts(phone, "lbTagsDetial"));
 
             phone.Run("appbar Add tag", "text txtTag   ", "appbar Add tag");
-                        Assert.Equal("标签不能为空", ((System.Windows.Controls.Primitives.Popup.Shown.Last().Child as System.Windows.FrameworkElement).FindName("txtMsg") as System.Windows.Controls.TextBlock).Text);
+                        Assert.Equal("标签不能为空", Phone.LastMessage());
             string word = "标签" + Environment.TickCount % 100000;
             phone.Run("text txtTag " + word, "appbar Add tag");
             Phone.Until(() => pic.Tags.Any(t => Phone.Store.TagById(t).Name == word));

@@ -40,7 +40,7 @@ namespace DorreTor.Tests
             phone.Run("back", "back", "item browseList 8", "answer cancel");
             Assert.Contains("此功能为付费会员功能", Phone.Output.ToString());
             phone.Run("pivot pivot 5", "item etcList 1");
-            Assert.Equal(string.Format(AppResource.LoginUser, AppResource.VIP), Text(phone, "txtMsg"));
+            Assert.Equal(string.Format(AppResource.LoginUser, AppResource.VIP), Phone.LastMessage());
         }
 
         [Fact]

@@ -130,6 +130,14 @@ namespace DorreTor.Tests
             }
         }
 
+        /// <summary>The text of the last message the app popped up (it closes by itself after a few seconds).</summary>
+        public static string LastMessage()
+        {
+            lock (System.Windows.Controls.Primitives.Popup.Shown)
+                return ((System.Windows.Controls.Primitives.Popup.Shown.Last().Child as System.Windows.FrameworkElement)
+                    .FindName("txtMsg") as System.Windows.Controls.TextBlock)?.Text;
+        }
+
         /// <summary>Runs the UI thread until the condition holds (or fails after the timeout).</summary>
         public static void Until(Func<bool> condition, int seconds = 10)
         {

@@ -40,14 +40,14 @@ namespace DorreTor.Tests
         {
             var phone = Phone.Start();
             phone.Run("appbar " + lang.AppResource.BarSearch, "item tagList 0", "appbar 关注标签");
-            Assert.Equal("请先登录", Text(phone, "txtMsg"));
+            Assert.Equal("请先登录", Phone.LastMessage());
             phone.Quit();
             var dave = Phone.Store.UserByName("dave");
             phone = Phone.Start();
             phone.Run("appbar Log in", "submit webBrowser name=dave password=dave123", "appbar " + lang.AppResource.BarSearch);
             var tag = Items<TagItem>(phone, "tagList")[0];
             phone.Run("item tagList 0", "appbar 关注标签");
-            Assert.Equal("操作成功", Text(phone, "txtMsg"));
+            Assert.Equal("操作成功", Phone.LastMessage());
             Assert.Contains(tag.tid, dave.FollowTags);
             phone.Run("appbar 取消关注");
             Assert.DoesNotContain(tag.tid, dave.FollowTags);
@@ -93,7 +93,7 @@ namespace DorreTor.Tests
             var phone = Phone.Start();
             var w = Phone.Store.Public.Last();
             phone.Run("appbar " + lang.AppResource.BarSearch, "appbar " + lang.AppResource.BarIdSearch, "text txtKey 999999", "action txtKey");
-            Assert.Equal(lang.AppResource.SchNotFind, Text(phone, "txtMsg"));
+            Assert.Equal(lang.AppResource.SchNotFind, Phone.LastMessage());
             phone.Run("appbar " + lang.AppResource.BarIdSearch, "text txtKey " + w.Number, "action txtKey");
             Assert.IsType<DetailPage>(phone.Page);
             Assert.Equal(w.Number, Items<ApiItem>(phone, "slideView").Single().number);
