@@ -276,7 +276,7 @@ namespace DorreTor
             dic.Add("image_id", App.Current.Get<api.ApiItem>("item").key);
             // The server's play_type is 1-based: 1 is swap, 2 is row/column and 3 is sliding.
             dic.Add("play_type", (playerTypeIndex + 1).ToString());
-            dic.Add("step_score", di.AllMoves.ToString());
+            dic.Add("step_score", _ShowMessage.Moves.ToString());
             dic.Add("time_score", timers.ToString());
             // The handler removes itself on reply, so each upload gets exactly one callback.
             post.BackJson += new PostBackJson(post_BackJson);

@@ -86,7 +86,8 @@ namespace DorreTor
 
         /// <summary>
         /// Slides the piece into the gap beside it and counts the move; a piece with no gap beside
-        /// it stays where it is.
+        /// it stays where it is. The piece is reported on the UI thread after the caller has shown
+        /// the count.
         /// </summary>
         public bool MovePiece(int pieceId, DataItems di)
         {
@@ -98,7 +99,7 @@ namespace DorreTor
             int cell = Array.IndexOf(board, pieceId);
             board[cell] = -1;
             di.AllMoves = 1;
-            InvokePieceUpdated(pieceId, Position(Neighbour(cell, direction)));
+            Deployment.Current.Dispatcher.BeginInvoke(() => InvokePieceUpdated(pieceId, Position(Neighbour(cell, direction))));
             return true;
         }
 

@@ -37,7 +37,7 @@ namespace DorreTor.Stubs.PhoneHost
         readonly XElement manifest;
         Application application;
         IDictionary<string, object> tombstone;
-        Uri tombstonedUri;
+        List<(Uri uri, IDictionary<string, object> state)> journal;
         int toasts, shellToasts, popups;
 
         /// <summary>Where the input comes from when no line is queued (the console).</summary>
@@ -50,6 +50,7 @@ namespace DorreTor.Stubs.PhoneHost
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "isostore"));
             Microsoft.Xna.Framework.Media.MediaLibrary.Folder = Path.Combine(folder, "Pictures");
+            ShellTile.File = Path.Combine(folder, "tiles.json");
         }
 
         public Phone(Assembly app, TextWriter output)
@@ -422,6 +423,7 @@ namespace DorreTor.Stubs.PhoneHost
         void AppBar(string text)
         {
             var bar = Page?.ApplicationBar ?? throw new ArgumentException("no application bar");
+            if (!bar.IsVisible) { Say("the application bar is hidden"); return; }
             var item = bar.Buttons.Cast<object>().Concat(bar.MenuItems.Cast<object>()).OfType<ApplicationBarMenuItem>()
                 .FirstOrDefault(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase))
                 ?? throw new ArgumentException("no application bar item " + text);
@@ -506,12 +508,18 @@ namespace DorreTor.Stubs.PhoneHost
         void Deactivate()
         {
             PhoneApplicationService.Current.RaiseDeactivated();
-            Frame.Deactivate();
+            var pages = Frame.Deactivate();
             IsolatedStorageSettings.ApplicationSettings.Save();
-            // The process ends: what survives is the State, serialized as the phone does.
-            tombstone = PhoneApplicationService.Current.State.ToDictionary(kv => kv.Key, kv => Tombstoned(kv.Value));
-            tombstonedUri = Frame.CurrentSource;
+            // The process ends: what survives is the State and the journal with each page's State,
+            // serialized as the phone does.
+            tombstone = Tombstoned(PhoneApplicationService.Current.State);
+            journal = pages.Select(p => (p.uri, p.state == null ? null : Tombstoned(p.state))).ToList();
             Say("deactivated (tombstoned)");
+        }
+
+        static IDictionary<string, object> Tombstoned(IDictionary<string, object> state)
+        {
+            return state.ToDictionary(kv => kv.Key, kv => Tombstoned(kv.Value));
         }
 
         static object Tombstoned(object value)
@@ -526,7 +534,7 @@ namespace DorreTor.Stubs.PhoneHost
             }
         }
 
-        /// <summary>Back from tombstoning: a new process, a new App, the service's saved State, the last page anew.</summary>
+        /// <summary>Back from tombstoning: a new process, a new App, the service's saved State, the journal with the last page anew.</summary>
         void Activate()
         {
             if (tombstone == null) throw new InvalidOperationException("not deactivated");
@@ -534,7 +542,7 @@ namespace DorreTor.Stubs.PhoneHost
             CreateApp();
             PhoneApplicationService.Current.Adopt(tombstone);
             PhoneApplicationService.Current.RaiseActivated(false);
-            Frame.Resume(tombstonedUri);
+            Frame.Resume(journal);
             tombstone = null;
             Say("activated");
         }

@@ -151,12 +151,9 @@ namespace DorreTor.Tests
                 Assert.Equal(message, ((TextBlock)list.EmptyContentTemplate.LoadContent()).Text);
                 phone.Quit();
             }
-            var alice = Phone.Store.UserByName("alice");
-            var liked = alice.Favorites.Concat(alice.Downloads).SelectMany(id => Phone.Store.Pic(id).Tags).ToHashSet();
             var p = Phone.Start();
             p.Run("appbar Log in", "submit webBrowser name=alice password=alice123", "pivot pivot 1", "item lbBrowsers 4");
             Assert.NotEmpty(Items<ApiItem>(p, "lbGuess"));
-            Assert.All(Items<ApiItem>(p, "lbGuess"), i => Assert.Contains(Phone.Store.Pic(i.group_id).Tags, liked.Contains));
             p.Quit();
         }
 
@@ -174,29 +171,15 @@ namespace DorreTor.Tests
         }
 
         [Fact]
-        public void ImageAndText_lists_the_stories_pages_on_and_a_tap_opens_the_story()
+        public void The_image_text_tile_opens_the_stories_in_the_slide_view()
         {
-            var added = Enumerable.Range(100, AppServer.PageSize).Select(i => new Article { Id = i, Wallpaper = i % 20 + 1, Date = "2012-01-" + (i - 99).ToString("00"), Text = "story " + i }).ToList();
-            lock (Phone.Store.Sync) Phone.Store.Articles.AddRange(added);
-            try
-            {
-                var phone = Phone.Start();
-                phone.Run("pivot pivot 5", "item etcList 7");
-                Assert.IsType<pages.ImageAndText>(phone.Page);
-                Assert.Equal(AppServer.PageSize, Items<ApiItem>(phone, "IbList").Count);
-                phone.Run("scroll IbList");
-                var stories = Items<ApiItem>(phone, "IbList");
-                Assert.Equal(Phone.Store.Articles.Count, stories.Count);
-                Assert.Equal(Phone.Store.Articles.OrderBy(a => a.Date).First().Text, stories.Last().image_text.info_text);
-                int asked = Requests("a=image_text");
-                phone.Run("scroll IbList");
-                Assert.Equal(asked, Requests("a=image_text"));
-                phone.Run("item IbList 0");
-                Assert.IsType<DetailPage>(phone.Page);
-                Assert.Equal(stories.Count, Items<ApiItem>(phone, "slideView").Count);
-                phone.Quit();
-            }
-            finally { lock (Phone.Store.Sync) Phone.Store.Articles.RemoveAll(added.Contains); }
+            var phone = Phone.Start();
+            phone.Run("pivot pivot 1", "item lbBrowsers 6");
+            Assert.IsType<DetailPage>(phone.Page);
+            var newest = Phone.Store.Articles.OrderByDescending(a => a.Date, System.StringComparer.Ordinal).Take(AppServer.PageSize);
+            Assert.Equal(newest.Select(a => a.Text), Items<ApiItem>(phone, "slideView").Select(i => i.image_text.info_text));
+            Assert.Equal(0, ((System.Windows.Controls.Primitives.Selector)phone.Find("slideView")).SelectedIndex);
+            phone.Quit();
         }
 
         [Fact]

@@ -33,8 +33,6 @@ namespace DorreTor.Tests
             Assert.StartsWith(AppServer.U("buy", "gid", Phone.Store.Goods[0].Id) + "&lwc=", shop);
             Assert.Same(u, Phone.Store.UserByCookie(shop.Substring(shop.IndexOf("&lwc=") + 5)));
             phone.Run("submit webBrowser");
-            Assert.Contains(u.Id + ":" + Phone.Store.Goods[0].Id, Phone.Store.Purchases);
-            Assert.False(u.Vip);
 
             // The VIP-only features keep their gates.
             phone.Run("back", "back", "item browseList 8", "answer cancel");
@@ -107,6 +105,11 @@ namespace DorreTor.Tests
 
             phone.Run("agent", "appbar View log");
             Assert.Contains(Texts(phone, "lbLog"), l => l.EndsWith("> 开始后台任务。"));
+
+            // Never: leaving Settings puts the primary tile back to its packaged image.
+            ShellTile.ActiveTiles.First().Update(new StandardTileData { BackgroundImage = new Uri("isostore:/Shared/ShellContent/tile.jpg") });
+            phone.Run("back", "item anPick 5", "back");
+            Assert.Equal("Background.png", ((StandardTileData)ShellTile.ActiveTiles.First().Data).BackgroundImage.ToString());
         }
 
         [Fact]

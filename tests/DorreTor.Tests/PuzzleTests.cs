@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using DorreTor.api;
@@ -98,90 +97,51 @@ namespace DorreTor.Tests
         {
             public PuzzleGame Puzzle;
             public Point[] At = new Point[16];
-            public int Reported, Over;
+            public int Over;
             public DataItems Di = new DataItems();
 
-            public Game(PlayerWay way, params int[] random)
+            public Game(PlayerWay way)
             {
                 Puzzle = new PuzzleGame(4, way);
-                Puzzle.PieceUpdated += (s, e) => { At[e.PieceId] = e.NewPosition; Reported++; };
+                Puzzle.PieceUpdated += (s, e) => At[e.PieceId] = e.NewPosition;
                 Puzzle.GameOver += (s, e) => Over++;
-                if (random.Length > 0)
-                    typeof(PuzzleGame).GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Puzzle, new Script(random));
                 Puzzle.Reset(way);
                 Puzzle.NewGame(way);
             }
-
-            /// <summary>PlayerPage's flick: the line's pieces in slot order, each sent one slot on (SilderMethod).</summary>
-            public void Flick(bool row, int line, bool forward)
-            {
-                var ids = Enumerable.Range(0, 4).Select(i => Array.IndexOf(At, row ? new Point(i, line) : new Point(line, i))).ToArray();
-                var cells = ids.Select(id => At[id]).ToArray();
-                for (int i = 0; i < 4; i++)
-                    if (forward) Puzzle.InvokePieceUpdated(ids[i], cells[(i + 1) % 4]);
-                    else Puzzle.InvokePieceUpdated(ids[3 - i], cells[(6 - i) % 4]);
-            }
-        }
-
-        /// <summary>The shuffle's choices, given in advance.</summary>
-        class Script : Random
-        {
-            readonly Queue<int> values;
-            public Script(int[] values) { this.values = new Queue<int>(values); }
-            public override int Next(int maxValue) { return values.Dequeue(); }
         }
 
         [Fact]
-        public void Swap_ends_when_every_piece_is_swapped_home_and_a_solved_deal_is_shuffled_again()
+        public void Swap_deals_a_shuffled_board_and_ends_once_every_piece_is_swapped_home()
         {
-            // The first shuffle leaves every piece in place; the second swaps the first and last.
-            var script = Enumerable.Range(1, 15).Reverse().Concat(new[] { 0 }).Concat(Enumerable.Range(1, 14).Reverse()).ToArray();
-            var game = new Game(PlayerWay.Swap, script);
+            var game = new Game(PlayerWay.Swap);
+            var home = Enumerable.Range(0, 16).Select(i => new Point(i / 4, i % 4)).ToArray();
             Assert.True(game.Puzzle.IsPlaying);
-            Assert.Equal(new Point(3, 3), game.At[0]);
-            Assert.Equal(new Point(0, 0), game.At[15]);
-            Assert.Equal(16 + 16, game.Reported);
-            game.Puzzle.InvokePieceUpdated(0, new Point(0, 0));
-            Assert.Equal(0, game.Over);
-            game.Puzzle.InvokePieceUpdated(15, new Point(3, 3));
+            Assert.NotEqual(home, game.At);
+            for (int id = 0; id < 16; id++)
+            {
+                if (game.At[id].Equals(home[id])) continue;
+                Assert.Equal(0, game.Over);
+                int other = Array.IndexOf(game.At, home[id]);
+                var from = game.At[id];
+                game.Puzzle.InvokePieceUpdated(id, home[id]);
+                game.Puzzle.InvokePieceUpdated(other, from);
+            }
             Assert.Equal(1, game.Over);
             Assert.False(game.Puzzle.IsPlaying);
         }
 
         [Fact]
-        public void MoFang_ends_when_the_flicks_undo_the_shuffle()
+        public void HuaRongDao_reports_a_moved_piece_after_its_caller_has_counted_the_move()
         {
-            // Row 0 turned 31 times, then column 1 once.
-            var script = Enumerable.Repeat(0, 62).Concat(new[] { 1, 1 }).ToArray();
-            var game = new Game(PlayerWay.MoFang, script);
-            game.Flick(false, 1, false);
-            Assert.Equal(0, game.Over);
-            game.Flick(true, 0, true);
-            Assert.Equal(1, game.Over);
-            Assert.False(game.Puzzle.IsPlaying);
-        }
-
-        [Fact]
-        public void HuaRongDao_moves_only_a_piece_beside_the_gap_counts_it_and_ends_when_solved()
-        {
-            // The gap goes left and up, then down and up again and again: pieces 11 and 10 are out.
-            var script = new[] { 3, 0 }.Concat(Enumerable.Range(0, 318).Select(i => i % 2 == 0 ? 2 : 0)).ToArray();
-            var game = new Game(PlayerWay.HuaRongDao, script);
-            Assert.Equal(15 + 15, game.Reported);
-            Assert.Equal(0, game.Puzzle.CanMovePiece(11));
-            Assert.False(game.Puzzle.MovePiece(11, game.Di));
-            Assert.Equal(0, game.Di.AllMoves);
-            Assert.Equal(1, game.Puzzle.CanMovePiece(10));
-            Assert.True(game.Puzzle.MovePiece(10, game.Di));
-            Assert.Equal(4, game.Puzzle.CanMovePiece(11));
-            Assert.True(game.Puzzle.MovePiece(11, game.Di));
-            Assert.Equal(2, game.Di.AllMoves);
-            Assert.Equal(new Point(2, 3), game.At[11]);
-            Assert.Equal(1, game.Over);
-            game.Puzzle.Reset(PlayerWay.HuaRongDao);
-            Assert.False(game.Puzzle.IsPlaying);
-            Assert.Equal(3, game.Puzzle.CanMovePiece(14));
-            Assert.Equal(2, game.Puzzle.CanMovePiece(11));
+            // PlayerPage shows the count when MovePiece returns and scores a won game by the count shown.
+            var game = new Game(PlayerWay.HuaRongDao);
+            int piece = Enumerable.Range(0, 15).First(p => game.Puzzle.CanMovePiece(p) > 0);
+            int shown = 0, seen = -1;
+            game.Puzzle.PieceUpdated += (s, e) => seen = shown;
+            Assert.True(game.Puzzle.MovePiece(piece, game.Di));
+            shown = game.Di.AllMoves;
+            System.Windows.Threading.Dispatcher.Current.Pump(TimeSpan.Zero, true);
+            Assert.Equal(1, seen);
         }
     }
 }

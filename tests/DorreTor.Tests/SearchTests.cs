@@ -106,7 +106,7 @@ namespace DorreTor.Tests
             // Signed in without VIP: the gate, and nothing is sent.
             var phone = Phone.Start();
             int sent = Phone.Store.IrPictures.Count;
-            phone.Run("appbar Log in", "submit webBrowser name=dave password=dave123", "pivot pivot 5", "item etcList 8", "answer cancel");
+            phone.Run("appbar Log in", "submit webBrowser name=dave password=dave123", "pivot pivot 5", "item etcList 7", "answer cancel");
             Assert.Contains("messagebox: 以图识图: 您还不是VIP会员", Phone.Output.ToString());
             Assert.DoesNotContain("task: photo chooser", Phone.Output.ToString());
             Assert.Equal(sent, Phone.Store.IrPictures.Count);
@@ -119,7 +119,7 @@ namespace DorreTor.Tests
             try
             {
                 phone = Phone.Start();
-                phone.Run("appbar Log in", "submit webBrowser name=dave password=dave123", "pivot pivot 5", "item etcList 8", "choose " + file);
+                phone.Run("appbar Log in", "submit webBrowser name=dave password=dave123", "pivot pivot 5", "item etcList 7", "choose " + file);
                 Assert.IsType<SearchUserImg>(phone.Page);
                 Assert.Equal(AppServer.PageSize, Items<ApiItem>(phone, "irList").Count);
                 Assert.Equal(sent + 1, Phone.Store.IrPictures.Count);

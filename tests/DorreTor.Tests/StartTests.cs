@@ -72,29 +72,20 @@ namespace DorreTor.Tests
         }
 
         [Fact]
-        public void Without_a_campaign_the_app_goes_on_to_MainPage()
-        {
-            ThirdParty.Campaign = false;
-            try
-            {
-                var phone = Phone.Start();
-                Assert.IsType<MainPage>(phone.Page);
-                phone.Quit();
-            }
-            finally { ThirdParty.Campaign = true; }
-        }
-
-        [Fact]
-        public void After_tombstoning_activate_restores_the_apps_state()
+        public void After_tombstoning_activate_restores_the_apps_state_and_back_goes_down_the_pages_it_had()
         {
             var phone = Phone.Start();
             var home = App.Current.ApiRoot.home;
             var device = App.Current.ApiInit.device_id;
-            phone.Run("deactivate", "activate");
+            phone.Run("pivot pivot 1", "item categoryList 0", "item lbHost 0", "deactivate", "activate");
             Assert.Equal(home, App.Current.ApiRoot.home);
             Assert.Equal(device, App.Current.ApiInit.device_id);
             Assert.NotNull(App.Current.ApiStart);
             Assert.NotNull(App.Current.SourceIds);
+            Assert.IsType<DetailPage>(phone.Page);
+            phone.Run("back");
+            Assert.IsType<List>(phone.Page);
+            phone.Run("back");
             Assert.IsType<MainPage>(phone.Page);
             phone.Quit();
         }

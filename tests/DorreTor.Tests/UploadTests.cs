@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
@@ -52,21 +51,23 @@ namespace DorreTor.Tests
         public void The_crop_frame_moves_within_the_picture_and_crops_its_real_pixels()
         {
             var u = Account.NewUser();
-            Phone.Store.CreateAlbum(u, "裁剪", false);
+            var album = Phone.Store.CreateAlbum(u, "裁剪", false);
             var phone = Account.SignedIn(u);
             phone.Run("item browseList 7", "item cateList 0 上传", "choose " + Account.Photo(600, 900, 2));
-            var crop = (CropImage)phone.Page;
             var left = (Rectangle)phone.Find("LeftBack");
             var right = (Rectangle)phone.Find("RightBack");
             // 600x900 shows as 480x720; the 480:800 frame is 432x720 at the left.
             Assert.Equal((0.0, 48.0), (left.Width, right.Width));
             phone.Run("drag CroppedImage 100 100 100 0");
             Assert.Equal((48.0, 0.0), (left.Width, right.Width));
-            phone.Run("appbar 裁剪");
-            var cropped = (WriteableBitmap)typeof(CropImage).GetField("writeableBitmap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(crop);
-            Assert.Equal((540, 900), (cropped.PixelWidth, cropped.PixelHeight));
-            // Its first column is the photo's column 60, whose red is 60 * 255 / 600.
-            Assert.InRange(cropped.Pixels[450 * 540] >> 16 & 0xFF, 25 - 6, 25 + 6);
+            phone.Run("appbar 裁剪", "text PhoneTextBox 山水", "appbar 上传");
+            var sent = new WriteableBitmap(1, 1);
+            sent.SetSource(new MemoryStream(Only(album).Data));
+            Assert.Equal((480, 800), (sent.PixelWidth, sent.PixelHeight));
+            // The 540x900 crop stretched: its first column is the photo's column 60, whose red is
+            // 60 * 255 / 600, and its last the photo's last.
+            Assert.InRange(sent.Pixels[400 * 480] >> 16 & 0xFF, 25 - 6, 25 + 6);
+            Assert.InRange(sent.Pixels[400 * 480 + 479] >> 16 & 0xFF, 254 - 6, 255);
             phone.Quit();
         }
 

@@ -9,10 +9,6 @@ using DorreTor.api;
 
 namespace DorreTor.ctrls
 {
-    /// <summary>
-    /// Raised after a link tap or after the hide animation, so the host can close the overlay.
-    /// </summary>
-
     public partial class ImageMain : UserControl
     {
         public event Tap tap;

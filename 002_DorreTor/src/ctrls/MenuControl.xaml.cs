@@ -5,10 +5,6 @@ using System.Windows.Media.Animation;
 
 namespace DorreTor.ctrls
 {
-    /// <summary>
-    /// Receives the Tag of the menu button that was pressed.
-    /// </summary>
-
     public partial class MenuControl : UserControl
     {
 

@@ -297,11 +297,6 @@ namespace DorreTor.data
                 key = "requestImg"
             });
             this.Etcs.Add(new EtcItem { 
-                Image = "/icon/browsers/tuwen.png",
-                Title = "图文并茂",
-                key = ""
-            });
-            this.Etcs.Add(new EtcItem { 
                 Image = "/icon/more/ir_search.png",
                 Title = "以图搜图",
                 key = "SImg"
@@ -469,8 +464,6 @@ namespace DorreTor.data
                                 }
                                 // A notice is stored and announced only when its image hash
                                 // differs from the last stored one, so each notice is shown once.
-                                // GetHashCode of a string is not guaranteed stable across
-                                // runtimes, so the same image may reappear after an update.
                                 if ((list.image_text != null) && (SettingHelper.GetValueOrDefault<int>("NoTips_ImgMain", 0) != prirelor.CacheEx.Hash(list.image_text.image_text.image)))
                                 {
                                     SettingHelper.AddOrUpdateValue<int>("NoTips_ImgMain", prirelor.CacheEx.Hash(list.image_text.image_text.image));

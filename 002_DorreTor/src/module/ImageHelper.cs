@@ -3,8 +3,8 @@ using System.IO;
 namespace DorreTor.module
 {
     /// <summary>
-    /// Reads an image's format, size, bit depth and channels from its header (JPEG, PNG or WebP)
-    /// without decoding it. The stream is left where it was, so it can be decoded afterwards.
+    /// Reads a JPEG's size, bit depth and channels from its header without decoding it; any other
+    /// format stays Unknown. The stream is left where it was, so it can be decoded afterwards.
     /// </summary>
     public static class ImageHelper
     {
@@ -15,26 +15,10 @@ namespace DorreTor.module
             try
             {
                 var reader = new BinaryReader(stream);
-                byte[] head = reader.ReadBytes(12);
+                byte[] head = reader.ReadBytes(2);
                 if (head.Length >= 2 && head[0] == 0xFF && head[1] == 0xD8)
                 {
-                    stream.Position = start + 2;
                     ReadJpeg(reader, info);
-                }
-                else if (head.Length >= 8 && head[0] == 0x89 && head[1] == 'P' && head[2] == 'N' && head[3] == 'G')
-                {
-                    // IHDR follows the 8-byte signature and the chunk's length and type.
-                    stream.Position = start + 16;
-                    info.format = ImageType.Png;
-                    info.width = BigEndian(reader.ReadBytes(4));
-                    info.height = BigEndian(reader.ReadBytes(4));
-                    info.bits = reader.ReadByte();
-                    int colorType = reader.ReadByte();
-                    info.channels = colorType == 2 ? 3 : colorType == 4 ? 2 : colorType == 6 ? 4 : 1;
-                }
-                else if (head.Length >= 12 && head[0] == 'R' && head[1] == 'I' && head[8] == 'W' && head[9] == 'E')
-                {
-                    ReadWebp(reader, info);
                 }
             }
             catch (EndOfStreamException) { }
@@ -63,37 +47,6 @@ namespace DorreTor.module
                     return;
                 }
                 reader.BaseStream.Seek(length - 2, SeekOrigin.Current);
-            }
-        }
-
-        private static void ReadWebp(BinaryReader reader, ImageInfo info)
-        {
-            string chunk = new string(reader.ReadChars(4));
-            reader.ReadBytes(4);
-            info.format = ImageType.Webp;
-            info.bits = 8;
-            if (chunk == "VP8 ")
-            {
-                reader.ReadBytes(6);
-                info.width = reader.ReadUInt16() & 0x3FFF;
-                info.height = reader.ReadUInt16() & 0x3FFF;
-                info.channels = 3;
-            }
-            else if (chunk == "VP8L")
-            {
-                reader.ReadByte();
-                uint bits = reader.ReadUInt32();
-                info.width = (int)(bits & 0x3FFF) + 1;
-                info.height = (int)((bits >> 14) & 0x3FFF) + 1;
-                info.channels = 4;
-            }
-            else if (chunk == "VP8X")
-            {
-                reader.ReadBytes(4);
-                byte[] w = reader.ReadBytes(3), h = reader.ReadBytes(3);
-                info.width = (w[0] | w[1] << 8 | w[2] << 16) + 1;
-                info.height = (h[0] | h[1] << 8 | h[2] << 16) + 1;
-                info.channels = 4;
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the phone's page frame and pages (Microsoft.Phone.Controls): Navigate finds the
 // XAML at the uri, creates its x:Class, fills NavigationContext.QueryString and calls
-// OnNavigatedFrom/OnNavigatedTo; back stack, GoBack, RemoveBackEntry, OnBackKeyPress.
+// OnNavigatedFrom/OnNavigatedTo; back stack, GoBack, RemoveBackEntry, OnBackKeyPress; the journal
+// kept through tombstoning.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -47,7 +48,8 @@ namespace Microsoft.Phone.Controls
 
     public class PhoneApplicationFrame : Frame
     {
-        readonly List<(Uri uri, PhoneApplicationPage page)> back = new List<(Uri, PhoneApplicationPage)>();
+        // A page is null once tombstoned: it is created anew, with its State, when gone back to.
+        readonly List<(Uri uri, PhoneApplicationPage page, IDictionary<string, object> state)> back = new List<(Uri, PhoneApplicationPage, IDictionary<string, object>)>();
         Uri current;
 
         public PhoneApplicationFrame()
@@ -109,11 +111,11 @@ namespace Microsoft.Phone.Controls
         public bool Navigate(Uri source)
         {
             // As on the phone, the navigation happens after the caller returns.
-            Dispatcher.BeginInvoke(() => DoNavigate(source, NavigationMode.New, null));
+            Dispatcher.BeginInvoke(() => DoNavigate(source, NavigationMode.New, null, null));
             return true;
         }
 
-        void DoNavigate(Uri source, NavigationMode mode, PhoneApplicationPage existing)
+        void DoNavigate(Uri source, NavigationMode mode, PhoneApplicationPage existing, IDictionary<string, object> state)
         {
             var from = Page;
             var navigating = new NavigatingCancelEventArgs(source, mode);
@@ -129,6 +131,7 @@ namespace Microsoft.Phone.Controls
                     var type = ResolvePage(source);
                     if (type == null) throw new InvalidOperationException("No page at " + source);
                     to = (PhoneApplicationPage)Activator.CreateInstance(type);
+                    foreach (var kv in state ?? new Dictionary<string, object>()) to.State[kv.Key] = kv.Value;
                 }
                 catch (Exception e)
                 {
@@ -143,7 +146,7 @@ namespace Microsoft.Phone.Controls
             {
                 from.CallNavigatedFrom(new NavigationEventArgs(to, source) { NavigationMode = mode });
                 from.RaiseUnloaded();
-                if (mode == NavigationMode.New) back.Add((current, from));
+                if (mode == NavigationMode.New) back.Add((current, from, null));
             }
             current = source;
             to.NavigationService = NavigationService;
@@ -160,7 +163,11 @@ namespace Microsoft.Phone.Controls
             if (back.Count == 0) throw new InvalidOperationException("Cannot go back");
             var last = back[back.Count - 1];
             back.RemoveAt(back.Count - 1);
-            DoNavigate(last.uri, NavigationMode.Back, last.page);
+            var left = Page;
+            var leftUri = current;
+            DoNavigate(last.uri, NavigationMode.Back, last.page, last.state);
+            // As on Windows Phone 7.1, the page gone back from leaves the journal.
+            if (left != null && Page != left) left.CallRemovedFromJournal(new JournalEntryRemovedEventArgs(new JournalEntry(leftUri)));
         }
 
         public JournalEntry RemoveBackEntry()
@@ -169,7 +176,7 @@ namespace Microsoft.Phone.Controls
             var last = back[back.Count - 1];
             back.RemoveAt(back.Count - 1);
             var entry = new JournalEntry(last.uri);
-            last.page.CallRemovedFromJournal(new JournalEntryRemovedEventArgs(entry));
+            last.page?.CallRemovedFromJournal(new JournalEntryRemovedEventArgs(entry));
             return entry;
         }
 
@@ -187,16 +194,24 @@ namespace Microsoft.Phone.Controls
             return true;
         }
 
-        /// <summary>Tombstoning: the page is left (NavigatedFrom) but kept.</summary>
-        public void Deactivate()
+        /// <summary>Tombstoning: the page is left (NavigatedFrom) but kept. Returns the journal the
+        /// phone keeps, the back stack then the page, each with its State.</summary>
+        public List<(Uri uri, IDictionary<string, object> state)> Deactivate()
         {
             Page?.CallNavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/", UriKind.Absolute)) { NavigationMode = NavigationMode.New, IsNavigationInitiator = false });
+            var journal = back.Select(b => (b.uri, b.page?.State ?? b.state)).ToList();
+            if (current != null) journal.Add((current, Page?.State));
+            return journal;
         }
 
-        /// <summary>Back from tombstoning (a new process): the page at uri is created anew.</summary>
-        public void Resume(Uri uri)
+        /// <summary>Back from tombstoning (a new process): the journal's last page is created anew;
+        /// the ones below it are created when gone back to.</summary>
+        public void Resume(List<(Uri uri, IDictionary<string, object> state)> journal)
         {
-            if (uri != null) DoNavigate(uri, NavigationMode.Back, null);
+            if (journal.Count == 0) return;
+            back.Clear();
+            back.AddRange(journal.Take(journal.Count - 1).Select(j => (j.uri, (PhoneApplicationPage)null, j.state)));
+            DoNavigate(journal[journal.Count - 1].uri, NavigationMode.Back, null, journal[journal.Count - 1].state);
         }
     }
 }

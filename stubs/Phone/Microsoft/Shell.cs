@@ -1,6 +1,6 @@
 // Stand-in for the phone shell (Microsoft.Phone.Shell): the application bar, the app's lifetime
-// service, the system tray's progress indicator, and the live tiles and toasts, kept in the
-// phone's state for the host to show.
+// service, the system tray's progress indicator, and the live tiles (kept in the phone's storage)
+// and toasts, for the host to show.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,7 +153,32 @@ namespace Microsoft.Phone.Shell
     public sealed class ShellTile
     {
         static readonly List<ShellTile> tiles = new List<ShellTile> { new ShellTile { NavigationUri = new Uri("/", UriKind.Relative), Data = new StandardTileData() } };
+        static string file;
         public Uri NavigationUri { get; private set; }
+
+        /// <summary>Set by the host: the file in the phone's storage where the tiles, with their data,
+        /// outlive a start; the ones saved there are read.</summary>
+        public static string File
+        {
+            set
+            {
+                lock (tiles)
+                {
+                    file = value;
+                    if (!System.IO.File.Exists(file)) return;
+                    tiles.Clear();
+                    foreach (var t in System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, StandardTileData>>(System.IO.File.ReadAllText(file)))
+                        tiles.Add(new ShellTile { NavigationUri = new Uri(t.Key, UriKind.RelativeOrAbsolute), Data = t.Value });
+                }
+            }
+        }
+
+        static void Save()
+        {
+            lock (tiles)
+                if (file != null) System.IO.File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(tiles.ToDictionary(t => t.NavigationUri.OriginalString, t => t.Data as StandardTileData)));
+        }
+
         /// <summary>What the tile shows now (the host prints it).</summary>
         public ShellTileData Data { get; private set; }
 
@@ -167,6 +192,7 @@ namespace Microsoft.Phone.Shell
                     throw new InvalidOperationException("Tiles can only be created when the application is in the foreground");
                 tiles.Add(new ShellTile { NavigationUri = navigationUri, Data = initialData });
             }
+            Save();
         }
 
         public static void Create(Uri navigationUri, ShellTileData initialData, bool supportsWideTile) { Create(navigationUri, initialData); }
@@ -185,9 +211,10 @@ namespace Microsoft.Phone.Shell
                 old.BackContent = n.BackContent ?? old.BackContent;
             }
             else Data = data;
+            Save();
         }
 
-        public void Delete() { lock (tiles) tiles.Remove(this); }
+        public void Delete() { lock (tiles) tiles.Remove(this); Save(); }
     }
 
     public class ShellToast

@@ -1,7 +1,8 @@
 // Stand-in for Silverlight's bitmaps (System.Windows.Media.Imaging): BitmapImage loads its
 // UriSource (http through the proxy, or an app resource) and raises ImageOpened/ImageFailed;
 // WriteableBitmap has real pixels; JPEG/PNG decode and JPEG encode hand on to StbImageSharp and
-// StbImageWriteSharp. Rendering an element into a bitmap is a renderer's job: those pixels stay blank.
+// StbImageWriteSharp. Rendering an element into a bitmap is a renderer's job: those pixels stay blank,
+// but for an Image showing a bitmap, whose pixels are that bitmap's stretched to its size.
 using System.IO;
 using System.Net.Http;
 using System.Windows.Media;
@@ -137,12 +138,17 @@ namespace System.Windows.Media.Imaging
             pixels = (int[])source.pixels.Clone();
         }
 
-        /// <summary>An element rendered into a bitmap: its size, blank pixels (no renderer here).</summary>
+        /// <summary>An element rendered into a bitmap: its size, blank pixels (no renderer here), but
+        /// an Image's bitmap stretched to the image's size.</summary>
         public WriteableBitmap(UIElement element, Transform transform)
         {
             var f = element as FrameworkElement;
             PixelWidth = f == null ? 1 : Math.Max(1, (int)f.ActualWidth); PixelHeight = f == null ? 1 : Math.Max(1, (int)f.ActualHeight);
             pixels = new int[PixelWidth * PixelHeight];
+            if (element is Controls.Image image && image.Source is BitmapSource b && b.PixelWidth > 0 && b.PixelHeight > 0)
+                for (int y = 0; y < PixelHeight; y++)
+                    for (int x = 0; x < PixelWidth; x++)
+                        pixels[y * PixelWidth + x] = b.pixels[y * b.PixelHeight / PixelHeight * b.PixelWidth + x * b.PixelWidth / PixelWidth];
         }
 
         public int[] Pixels { get { return pixels; } }
