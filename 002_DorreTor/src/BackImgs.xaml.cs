@@ -57,7 +57,7 @@ namespace DorreTor
         {
             try
             {
-                BackDowload bd = radBack.SelectedItem as BackDowload;
+                BackDowload bd = (sender as FrameworkElement).Tag as BackDowload;
                 if (bd==null)
                 {
                     return;
