@@ -34,7 +34,7 @@ namespace DorreTor
             this.DataContext = this.Data;
             this.init();
             // When the filter flag is off, the "everyday" item is removed, which shifts every
-            // later pivot index down by one; ClearData and the query-string lookup run against the
+            // later pivot index down by one; the query-string lookup runs against the
             // shifted indices.
             if (!App.Current.ApiRoot.filter)
             {
@@ -495,17 +495,18 @@ namespace DorreTor
         ApplicationBarIconButton btnLucky;
         ApplicationBarIconButton btnGuess;
         /// <summary>
-        /// Visibility is keyed by position, not tag: with "everyday" removed, index 0 is the
-        /// downloads tab, so the list shown may not match the selected item.
+        /// Visibility is keyed by the tag of the pivot item at the given index, so the list shown
+        /// matches the selected item even when "everyday" was removed.
         /// </summary>
         private void ClearData(int index)
         {
-            everyList.Visibility = (index == 0) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            topList.Visibility = (index == 1) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            specialList.Visibility = (index == 2) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            loveList.Visibility = (index == 3) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            lbGuess.Visibility = (index == 4) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            luckList.Visibility = (index == 5) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            string tag = ((PivotItem)this.pivot1.Items[index]).Tag.ToString();
+            everyList.Visibility = (tag == "everyday") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            topList.Visibility = (tag == "download_ranking") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            specialList.Visibility = (tag == "special") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            loveList.Visibility = (tag == "love_ranking") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            lbGuess.Visibility = (tag == "guess_like") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            luckList.Visibility = (tag == "tryluck") ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
         private void pivot1_LoadedPivotItem(object sender, PivotItemEventArgs e)
         {
@@ -578,9 +579,10 @@ namespace DorreTor
                     {
                         this.lbGuess.ItemsSource = null;
                         this.lbGuess.ItemsSource = this.Data.LikeData;
-                        // Unlike the retry button handler, this path does not check user or smart
+                        // Like the retry button handler, this path checks user and smart
                         // for null before the request.
-                        this.Data.RequestGuessData(App.Current.ApiRoot.user.smart);
+                        if (App.Current.ApiRoot.user != null && App.Current.ApiRoot.user.smart != null)
+                            this.Data.RequestGuessData(App.Current.ApiRoot.user.smart);
                     }
                     break;
                 default: break;
