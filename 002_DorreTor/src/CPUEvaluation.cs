@@ -413,11 +413,16 @@ namespace DorreTor
                         App.Current.ApiInit = JsonTryParse.Parse<ApiInit>(response);
                     }
                     catch { }
-                    // If init fails to parse no root request is made, so loading stops here
-                    // without a retry prompt.
+                    // If init fails to parse no root request is made, and a retry prompt is
+                    // offered instead.
                     if (App.Current.ApiInit != null)
                     {
                         HttpHelper.Request(GetUrl(), HttpComplate, KRoot);
+                    }
+                    else
+                    {
+                        Dispatcher.BeginInvoke(() => RetryMethod());
+                        return;
                     }
                     Dispatcher.BeginInvoke(() =>
                     {
@@ -449,6 +454,7 @@ namespace DorreTor
                             if (type == WelType.None)
                             {
                                 Common.NaviToPage("/MainPage.xaml");
+                                dataFinish = false;
                             }
                             else
                             {
