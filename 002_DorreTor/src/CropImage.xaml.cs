@@ -247,6 +247,10 @@ namespace DorreTor
                 this.PinTR.RealLeft = pinLeft + pinWidth;
                 this.PinTR.RealTop = pinTop;
             }
+            else if (this.activePin != null)
+            {
+                this.MoveFree(pinLeft, pinTop);
+            }
             Point imageSize = this.GetImageSize();
             // The left and right shades cover the full image height. The top and bottom shades
             // cover only the frame's width between them, so the four never overlap.
@@ -290,8 +294,7 @@ namespace DorreTor
             if (renderSize.Width < renderSize.Height)
             {
                 // Example: a 480x720 render gives 480 x 800, which is too tall. The fallback gives
-                // 432 x 720. If width equals height, neither branch runs and the previous minimums
-                // stay.
+                // 432 x 720. If width equals height, the second branch handles it.
                 this.minWidth = renderSize.Width;
                 this.minHeight = renderSize.Width / num;
                 if (this.minHeight > renderSize.Height)
@@ -300,7 +303,7 @@ namespace DorreTor
                     this.minWidth = num * renderSize.Height;
                 }
             }
-            else if (renderSize.Height < renderSize.Width)
+            else
             {
                 this.minHeight = renderSize.Height;
                 this.minWidth = num * renderSize.Height;
