@@ -87,6 +87,11 @@ namespace DorreTor
                     {
                         var text = response.ToString();
                         var li = JsonTryParse.Parse<ApiList>(text);
+                        if (li == null)
+                        {
+                            base.Dispatcher.BeginInvoke(() => { Busy = false; });
+                            return;
+                        }
                         // The new items are added on the UI thread because Data.list is bound to
                         // the slide view, while the callback may run elsewhere. NextUrl is updated
                         // in the callback itself, so it can change before those items appear.
@@ -813,6 +818,8 @@ namespace DorreTor
                 // index points one past the image on screen, because each transition advances it
                 // first. Stepping it back selects the last shown picture in the slide view.
                 index--;
+                if (index < 0)
+                    index = Data.list.Count - 1;
                 slideView.SelectedItem = Data.list[index];
                 // The slideshow grid stays visible for 800 ms before the slide view and ad come
                 // back.
@@ -848,6 +855,8 @@ namespace DorreTor
                 stop = true;
                 ApplicationBar.IsVisible = true;
                 index--;
+                if (index < 0)
+                    index = Data.list.Count - 1;
                 slideView.SelectedItem = Data.list[index];
                 DispatcherTimer er = new DispatcherTimer();
                 er.Interval = TimeSpan.FromMilliseconds(800);
