@@ -89,6 +89,12 @@ namespace DorreTor
                         // the list is never empty while that name is non-empty.
                         List<TagText> newList = data.tags.Where(a => a.text != "").ToList();
                         WriteableBitmap wb = img.Source as WriteableBitmap;
+                        if (wb == null)
+                        {
+                            busyIndicator.IsRunning = false;
+                            this.ApplicationBar.IsVisible = true;
+                            return;
+                        }
                         MemoryStream ms = new MemoryStream();                        
                         // Re-encodes at quality 100. The hashes below are taken over these bytes,
                         // not over the file that was picked.
@@ -115,7 +121,7 @@ namespace DorreTor
                                 // Both callbacks may run off the UI thread, so page and UI changes
                                 // are marshalled through the Dispatcher.
                                 ApiResult result = JsonTryParse.Parse<ApiResult>(json);
-                                if (result.state == 0)
+                                if (result != null && result.state == 0)
                                 {
                                     App.Current.Put("Process", data);
                                     UploadFaceImg imgUpload = new UploadFaceImg();
@@ -124,7 +130,7 @@ namespace DorreTor
                                             ApiResult result1 = JsonTryParse.Parse<ApiResult>(backJson);
                                             this.Dispatcher.BeginInvoke(() =>
                                                 {
-                                                    if (result1.state == 0)
+                                                    if (result1 != null && result1.state == 0)
                                                     {
                                                         if (this.NavigationService.CanGoBack)
                                                         {
@@ -143,13 +149,15 @@ namespace DorreTor
                                                 });
                                             // The server message is shown on both success and
                                             // failure.
-                                            Common.ShowMsg(result1.info);
+                                            if (result1 != null)
+                                                Common.ShowMsg(result1.info);
                                         };
                                     imgUpload.PostUrl(UploadImgType.image, App.Current.ApiRoot.user.album.upload.image, ms, new List<TagText>[] { newList });
                                 }
                                 else
                                 {
-                                    Common.ShowMsg(result.info);
+                                    if (result != null)
+                                        Common.ShowMsg(result.info);
                                     this.Dispatcher.BeginInvoke(() =>
                                         {
                                             this.ApplicationBar.IsVisible = true;
