@@ -205,6 +205,10 @@ namespace DorreTor
                             {
                                 // An empty or unparseable response clears the list and shows the
                                 // empty-state text.
+                                if (list == null)
+                                {
+                                    return;
+                                }
                                 list.Clear();
                                 tbVis.Visibility = Visibility.Visible;
                             }
