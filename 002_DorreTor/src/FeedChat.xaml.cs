@@ -147,8 +147,8 @@ namespace DorreTor
 
         private void SendMsg(string msg)
         {
-            // The message is already listed locally before this check, so with no reply address it
-            // shows but is never sent.
+            // Seend only lists the message once a reply address is known, so this check posts to
+            // that address alone.
             if (!string.IsNullOrEmpty(baseUrl))
             {
                 IDictionary<string, string> postDic = new Dictionary<string, string>();
@@ -177,6 +177,11 @@ namespace DorreTor
             if (string.IsNullOrEmpty(txtInput.Text.Trim()))
             {
                 Common.ShowMsg(AppResource.JutMsgContent);
+                return;
+            }
+            if (string.IsNullOrEmpty(baseUrl))
+            {
+                Common.ShowMsg("正在加载，请稍后再试");
                 return;
             }
             DateTime dt = DateTime.Now;
