@@ -40,7 +40,7 @@ namespace DorreTor
 
         private void RequestChatBaseUrl()
         {
-            if (App.Current.ApiRoot != null && App.Current.ApiRoot.feedback != null && App.Current.ApiRoot.feedback.api != null)
+            if (App.Current.ApiRoot != null && App.Current.ApiRoot.more != null && App.Current.ApiRoot.more.feedback != null)
             {
                 if (!string.IsNullOrWhiteSpace(txContent.Text.Trim()))
                 {
