@@ -31,6 +31,7 @@ namespace DorreTor
             base.OnRemovedFromJournal(e);
             // Both references are dropped once the page leaves the back stack, so the data object
             // can be freed.
+            Data.empty -= new SearchKey.Empty(Data_empty);
             Data = null;
             DataContext = null;
         }
