@@ -83,6 +83,7 @@ namespace DorreTor
             if (!string.IsNullOrWhiteSpace(item.detail))
             {
                 MyStatic.WaitState(AppResource.Wait, 0);
+                Busy = true;
                 string url = item.detail;
                 HttpHelper.Request(url, (HttpWebRequest request, string response, object[] args) =>
                 {
