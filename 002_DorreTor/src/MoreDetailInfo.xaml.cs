@@ -21,6 +21,7 @@ namespace DorreTor
         private MoreInfo mData;
         private ApiItem itm;
         private Image img;
+        private bool userTagsRequested;
 
         public MoreDetailInfo()
         {
@@ -155,8 +156,9 @@ namespace DorreTor
             {
                 int index = pivot.SelectedIndex;
                 if (index == -1) return;
-                if (index == 1 && itm != null && itm.user != null && itm.user.addtag != null && mData.AddTag.MyTags.Count == 0)
+                if (index == 1 && itm != null && itm.user != null && itm.user.addtag != null && mData.AddTag.MyTags.Count == 0 && !userTagsRequested)
                 {
+                    userTagsRequested = true;
                     // AddTag_Empty unsubscribes itself, so handlers do not pile up over repeated
                     // loads.
                     mData.AddTag.Empty += new ThisTagEmpty(AddTag_Empty);
