@@ -111,6 +111,7 @@ namespace DorreTor
                         post.BackJson += (json) =>
                             {
                                 ApiResult result = JsonTryParse.Parse<ApiResult>(json);
+                                if (result == null) { return; }
                                 if (result.state == 0)
                                 {
                                     Data.RequestAlbum(App.Current.ApiRoot.user.cloud.album.list, true);
@@ -267,11 +268,13 @@ namespace DorreTor
                                     {
                                         this.album.Clear();
                                     }
+                                    if (search.data != null)
                                     foreach (var item in search.data)
                                     {
                                         this.album.Add(item);
                                     }
-                                    Next_Url = search.link.next;
+                                    if (search.link != null)
+                                        Next_Url = search.link.next;
                                 }
                                 // A missing next link means there are no more pages. This is also
                                 // reported when the request failed and Next_Url was never set.
