@@ -143,7 +143,7 @@ namespace DorreTor
                                     // The checked items are removed locally only when the server
                                     // confirms. Either way, check mode ends and the start button
                                     // comes back.
-                                    if (result.state == 0)
+                                    if (result != null && result.state == 0)
                                     {
                                         foreach (var item in removeItems)
                                         {
@@ -152,7 +152,7 @@ namespace DorreTor
                                         removeItems.Clear();
                                         Common.ShowMsg("操作成功");
                                     }
-                                    else
+                                    else if (result != null)
                                     {
                                         Common.ShowMsg(result.info);
                                     }
