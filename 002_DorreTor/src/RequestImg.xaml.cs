@@ -242,6 +242,14 @@ namespace DorreTor
                         // object throws here.
                         Url = imgHelper.link.next;
                     }
+                    else
+                    {
+                        Deployment.Current.Dispatcher.BeginInvoke(() => { Busy = false; });
+                    }
+                }
+                else
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(() => { Busy = false; });
                 }
             });
         }
