@@ -45,8 +45,8 @@ namespace DorreTor
         }
         void SendMsg(string msg)
         {
-            // The send address comes from the last thread response; until one has arrived the
-            // message is only added locally.
+            // The send address comes from the last thread response; SenddM lists a message only once
+            // it has arrived.
             if (!string.IsNullOrEmpty(Data.sendUrl))
             {
                 IDictionary<string, string> para = new Dictionary<string, string>();
@@ -68,10 +68,19 @@ namespace DorreTor
         }
         void SenddM()
         {
+            if (Data == null)
+            {
+                return;
+            }
             // Blank or whitespace-only input is rejected with a message and nothing is added.
             if (string.IsNullOrEmpty(txtInput.Text.Trim()))
             {
                 Common.ShowMsg(AppResource.JutMsgContent);
+                return;
+            }
+            if (string.IsNullOrEmpty(Data.sendUrl))
+            {
+                Common.ShowMsg("正在加载，请稍后再试");
                 return;
             }
             ApiRequestImgChat.ImgRequestData item = new ApiRequestImgChat.ImgRequestData();
@@ -126,6 +135,10 @@ namespace DorreTor
         private void ApplicationBarMenuItem_Click(object sender, EventArgs e)
         {
             ApplicationBarMenuItem item = sender as ApplicationBarMenuItem;
+            if (imgData == null || Data == null)
+            {
+                return;
+            }
             // Menu items are told apart by their localized text, so both items must keep distinct
             // resource strings.
             if (item.Text == AppResource.BarTop)
