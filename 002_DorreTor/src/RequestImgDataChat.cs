@@ -57,7 +57,7 @@ namespace DorreTor
 
         /// <summary>
         /// b true replaces the list from the first page; false appends the next page. Busy is
-        /// cleared only when data arrives, so an empty or failed response leaves it set.
+        /// cleared once the response has been handled, whether or not data arrived.
         /// </summary>
         public void request(string url, bool b)
         {
@@ -131,6 +131,14 @@ namespace DorreTor
                             Busy = false;
                         });
                     }
+                    else
+                    {
+                        Deployment.Current.Dispatcher.BeginInvoke(() => Busy = false);
+                    }
+                }
+                else
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(() => Busy = false);
                 }
             });
         }
