@@ -213,8 +213,9 @@ namespace DorreTor
                 adCtor.AdReset();
                 e.Cancel = true;
             }
-            else
+            else if (NavigationService.CanGoBack)
             {
+                e.Cancel = true;
                 NavigationService.GoBack();
             }
         }
