@@ -18,8 +18,8 @@ namespace DorreTor
     public partial class SearchTag : PhoneApplicationPage
     {
         /// <summary>
-        /// Owned by the page and released in OnRemovedFromJournal. Handlers that run after removal
-        /// would see null.
+        /// Owned by the page and released in OnRemovedFromJournal, after its empty handler is
+        /// detached.
         /// </summary>
         data.SearchTagData data;
         //search popup
@@ -51,6 +51,7 @@ namespace DorreTor
         protected override void OnRemovedFromJournal(JournalEntryRemovedEventArgs e)
         {
             base.OnRemovedFromJournal(e);
+            data.empty -= new data.Empty(data_empty);
             data = null;
             DataContext = null;
         }
@@ -169,6 +170,8 @@ namespace DorreTor
             ApplicationBarIconButton bnt = sender as ApplicationBarIconButton;
             if (bnt.Text == AppResource.BarReflash)
             {
+                if (App.Current.ApiRoot == null || App.Current.ApiRoot.tag == null)
+                    return;
                 busyIndicator.IsRunning = true;
                 txKey.Text = "";
                 // The old tags are cleared before the cloud is requested again, so the list does
@@ -247,7 +250,11 @@ namespace DorreTor
                                 // index into the freshly fetched li.data. For example, tapping the
                                 // third image opens li.data[2]. This assumes both lists are in the
                                 // same order.
-                                Common.NaviSilderViewPage(li.data, li.data[this.data.HeadItem.ImgData.IndexOf(ai)], li.link.next);
+                                try
+                                {
+                                    Common.NaviSilderViewPage(li.data, li.data[this.data.HeadItem.ImgData.IndexOf(ai)], li.link.next);
+                                }
+                                catch { }
                             });
                         });
                     }
