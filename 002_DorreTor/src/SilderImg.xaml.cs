@@ -111,18 +111,23 @@ namespace DorreTor
         {
           case 0:
             // Status 0 and 4 take the first menu item out and keep it in this.menu so a later
-            // status-1 item can put it back; a second removal in a row overwrites this.menu with
-            // the next item.
-            this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
-            this.ApplicationBar.MenuItems.Remove((object) this.menu);
+            // status-1 item can put it back; while it is already out, nothing more is removed.
+            if (this.menu == null || this.ApplicationBar.MenuItems.Contains((object) this.menu))
+            {
+              this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+              this.ApplicationBar.MenuItems.Remove((object) this.menu);
+            }
             ApplicationBarIconButton applicationBarIconButton1 = this.ApplicationBar.Buttons[2] as ApplicationBarIconButton;
             applicationBarIconButton1.Text = "设为私密";
             applicationBarIconButton1.IconUri = new Uri("/icon/privacy.png", UriKind.Relative);
             Common.ShowMsg(this.steItem.reject);
             break;
           case 4:
-            this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
-            this.ApplicationBar.MenuItems.Remove((object) this.menu);
+            if (this.menu == null || this.ApplicationBar.MenuItems.Contains((object) this.menu))
+            {
+              this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+              this.ApplicationBar.MenuItems.Remove((object) this.menu);
+            }
             ApplicationBarIconButton applicationBarIconButton2 = this.ApplicationBar.Buttons[2] as ApplicationBarIconButton;
             applicationBarIconButton2.Text = "设为私密";
             applicationBarIconButton2.IconUri = new Uri("/icon/privacy.png", UriKind.Relative);
@@ -191,9 +196,13 @@ namespace DorreTor
         webClient.OpenReadCompleted += (OpenReadCompletedEventHandler) ((s1, e1) =>
         {
           this.radBusy.IsRunning = false;
-          // Reading e1.Result throws when the download failed or was cancelled. That happens in
-          // the callback, outside the surrounding try, so the busy indicator is already off before
-          // it throws.
+          // A failed or cancelled download is reported as not saved; e1.Result is read only on
+          // success.
+          if (e1.Error != null || e1.Cancelled)
+          {
+            Common.ShowSaveMessage(false);
+            return;
+          }
           using (Stream stream = e1.Result)
           {
             if (stream.Length != 0L)
@@ -429,15 +438,15 @@ namespace DorreTor
             httpPost2.BackJson += (PostBackJson) (json =>
             {
               ApiResult apiResult = JsonTryParse.Parse<ApiResult>(json);
-              // Unlike the private-album callback, a null parse result is not checked here.
-              if (apiResult.state == 0)
+              // As in the private-album callback, a null parse result shows nothing.
+              if (apiResult != null && apiResult.state == 0)
               {
                 // The "New" flag is set on the UI thread, since the callback thread is not
                 // guaranteed.
                 this.Dispatcher.BeginInvoke((Action) (() => App.Current.Put("New", (object) true)));
                 Common.ShowMsg("删除成功");
               }
-              else
+              else if (apiResult != null)
                 Common.ShowMsg(apiResult.info);
             });
             httpPost2.PostUrl(url1, parameters2);
