@@ -55,6 +55,7 @@ namespace DorreTor
 				values.Add("all", "1");
 				var http = new HttpPost();
 				http.BackJson += new PostBackJson((response) =>
+				Deployment.Current.Dispatcher.BeginInvoke(() =>
 				{
 					var img = JsonTryParse.Parse<ImgState>(response);
 					if (img != null && img.data != null)
@@ -72,7 +73,7 @@ namespace DorreTor
 							empty();
 						}
 					}
-				});
+				}));
 				http.PostUrl(url, values);
 			}
 			else
