@@ -324,12 +324,13 @@ namespace DorreTor
                             {
                                 this.album.Clear();
                             }
+                            if (list.data != null)
                             foreach (var item in list.data)
                             {
                                 this.album.Add(item);
                             }
                         }
-                        if (list != null)
+                        if (list != null && list.link != null)
                         {
                             this.Next_Url = list.link.next;
                         }
