@@ -313,7 +313,7 @@ namespace DorreTor
 						Dispatcher.BeginInvoke(() =>
 						{
 							var apiResult = JsonTryParse.Parse<ApiResult>(getBackJson);
-							if (apiResult.state == 0)
+							if (apiResult != null && apiResult.state == 0)
 							{
 								//成功删除图片
 								foreach (ImgState.ISte one in removeList)
@@ -325,7 +325,7 @@ namespace DorreTor
 
 								Common.ShowMsg("操作成功");
 							}
-							else
+							else if (apiResult != null)
 							{
 								Common.ShowMsg(apiResult.info);
 							}
@@ -333,7 +333,7 @@ namespace DorreTor
 							radList.IsCheckModeActive = false;
 
 							// Whatever the result, this leaves selection mode and puts bar1 back.
-							ApplicationBar.Buttons.Clear();
+							ApplicationBar.Buttons.RemoveAt(1);
 							ApplicationBar.Buttons.Add(bar1);
 						});
 					});
@@ -354,6 +354,7 @@ namespace DorreTor
 			// leaving the page.
 			if (radList.IsCheckModeActive)
 			{
+				radList.IsCheckModeActive = false;
 				ApplicationBar.Buttons.RemoveAt(1);
 				ApplicationBar.Buttons.Add(bar1);
 				e.Cancel = true;
