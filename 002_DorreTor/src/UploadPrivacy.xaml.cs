@@ -98,7 +98,7 @@ namespace DorreTor
 				http.BackJson += new PostBackJson((json) =>
 				{
 					var apiResult = JsonTryParse.Parse<ApiResult>(json);
-					if (apiResult.state == 0)
+					if (apiResult != null && apiResult.state == 0)
 					{
 						App.Current.Put("Process", this.data);
 						UploadFaceImg faceImg = new UploadFaceImg();
@@ -107,7 +107,7 @@ namespace DorreTor
 							var sta = JsonTryParse.Parse<ApiResult>(jon);
 							Dispatcher.BeginInvoke(() =>
 							{
-								if (sta.state == 0)
+								if (sta != null && sta.state == 0)
 								{//成功
 									if (NavigationService.CanGoBack)
 									{
@@ -123,7 +123,8 @@ namespace DorreTor
 									busyIndicator.IsRunning = false;
 								}
 							});
-							Common.ShowMsg(sta.info);
+							if (sta != null)
+								Common.ShowMsg(sta.info);
 						});
 						// The upload starts only after the verify call returns state 0, and it
 						// sends the same stream that was hashed.
@@ -131,7 +132,8 @@ namespace DorreTor
 					}
 					else
 					{
-						Common.ShowMsg(apiResult.info);
+						if (apiResult != null)
+							Common.ShowMsg(apiResult.info);
 
 						Dispatcher.BeginInvoke(() =>
 						{
