@@ -666,7 +666,7 @@ namespace DorreTor
             {
                 // Data.nextUrl is read again here. Each response overwrites it with link.next, and
                 // that drives the recursion. The chain moves on only when a response has content.
-                // An empty response leaves the rows unsubmitted and the busy indicator running.
+                // An empty response ends the chain and clears the busy indicator.
                 string s = Data.nextUrl;
                 HttpHelper.Request(s, delegate(HttpWebRequest request, string response, object[] args)
                 {
@@ -686,6 +686,13 @@ namespace DorreTor
                         ld.LoveTable.InsertAllOnSubmit(lsData);
                         lsData.Clear();
                         RequestImgInDB(Data.nextUrl);
+                    }
+                    else
+                    {
+                        base.Dispatcher.BeginInvoke(() =>
+                        {
+                            CheckLimit(AppResource.AppWaiting, false);
+                        });
                     }
                 }); 
             }
@@ -905,6 +912,7 @@ namespace DorreTor
                 // and stays on the page.
                 if (pivot.SelectedIndex == 1 && downList.IsCheckModeActive)
                 {
+                    downList.IsCheckModeActive = false;
                     ApplicationBar.Buttons.Clear();
                     ApplicationBar.Buttons.Add(bar1);
                     e.Cancel = true;
@@ -984,7 +992,7 @@ namespace DorreTor
                             // A state of 0 means success. Only then are the checked items removed
                             // from the local list. On any other state the server's info text is
                             // shown and the items stay.
-                            if (am.state == 0)
+                            if (am != null && am.state == 0)
                             {
                                 foreach (ApiItem item in aiList)
                                 {
@@ -993,7 +1001,7 @@ namespace DorreTor
                                 aiList.Clear();
                                 Common.ShowMsg("操作成功");
                             }
-                            else
+                            else if (am != null)
                             {
                                 Common.ShowMsg(am.info);
                             }
