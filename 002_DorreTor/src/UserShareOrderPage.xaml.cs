@@ -33,12 +33,12 @@ namespace DorreTor
         }
 
         /// <summary>
-        /// Called when there are no more pages to fetch; it switches the list to automatic
-        /// on-demand loading and sets the empty-list text.
+        /// Called when there are no more pages to fetch; it turns off on-demand loading for the
+        /// list and sets the empty-list text.
         /// </summary>
         void data_urlEmpty(DorreTor.data.GenType type)
         {
-            lbUsers.DataVirtualizationMode = DataVirtualizationMode.OnDemandAutomatic;
+            lbUsers.DataVirtualizationMode = DataVirtualizationMode.None;
             lbUsers.EmptyContentTemplate = Common.GetTemplate("没有数据");
         }
 
