@@ -76,12 +76,12 @@ namespace DorreTor
         {
             busy.IsIndeterminate = true;
             string url = e.Uri.AbsoluteUri;
-            refashUr = url;
             if (url.Contains("javascript:"))
             {
                 e.Cancel = true;
                 return;
             }
+            refashUr = url;
             base.ApplicationBar.IsVisible = false;
         }
         private void webBrowser_ScriptNotify_1(object sender, NotifyEventArgs e)
@@ -132,7 +132,7 @@ namespace DorreTor
             {
                 webBrowser.InvokeScript("eval", "history.back()").ToString();
             }
-            else
+            else if (refashUr != null)
             {
                 webBrowser.Navigate(new Uri(refashUr));
             }
