@@ -184,13 +184,13 @@ namespace DorreTor.ctrls
 
                            if (this.aouth.follow != null)
                            {
-                               if (this.aouth.follow.user != null)
+                               if (this.aouth.follow.user != null && this.aouth.follow.user.data != null)
                                {
-                                   // Unlike tag.data, this list has no null check.
+                                   // Like tag.data, this list is checked for null.
                                    this.aouth.follow.user.data = this.aouth.follow.user.data.Take<AouthUser>(5).ToList();
                                }
 
-                               if (this.aouth.follow.tag != null)
+                               if (this.aouth.follow.tag != null && this.aouth.follow.tag.data != null)
                                {
                                    this.aouth.follow.tag.data = this.aouth.follow.tag.data.Take<ApiItemTags>(3).ToList();
                                }
