@@ -66,6 +66,7 @@ namespace DorreTor.ctrls
         double initialScale = 1.0;
         private void GestureListener_DoubleTap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
+            timer.Stop();
             if (transformImage.ScaleX < doubleTapScale)
             {
                 double temp = doubleTapScale;
@@ -248,8 +249,7 @@ namespace DorreTor.ctrls
             double x = (transformImage.ScaleX - 1) * image.ActualWidth / 2;
             double y = (transformImage.ScaleY - 1) * image.ActualHeight / 2;
 
-            // Clamps the outer translate into [-x, x] on each axis. Note that the direct
-            // assignment below always uses +x and +y.
+            // Clamps the outer translate into [-x, x] on each axis.
             rest_x_t.To = transform.TranslateX;
             var d = transform.TranslateX - x;
             if (d > 0)
@@ -275,8 +275,8 @@ namespace DorreTor.ctrls
             if (d > 0 || e < 0 || f > 0 || g < 0)
             {
                 rest_t.Begin();
-                transform.TranslateX = x;
-                transform.TranslateY = y;
+                transform.TranslateX = rest_x_t.To.Value;
+                transform.TranslateY = rest_y_t.To.Value;
             }
         }
         private void reset2()
@@ -327,8 +327,8 @@ namespace DorreTor.ctrls
             if (d > 0 || e < 0 || f > 0 || g < 0)
             {
                 rest_t.Begin();
-                transformImage.TranslateX = x;
-                transformImage.TranslateY = y;
+                transformImage.TranslateX = rest_x_t.To.Value;
+                transformImage.TranslateY = rest_y_t.To.Value;
             }
         }
 
@@ -380,8 +380,8 @@ namespace DorreTor.ctrls
             if (d > 0 || e < 0 || f > 0 || g < 0)
             {
                 rest_tImage.Begin();
-                transform.TranslateX = x;
-                transform.TranslateY = y;
+                transform.TranslateX = rest_x_tImage.To.Value;
+                transform.TranslateY = rest_y_tImage.To.Value;
             }
         }
 
