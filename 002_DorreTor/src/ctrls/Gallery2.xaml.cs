@@ -220,8 +220,8 @@ namespace DorreTor.ctrls
             if (diffX > 0 || diffX2 < 0 || diffY > 0 || diffY2 < 0)
             {
                 this.rest_t.Begin();
-                this.transform.TranslateX = width;
-                this.transform.TranslateY = height;
+                this.transform.TranslateX = this.rest_x_t.To.Value;
+                this.transform.TranslateY = this.rest_y_t.To.Value;
             }
         }
         #endregion
