@@ -550,6 +550,10 @@ namespace DorreTor.ctrls
                             moveType = MoveType.None;
                             GetMove(0);
                         }
+                        else
+                        {
+                            MyStatic.isComelt = true;
+                        }
                     }
                 }
             }
