@@ -65,6 +65,7 @@ namespace DorreTor.ctrls
                                             ms.Seek(0, System.IO.SeekOrigin.Begin);
                                             byte[] sb1 = new byte[ms.Length];
                                             ms.Read(sb1, 0, sb1.Length);
+                                            ms.Seek(0, System.IO.SeekOrigin.Begin);
                                             var bi = new BitmapImage();
                                             bi.SetSource(ms);
                                             image.Source = bi;
