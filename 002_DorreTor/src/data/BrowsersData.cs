@@ -98,6 +98,7 @@ namespace DorreTor.data
                         // dispatcher, not on the HTTP callback thread.
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
+                            if (list == null) return;
                             foreach (var item in list)
                             {
                                 Everyday.Add(item);
@@ -130,6 +131,7 @@ namespace DorreTor.data
 
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
+                        if (list == null || list.data == null || list.link == null) return;
                         foreach (ApiItem item in list.data)
                         {
                             Tops.Add(item);
@@ -166,6 +168,7 @@ namespace DorreTor.data
 
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
+                        if (list == null || list.data == null || list.link == null) return;
                         foreach (ApiItem item in list.data)
                         {
                             Loves.Add(item);
@@ -202,6 +205,7 @@ namespace DorreTor.data
                     // of appending to it.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
+                        if (list == null) return;
                         Luckies.Clear();
                         foreach (ApiItem item in list.data)
                         {
@@ -265,6 +269,11 @@ namespace DorreTor.data
                 var guessDesi = JsonTryParse.Parse<ApiGuess>(response);
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
+                    if (guessDesi == null)
+                    {
+                        Busy = false;
+                        return;
+                    }
                     // The "guess" event fires in both branches. It has no message when items
                     // arrived and one message when the list is empty.
                     if (guessDesi.data != null && guessDesi.data.Count > 0)
@@ -284,7 +293,7 @@ namespace DorreTor.data
                             // gets a localized hint to log in for suggestions.
                             if (App.Current.oAuth.available())
                             {
-                                lv("guess", guessDesi.echo_message.data);
+                                lv("guess", guessDesi.echo_message != null ? guessDesi.echo_message.data : "");
                             }
                             else
                             {
