@@ -353,7 +353,8 @@ namespace DorreTor.data
                         var list = JsonTryParse.Parse<ApiList>(response);
                         // Only the next link is kept. The parsed items from this page are not
                         // added to any list.
-                        NextUrl = list.link.next;
+                        if (list != null)
+                            NextUrl = list.link.next;
                     }
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
@@ -414,6 +415,7 @@ namespace DorreTor.data
             if (!String.IsNullOrWhiteSpace(item.detail))
             {
                 MyStatic.WaitState("",0);
+                Busy = true;
                 HttpHelper.Request(item.detail, (request, response, args) =>
                 {
                     bool loadingFailed = true;
