@@ -135,8 +135,8 @@ namespace DorreTor.data
 
         /// <summary>
         /// Runs on the response thread, so parsing happens here and the collections are only
-        /// touched through the dispatcher. If response is null nothing is posted and Busy stays
-        /// true, which blocks every later request.
+        /// touched through the dispatcher. If response is null only Busy is cleared, through the
+        /// dispatcher, so later requests can still run.
         /// </summary>
         private void HttpComplate(HttpWebRequest request, string response, object[] args)
         {
@@ -179,6 +179,10 @@ namespace DorreTor.data
                             break;
                     }
                 }
+            }
+            else
+            {
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => Busy = false);
             }
         }
 
