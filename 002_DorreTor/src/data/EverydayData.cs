@@ -28,11 +28,16 @@ namespace DorreTor.data
                     if (json != null)
                     {
                         var list = JsonTryParse.Parse<TagItem[]>(json);
-                        // Items are added on the HTTP callback thread. Only the Busy reset goes
-                        // through the dispatcher.
-                        foreach (var item in list)
+                        // Items are added through the dispatcher, as is the Busy reset.
+                        if (list != null)
                         {
-                                Everyday.Add(item);
+                            Deployment.Current.Dispatcher.BeginInvoke(() =>
+                            {
+                                foreach (var item in list)
+                                {
+                                    Everyday.Add(item);
+                                }
+                            });
                         }
                     }
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
