@@ -43,7 +43,7 @@ namespace DorreTor.data
                 // the network callback thread.
                 Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (guessDesi.data != null && guessDesi.data.Count > 0)
+                    if (guessDesi != null && guessDesi.data != null && guessDesi.data.Count > 0)
                     {
                         // At most 60 items are added per response; with 100 returned, only the
                         // first 60 are shown.
@@ -62,7 +62,7 @@ namespace DorreTor.data
                         {
                             // If the response has no data, echo_message is read for the text shown
                             // to the user.
-                            comput(guessDesi.echo_message.data, DataType.None);
+                            comput(guessDesi != null && guessDesi.echo_message != null ? guessDesi.echo_message.data : "", DataType.None);
                         }
                     }
                     Busy = false;
