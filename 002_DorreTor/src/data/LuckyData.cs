@@ -31,6 +31,7 @@ namespace DorreTor.data
                 if (rs != null)
                 {
                     ApiList list = module.JsonTryParse.Parse<ApiList>(rs);
+                    if (list != null && list.data != null)
                     Deployment.Current.Dispatcher.BeginInvoke(delegate
                     {
                         // New random pictures are appended to the existing results, not put in
