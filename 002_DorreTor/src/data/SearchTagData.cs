@@ -57,8 +57,8 @@ namespace DorreTor.data
             SearchEmpty = false;
             DorreTor.module.HttpHelper.Request(url, (HttpWebRequest rq, string rs, object[] arg) =>
             {
-                // When rs is null, nothing runs on the dispatcher and Busy is never reset, so
-                // later calls return at once.
+                // When rs is null, nothing is parsed; only Busy is reset on the dispatcher so
+                // later calls can run.
                 if (rs != null)
                 {
                     Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -128,6 +128,13 @@ namespace DorreTor.data
                         {
                             empty(true);
                         }
+                        Busy = false;
+                    }));
+                }
+                else
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    {
                         Busy = false;
                     }));
                 }
