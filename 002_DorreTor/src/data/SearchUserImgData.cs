@@ -31,11 +31,14 @@ namespace DorreTor.data
                 }
             }
 
-            // Assumes the file held a list with data; SearchDrayImg only writes it when data is
-            // not null.
-            foreach (ApiItem item in jsonList.data)
+            // The file may be missing; when present it holds a list with data, since SearchDrayImg
+            // only writes it when data is not null.
+            if (jsonList != null)
             {
-                irList.Add(item);
+                foreach (ApiItem item in jsonList.data)
+                {
+                    irList.Add(item);
+                }
             }
         }
     }
