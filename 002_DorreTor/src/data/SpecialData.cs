@@ -44,17 +44,19 @@ namespace DorreTor.data
         }
         private void HttpComplate(HttpWebRequest request, string response, object[] args)
         {
-            // Busy is cleared only in ComplateRequest. A null response leaves Busy set, so every
-            // later request is ignored.
+            // Busy is cleared in ComplateRequest, or here when there is no usable response.
             if (response != null)
             {
-               // If parsing fails, list is null and ComplateRequest throws on the UI thread, and
-               // Busy is never cleared.
+               // If parsing fails, list is null and Busy is cleared below.
                var list = JsonTryParse.Parse<ApiSpecial>(response);
+               if (list != null)
+               {
                 spList = list;
                Deployment.Current.Dispatcher.BeginInvoke(ComplateRequestDele, list);
-              
+               return;
+               }
             }
+            Deployment.Current.Dispatcher.BeginInvoke(() => { this.Busy = false; });
         }
 
 
