@@ -46,6 +46,7 @@ namespace DorreTor.data
                 {
                     // The loop body is empty, so Specials stays empty and each call requests
                     // again.
+                    if (list != null)
                     foreach (var apiSpecial in list.data)
                     {
                     }
