@@ -33,8 +33,12 @@ namespace DorreTor.data
                   var list=JsonTryParse.Parse<api.ApiList>(rs);
                     Deployment.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
+                        if (list == null)
+                        {
+                            return;
+                        }
                         Tops.Url = list.link != null ? list.link.next : null;
-                        // list is not checked for null, so an unparsable response throws here.
+                        // list is checked for null above, so an unparsable response adds nothing.
                         foreach (var item in list.data)
                         {
                             Tops.Add(item);
