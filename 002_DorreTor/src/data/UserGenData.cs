@@ -64,10 +64,8 @@ namespace DorreTor.data
                         switch (te)
                         {
                             case GenType.Love:
-                                // Unlike the other cases, link is not checked for null here. A
-                                // missing link throws, and the catch below then skips adding the
-                                // items.
-                                nextUrl = Love_Url = love.link.next;
+                                // A missing link leaves no next page, so Love_Url is cleared.
+                                nextUrl = Love_Url = (love.link != null) ? love.link.next : null;
                                 if ((love.data != null) && (love.data.Count > 0))
                                 {
                                     foreach (var item in love.data)
@@ -82,12 +80,15 @@ namespace DorreTor.data
                                 break;
                             case GenType.Down:
 
-                                // A missing next link keeps the previous Down_Url. So the last
-                                // page does not clear the URL unless the server sends an empty
-                                // string, and urlEmpty then fires only when the URL was never set.
+                                // A missing next link clears Down_Url, so urlEmpty fires on the
+                                // last page.
                                 if (love.link != null && love.link.next != null)
                                 {
                                     Down_Url = love.link.next;
+                                }
+                                else
+                                {
+                                    Down_Url = null;
                                 }
                                 if ((love.data != null) && (love.data.Count > 0))
                                 {
@@ -107,6 +108,10 @@ namespace DorreTor.data
                                 {
                                     Puzzle_Url = love.link.next;
                                 }
+                                else
+                                {
+                                    Puzzle_Url = null;
+                                }
                                 if ((love.data != null) && (love.data.Count > 0))
                                 {
                                     foreach (var item in love.data)
@@ -124,6 +129,10 @@ namespace DorreTor.data
                                 {
                                     Share_Url = love.link.next;
                                 }
+                                else
+                                {
+                                    Share_Url = null;
+                                }
                                 if ((love.data != null) && (love.data.Count > 0))
                                 {
                                     foreach (var item in love.data)
@@ -140,6 +149,10 @@ namespace DorreTor.data
                                 if (love.link != null && love.link.next != null)
                                 {
                                     Tags_Url = love.link.next;
+                                }
+                                else
+                                {
+                                    Tags_Url = null;
                                 }
                                 if ((love.data != null) && (love.data.Count > 0))
                                 {
