@@ -512,14 +512,27 @@ namespace DorreTor.module
 
         /// <summary>
         /// The channel name is shared with CheckTile, so both work on the same push channel. An
-        /// existing channel registers at once with its current uri. A new channel registers only
-        /// when its uri arrives in ChannelUriUpdated.
+        /// existing channel with a uri registers at once with it. A new channel, or one whose uri
+        /// has not arrived yet, registers only when its uri arrives in ChannelUriUpdated.
         /// </summary>
         public static void Subscribe(int tid, Uri uri)
         {
             var channel = HttpNotificationChannel.Find("www.selrovio.com");
             if (channel != null)
             {
+                if (channel.ChannelUri == null)
+                {
+                    channel.ChannelUriUpdated += new EventHandler<NotificationChannelUriEventArgs>((s, e) =>
+                    {
+                        var post = new HttpPost();
+                        var args = new Dictionary<string, string>();
+                        args.Add("ctid", tid.ToString());
+                        args.Add("url", e.ChannelUri.ToString());
+                        args.Add("tile", uri.ToString());
+                        post.PostUrl2(App.Current.ApiRoot.mpns.api.mpns, args);
+                    });
+                    return;
+                }
                 var http = new HttpPost();
                 var dic = new Dictionary<string, string>();
                 dic.Add("ctid", tid.ToString());
