@@ -31,6 +31,7 @@ namespace DorreTor.module
         public static IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication();
         public static IsolatedStorageFileStream fs;
         public static HttpWebRequest Myrq;
+        private static BackDowload current;
         public static IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
         public static void AddItems(BackDowload item)
         {
@@ -79,6 +80,11 @@ namespace DorreTor.module
                 if (App.Current.backs.Count > 0 && Myrq != null)
                 {
                     App.Current.backs.Remove(item);
+                    if (item == current)
+                    {
+                        Myrq.Abort();
+                        fs.Close();
+                    }
 
                     // Same path DownImgFile writes to, so the partial data is dropped and cannot
                     // be resumed.
@@ -220,10 +226,11 @@ namespace DorreTor.module
                         try
                         {
                             Myrq = (HttpWebRequest)HttpWebRequest.Create(item.original);
+                            current = item;
                             if (startLength > 0)
                             {
-                                // The body is appended as received, so this depends on the server
-                                // sending only the missing bytes.
+                                // A server that ignores the range answers with the whole body; the
+                                // partial file is then emptied before writing.
                                 Myrq.Headers["Range"] = "bytes=" + startLength + "-";
                             }
                             Myrq.BeginGetResponse(a =>
@@ -231,6 +238,11 @@ namespace DorreTor.module
                                 try
                                 {
                                     var response = (HttpWebResponse)Myrq.EndGetResponse(a);
+                                    if (startLength > 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                                    {
+                                        fs.SetLength(0);
+                                        fs.Seek(0, System.IO.SeekOrigin.Begin);
+                                    }
                                     long totalLength = response.ContentLength;
                                     long downloadLength = fs.Length;
 
@@ -308,7 +320,7 @@ namespace DorreTor.module
                                     if (t != null && b)
                                     {
                                         b = false;
-                                        DownImgFile(item);
+                                        DownImgFile(t);
                                     }
                                 }
 
@@ -328,7 +340,7 @@ namespace DorreTor.module
                             if (t != null)
                             {
                                 b = false;
-                                DownImgFile(item);
+                                DownImgFile(t);
                             }
                         }
                 }
