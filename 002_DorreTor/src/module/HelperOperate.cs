@@ -29,7 +29,7 @@ namespace DorreTor.module
 		{
 			UmengSDK.UmengAnalytics.onEvent("107", "上传skydrive");
 			BitmapImage bitmapImage = new BitmapImage();
-			bitmapImage.CreateOptions = BitmapCreateOptions.DelayCreation;
+			bitmapImage.CreateOptions = BitmapCreateOptions.None;
 			bitmapImage.UriSource = new Uri(App.Current.Get<ApiItem>("item").image.original);
 			bitmapImage.ImageOpened += delegate(object s1, RoutedEventArgs e1)
 			{
@@ -231,8 +231,8 @@ namespace DorreTor.module
 			try
 			{
 				BitmapImage bitmapImage = new BitmapImage();
+				bitmapImage.CreateOptions = BitmapCreateOptions.None;
 				bitmapImage.UriSource = new Uri(App.Current.Get<ApiItem>("item").image.big);
-				bitmapImage.CreateOptions = BitmapCreateOptions.DelayCreation;
 				bitmapImage.ImageOpened += delegate(object s1, RoutedEventArgs e1)
 				{
 					try
@@ -265,6 +265,12 @@ namespace DorreTor.module
 			WebClient webClient = new WebClient();
 			webClient.OpenReadCompleted += delegate(object s1, OpenReadCompletedEventArgs e1)
 			{
+				if (e1.Error != null || e1.Cancelled)
+				{
+					MyStatic.Cancel();
+					Common.ShowSaveMessage(false);
+					return;
+				}
 				MediaLibrary mediaLibrary = new MediaLibrary();
 				// The picture name is the URL's hash code as decimal text, so it can be negative.
 				mediaLibrary.SavePicture(item.image.big.GetHashCode().ToString(), e1.Result);
