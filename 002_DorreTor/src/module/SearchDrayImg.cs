@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using DorreTor.ctrls;
 using DorreTor.oauth;
+using Microsoft.Phone;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
 using System;
@@ -78,17 +79,15 @@ namespace DorreTor.module
                                             // Integer division truncates, e.g. 1000x1333 gives a
                                             // height of 533.
                                             int tmpHeight = info.height * 400 / info.width;
-                                            bitmap = new WriteableBitmap(400, tmpHeight);
                                             // Decodes from where ImageHelper.handle left the
                                             // stream; this relies on the stream being at a
                                             // position the decoder can read.
-                                            bitmap.SetSource(fileStream);
+                                            bitmap = PictureDecoder.DecodeJpeg(fileStream, 400, tmpHeight);
                                         }
                                         else if (info.height < info.width && info.height > 400)
                                         {
                                             int tmpWidth = info.width * 400 / info.height;
-                                            bitmap = new WriteableBitmap(tmpWidth, 400);
-                                            bitmap.SetSource(fileStream);
+                                            bitmap = PictureDecoder.DecodeJpeg(fileStream, tmpWidth, 400);
                                         }
                                         else
                                         {
