@@ -224,6 +224,21 @@ namespace DorreTor.oauth
                     }
                 }
             }
+            catch (WebException ex)
+            {
+                // An error status still carries a reply body, which is handed on like any other.
+                try
+                {
+                    if (ex.Response != null && BackJson != null)
+                    {
+                        using (StreamReader errorReader = new StreamReader(ex.Response.GetResponseStream()))
+                        {
+                            BackJson(errorReader.ReadToEnd());
+                        }
+                    }
+                }
+                catch { }
+            }
             catch { }
         }
 
