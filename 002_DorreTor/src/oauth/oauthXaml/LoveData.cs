@@ -78,7 +78,7 @@ namespace DorreTor.oauth.oauthXaml
                         }
                         // Set on the response thread before the queued UI update runs; a missing
                         // next link makes the URL empty, which ends paging.
-                        Data.Url = apilove.link.next;
+                        Data.Url = (apilove != null && apilove.link != null) ? apilove.link.next : null;
                     }
                 }
             });
