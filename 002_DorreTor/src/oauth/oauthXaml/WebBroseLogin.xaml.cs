@@ -73,7 +73,6 @@ namespace DorreTor.oauth.oauthXaml
         private void webBrowser_Navigating_1(object sender, NavigatingEventArgs e)
         {
             string uri = e.Uri.AbsoluteUri;
-            this.refashUr = uri;
             // Script URLs are cancelled so they don't replace the page or show the loading state.
             if (uri.Contains("javascript:"))//避免刷新脚本接口方法
             {
@@ -81,6 +80,7 @@ namespace DorreTor.oauth.oauthXaml
             }
             else
             {
+                this.refashUr = uri;
                 this.data.Vier = true;
                 ApplicationBar.IsVisible = false;
             }
@@ -164,9 +164,11 @@ namespace DorreTor.oauth.oauthXaml
             }
             else //刷新显示登录界面
             {
-                // Reloads the last URL seen in Navigating, which is a javascript: URL if that was
-                // the last one, even though it was cancelled.
-                this.webBrowser.Navigate(new Uri(this.refashUr));
+                // Reloads the last non-script URL seen in Navigating, if there is one.
+                if (this.refashUr != null)
+                {
+                    this.webBrowser.Navigate(new Uri(this.refashUr));
+                }
             }
         }
 
