@@ -20,6 +20,8 @@ namespace DorreTor.scroll
 
         private object LoadArrayLock = new object();
 
+        private bool isLoading;
+
         public StoryBoardBlend()
         {
             itemLoaded = new RoutedEventHandler(item_Loaded);
@@ -31,13 +33,16 @@ namespace DorreTor.scroll
             {
                 return;
             }
+            bool start;
             lock(LoadArrayLock)
             {
                 LoadItems.Add(loadAction);
+                start = !isLoading;
+                isLoading = true;
             }
-            // Only the push that finds the queue otherwise empty starts the chain. Later pushes
+            // Only the push that finds no chain running starts the chain. Later pushes
             // wait for the previous action's loaded callback.
-            if (LoadItems.Count <= 1)
+            if (start)
             {
                 PopLoadAction();
             }        
@@ -47,7 +52,16 @@ namespace DorreTor.scroll
         private void PopLoadAction()
         {
             // Raises LoadedComplete with a null sender and null args once the queue is empty.
-            if (LoadItems.Count <= 0)
+            bool done;
+            lock (LoadArrayLock)
+            {
+                done = LoadItems.Count <= 0;
+                if (done)
+                {
+                    isLoading = false;
+                }
+            }
+            if (done)
             {
                 if (LoadedComplete != null)
                 {
@@ -63,6 +77,7 @@ namespace DorreTor.scroll
                 {
                     if (LoadItems.Count <= 0)
                     {
+                        isLoading = false;
                         if (LoadedComplete != null)
                         {
                             LoadedComplete(null, null);
@@ -72,7 +87,7 @@ namespace DorreTor.scroll
                     UILoadAction item = LoadItems[0];                    
                     item(itemLoaded);
                     // The head is removed only after the action has been called. A push made while
-                    // it runs sees a count above one and does not start a second chain.
+                    // it runs finds the chain running and does not start a second chain.
                     LoadItems.RemoveAt(0);
                 }
             }));
