@@ -98,7 +98,7 @@ namespace prirelor
                 }
                 if (_Current != null)
                 {
-                    if(_Current.show_mode >0 && _Current.show_mode < Settings.GetValueOrDefault<int>("id_"+_Current.id, 0)){
+                    if(_Current.show_mode >0 && _Current.show_mode <= Settings.GetValueOrDefault<int>("id_"+_Current.id, 0)){
                         defaultImage();
                         return;
                     }
@@ -109,7 +109,7 @@ namespace prirelor
                             string statUrl = String.Format("uuid={0}", arg.uuid);
                             HttpEx.PostUrl(_Current.stat.view, statUrl); 
                         }
-                        Settings.AddOrUpdateValue<int>("id_" + _Current.id, _Current.id);
+                        Settings.AddOrUpdateValue<int>("id_" + _Current.id, Settings.GetValueOrDefault<int>("id_" + _Current.id, 0) + 1);
                         setClick();
                         if (_Listener != null )
                         {
