@@ -28,6 +28,7 @@ namespace prirelor
                 is_3g = false
             };
             bool b = true;
+            ManualResetEvent done = new ManualResetEvent(false);
             try
             {
                 DeviceNetworkInformation.ResolveHostNameAsync(new System.Net.DnsEndPoint("www.baidu.com", 80), new NameResolutionCallback((NameResolutionResult handle) =>
@@ -66,11 +67,12 @@ namespace prirelor
                         b = false;
                     }
                     catch { }
+                    finally { done.Set(); }
                 }),null);
                 int i = 100;
                 while (b && i-- > 0)
                 {
-                    Thread.SpinWait(100);
+                    done.WaitOne(100);
                 }
             }
             catch { }
