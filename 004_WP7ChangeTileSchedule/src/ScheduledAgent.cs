@@ -85,8 +85,9 @@ namespace WP7_ChangeTileSchedule
             // allowed".
             NetName netName = NetName.none;
             // Cleared only by the resolve callback after it classifies the interface; an exception
-            // inside the callback leaves it true, so the caller spins out the full wait.
+            // inside the callback leaves it true, so the caller waits out the full wait.
             bool isexec = true;
+            var resolved = new System.Threading.ManualResetEvent(false);
             DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("www.baidu.com", 80), (handle) =>
             {
                 try
@@ -128,16 +129,17 @@ namespace WP7_ChangeTileSchedule
                                 break;
                         }
                     isexec = false;
+                    resolved.Set();
                 }
                 catch { }
             }, null);
             int i = 100;
-            // Waits at most 100 rounds of SpinWait(100), a short bounded busy-wait; if the DNS
+            // Waits at most 100 rounds of WaitOne(100) milliseconds; if the DNS
             // callback has not run by then, the method returns NetName.none and a late callback
             // only writes a local that is no longer read.
             while (isexec && (i--) > 0)
             {
-                System.Threading.Thread.SpinWait(100);
+                resolved.WaitOne(100);
             }
             return netName;
         }
@@ -150,6 +152,8 @@ namespace WP7_ChangeTileSchedule
          	Logging.WriteLog(iso, DateTime.Now.ToString("MM-dd HH:mm:ss") + "> 开始后台任务。");
             try
             {
+                invokedAsTask = true;
+                System.Threading.Interlocked.Increment(ref pendingWork);
                 var networkType = NetworkInterface.NetworkInterfaceType;
                 UpdateLiveTile();
                 UpdateSecondTile();
@@ -159,6 +163,16 @@ namespace WP7_ChangeTileSchedule
             {
                 Logging.WriteLog(iso, DateTime.Now.ToString("MM-dd HH:mm:ss") + "> 磁贴更新失败，错误信息：" + e.Message);
             }
+            CompleteWork();
+        }
+
+        private int pendingWork;
+        private bool invokedAsTask;
+
+        private void CompleteWork()
+        {
+            if (System.Threading.Interlocked.Decrement(ref pendingWork) == 0 && invokedAsTask)
+                NotifyComplete();
         }
 
         /// <summary>
@@ -220,7 +234,9 @@ namespace WP7_ChangeTileSchedule
                         if ((switch3G == true && netName == NetName.g3) || (switch2G == true && netName == NetName.g2) || netName == NetName.wifi)
                         {
                             WebClient wc = new WebClient();
-                            wc.OpenReadAsync(new Uri(tileUrl, UriKind.Absolute));
+                            var tileUri = new Uri(tileUrl, UriKind.Absolute);
+                            System.Threading.Interlocked.Increment(ref pendingWork);
+                            wc.OpenReadAsync(tileUri);
                             // The handler is attached after OpenReadAsync starts; the completion
                             // is raised later through the event, so it is still received.
                             wc.OpenReadCompleted += (s1, e1) =>
@@ -267,6 +283,7 @@ namespace WP7_ChangeTileSchedule
                                 {
                                     Logging.WriteLog(iso, DateTime.Now.ToString("MM-dd HH:mm:ss") + "> 请求完网络处理磁贴数据时出错 错误信息：" + ex.Message);
                                 }
+                                CompleteWork();
                             };
                         }
                         else
@@ -354,10 +371,14 @@ namespace WP7_ChangeTileSchedule
                                 if (b != null && b.Length == 0)
                                     Logging.WriteLog(iso, DateTime.Now.ToString("MM-dd HH:mm:ss") + "> 二级磁贴更新失败。");
                             }
+                            CompleteWork();
                         };
                         // Posts to the same tileUrl as the main tile, but without filling its {0}
                         // placeholder.
-                        wc3.UploadStringAsync(new Uri(SettingHelper.GetValueOrDefault<string>("tileUrl", ""), UriKind.Absolute), sigParams(dic));
+                        var uploadUri = new Uri(SettingHelper.GetValueOrDefault<string>("tileUrl", ""), UriKind.Absolute);
+                        var uploadBody = sigParams(dic);
+                        System.Threading.Interlocked.Increment(ref pendingWork);
+                        wc3.UploadStringAsync(uploadUri, uploadBody);
 
                     }
                     else
@@ -383,8 +404,9 @@ namespace WP7_ChangeTileSchedule
                     WebClient wc = new WebClient();
                     wc.DownloadStringCompleted += (s1, e1) =>
                     {
-                        // Reading Result throws when the download failed; that exception is raised
-                        // inside the handler, outside the try around the method.
+                        // Reading Result would throw when the download failed, so a failed or
+                        // cancelled download ends the work here instead.
+                        if (e1.Error != null || e1.Cancelled) { CompleteWork(); return; }
                         var re = e1.Result;
                         if (re != null)
                         {
@@ -425,6 +447,7 @@ namespace WP7_ChangeTileSchedule
                                 }
 
                             }
+                            if (list == null) { CompleteWork(); return; }
                             foreach (var item in list)
                             {
                                 try
@@ -440,8 +463,14 @@ namespace WP7_ChangeTileSchedule
                             startGetLoadImages();
 
                         }
+                        else
+                        {
+                            CompleteWork();
+                        }
                     };
-                    wc.DownloadStringAsync(new Uri(loadUrl, UriKind.Absolute));
+                    var loadUri = new Uri(loadUrl, UriKind.Absolute);
+                    System.Threading.Interlocked.Increment(ref pendingWork);
+                    wc.DownloadStringAsync(loadUri);
                 }
             }
             catch { }
@@ -496,7 +525,11 @@ namespace WP7_ChangeTileSchedule
                         startGetLoadImages();
                     };
                 }
-                catch { }
+                catch { CompleteWork(); }
+            }
+            else
+            {
+                CompleteWork();
             }
         }
 
