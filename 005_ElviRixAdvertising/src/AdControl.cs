@@ -115,6 +115,20 @@ namespace ElviRix.Advertising
         public AdControl(string applicationId, string adUnitId, bool isAutoRefreshEnabled, AdType type)
             : base(applicationId, adUnitId, isAutoRefreshEnabled, type)
         {
+            this.DefaultStyleKey = typeof(AdControl);
+            this.Loaded += new RoutedEventHandler(AdControl_Loaded);
+            Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated += new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
+            Microsoft.Phone.Shell.PhoneApplicationService.Current.Activated += new EventHandler<Microsoft.Phone.Shell.ActivatedEventArgs>(Current_Activated);
+            if (!DesignerProperties.IsInDesignTool)
+            {
+                this.Unloaded += new RoutedEventHandler(AdControl_Unloaded);
+                this.LayoutUpdated += new EventHandler(AdControl_LayoutUpdated);
+                this.SizeChanged += new SizeChangedEventHandler(AdControl_SizeChanged);
+
+                PropertyMonitor monitor = new PropertyMonitor(this);
+                monitor.OpacityChanged += new PropertyChangedEventHandler<PropertyChangedEventArgs<double>>(_Monitor_OpacityChanged);
+                monitor.VisibilityChanged += new PropertyChangedEventHandler<PropertyChangedEventArgs<Visibility>>(_Monitor_VisibilityChanged);
+            }
         }
         #endregion
 
@@ -322,6 +336,13 @@ namespace ElviRix.Advertising
 
                 _adControlInitialized = true;
 
+                Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated -= new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
+                Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated += new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
+                Microsoft.Phone.Shell.PhoneApplicationService.Current.Activated -= new EventHandler<Microsoft.Phone.Shell.ActivatedEventArgs>(Current_Activated);
+                Microsoft.Phone.Shell.PhoneApplicationService.Current.Activated += new EventHandler<Microsoft.Phone.Shell.ActivatedEventArgs>(Current_Activated);
+                AttachBrowserHandlers(_browser);
+                AttachBrowserHandlers(_browserSecond);
+
 
                 if (_adsManager == null)
                 {
@@ -354,6 +375,16 @@ namespace ElviRix.Advertising
 
 
             }
+        }
+
+        private void AttachBrowserHandlers(WebBrowser browser)
+        {
+            if (browser == null)
+                return;
+            browser.LoadCompleted -= new LoadCompletedEventHandler(_Browser_LoadCompleted);
+            browser.LoadCompleted += new LoadCompletedEventHandler(_Browser_LoadCompleted);
+            browser.NavigationFailed -= new NavigationFailedEventHandler(_Browser_NavigationFailed);
+            browser.NavigationFailed += new NavigationFailedEventHandler(_Browser_NavigationFailed);
         }
 
         private void InitializeAdSize()
@@ -512,6 +543,9 @@ namespace ElviRix.Advertising
 
             _appIsActive = false;
             _adControlInitialized = false;
+
+            Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated -= new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
+            Microsoft.Phone.Shell.PhoneApplicationService.Current.Activated -= new EventHandler<Microsoft.Phone.Shell.ActivatedEventArgs>(Current_Activated);
 
 
             if (_adsManager == null)
@@ -918,16 +952,25 @@ namespace ElviRix.Advertising
 
                                 WebBrowser back = GetBackBrowser();
                                 if (back == null)
+                                {
+                                    StartTimer();
                                     return;
+                                }
 
                                 WebBrowser fore = GetForeBrowser();
                                 // An ad that is already on screen is not loaded again, so no
                                 // refresh event, view report or slide happens for it.
                                 if (fore != null && (fore.Source == item.LocalUri))
+                                {
+                                    StartTimer();
                                     return;
+                                }
 
                                 if (item.LocalUri == null)
+                                {
+                                    StartTimer();
                                     return;
+                                }
 
                                 RaiseAdRefreshed(this);
                                 // This flag stays set until the swap finishes or navigation fails.
@@ -942,6 +985,7 @@ namespace ElviRix.Advertising
                             else
                             {
                                 AutoCollapse();
+                                StartTimer();
                             }
                         });
 
