@@ -276,13 +276,12 @@ namespace ElviRix.Advertising
 
         private static void OnAdUnitIdPropertyChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            string oldValue = e.OldValue as string;
+            string newValue = e.NewValue as string;
 
             if (DesignerProperties.IsInDesignTool) return;
 
-            // Throws whenever the previous value was non-empty, so AdUnitId can be set only once
-            // per control; changing it after that throws even for a valid new id.
-            if (!string.IsNullOrWhiteSpace(oldValue))
+            // Null or whitespace ids throw; any other new id is accepted.
+            if (string.IsNullOrWhiteSpace(newValue))
             {
                 throw new ArgumentException("AdUnitId must not be null or empty.");
             }           
