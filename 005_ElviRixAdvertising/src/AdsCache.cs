@@ -336,8 +336,8 @@ namespace ElviRix.Advertising
         }
 
         /// <summary>
-        /// Clears files and one level of subfolders before deleting the folder, since the store
-        /// only deletes empty directories; folders nested deeper are not emptied.
+        /// Clears files and subfolders at every depth before deleting the folder, since the store
+        /// only deletes empty directories.
         /// </summary>
         private void DeleteFolder(IsolatedStorageFile store, string folder)
         {
@@ -358,6 +358,10 @@ namespace ElviRix.Advertising
                     if (store.DirectoryExists(folder + "/" + sub))
                     {
                         //Delete all subfolders
+                        foreach (var nested in store.GetDirectoryNames(Path.Combine(folder + "/" + sub, "*.*")))
+                        {
+                            DeleteFolder(store, folder + "/" + sub + "/" + nested);
+                        }
                         var subFolderFiles = store.GetFileNames(Path.Combine(folder + "/" + sub, "*.*"));
                         foreach (var file in subFolderFiles)
                         {
