@@ -471,7 +471,7 @@ namespace ElviRix.Advertising
                                     // alone.
                                     if (!isPreload)
                                     {
-                                        _currentCacheIndex = cache.IndexOf(cacheItem);
+                                        _currentCacheIndex = cache.OrderedUnitAdsList.IndexOf(cacheItem.AdId);
                                         cache.AdOffset.Offset = _currentCacheIndex;
                                         GetPreloadAdCore();
                                     }
@@ -588,7 +588,7 @@ namespace ElviRix.Advertising
             var item = cache.FirstOrDefault(a => a.Type == ad.Type && a.Uri == ad.ContentUri);
             if (item != null)
             {
-                _currentCacheIndex = cache.IndexOf(item);
+                _currentCacheIndex = cache.OrderedUnitAdsList.IndexOf(item.AdId);
                 // A cache hit also becomes the last shown position.
                 cache.AdOffset.Offset = _currentCacheIndex;//记录最后选取计数的位置
             }
