@@ -129,7 +129,7 @@ namespace ElviRix.Advertising.Service
             var advertisingId = string.Empty;
             // Looked up by reflection; where the type is not available, an empty advertising id is
             // sent.
-            Type advertisingManager = Type.GetType("Windows.System.UserProfile.AdvertisingManager");
+            Type advertisingManager = Type.GetType("Windows.System.UserProfile.AdvertisingManager, Windows, ContentType=WindowsRuntime");
             if (advertisingManager != null)
             {
                 var advertisingIdProperty=advertisingManager.GetProperty("AdvertisingId");
@@ -224,7 +224,7 @@ namespace ElviRix.Advertising.Service
             transport.Parameters.Add("IsAnonymous", isAnonymous.ToString());
             transport.Parameters.Add("DeviceId", XLiveDeviceManager.GetDeviceUniqueId());
             var advertisingId = string.Empty;
-            Type advertisingManager = Type.GetType("Windows.System.UserProfile.AdvertisingManager");
+            Type advertisingManager = Type.GetType("Windows.System.UserProfile.AdvertisingManager, Windows, ContentType=WindowsRuntime");
             if (advertisingManager != null)
             {
                 var advertisingIdProperty=advertisingManager.GetProperty("AdvertisingId");
