@@ -1,5 +1,6 @@
 using Microsoft.Phone.Controls;
 using System;
+using System.Globalization;
 using System.Windows;
 
 namespace ElviRix.Advertising
@@ -30,7 +31,7 @@ namespace ElviRix.Advertising
             string platformVersion;
             platformVersion = ManifestCapabilities.AppPlatformVersion;
             double v;
-            if (double.TryParse(platformVersion, out v))
+            if (double.TryParse(platformVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             {
                 return v <= 7.1;
             }
