@@ -82,7 +82,7 @@ namespace DorreTor
 
                             if (this.data.follow != null) {
 
-                                if (this.data.follow.user != null) {
+                                if (this.data.follow.user != null && this.data.follow.user.data != null) {
                                     // An empty followed-user list swaps the footer for a notice.
                                     // Between 1 and 4 users the footer is simply removed; with 5
                                     // or more it stays.
@@ -94,7 +94,7 @@ namespace DorreTor
                                     }
                                 }
 
-                                if (this.data.follow.tag != null) {
+                                if (this.data.follow.tag != null && this.data.follow.tag.data != null) {
                                     // Same rule for followed tags, with a limit of 3: none shows a
                                     // notice, 1 or 2 removes the footer, 3 or more keeps it.
                                     if (this.data.follow.tag.data.Count == 0) {
@@ -162,7 +162,9 @@ namespace DorreTor
                 Dispatcher.BeginInvoke(() => {
                     ApiList list = JsonTryParse.Parse<ApiList>(response);
                     ApiItem item = ((RadVirtualizingDataControlItem)e.Item).AssociatedDataItem.Value as ApiItem;
-                    Common.NaviSilderViewPage(list.data, list.data[this.data.upload.data.IndexOf(item)], list.link.next);
+                    try {
+                        Common.NaviSilderViewPage(list.data, list.data[this.data.upload.data.IndexOf(item)], list.link.next);
+                    } catch { }
                   
                 });
             });
