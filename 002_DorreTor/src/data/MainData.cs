@@ -82,9 +82,8 @@ namespace DorreTor.data
                                 if (response != null)
                                 {
                                     ApiList list = JsonTryParse.Parse<ApiList>(response);
-                                    // Busy is cleared only inside this branch. A null response, a
-                                    // failed parse or an empty page leaves Busy set, and every
-                                    // later load stays blocked.
+                                    // Busy stays set only after an empty page; a null response or a
+                                    // failed parse clears it.
                                     if (((list != null) && (list.data != null)) && (list.data.Count > 0))
                                     {
                                         foreach (ApiItem item in list.data)
@@ -100,6 +99,14 @@ namespace DorreTor.data
                                         }
                                         this.Busy = false;
                                     }
+                                    else if (list == null)
+                                    {
+                                        this.Busy = false;
+                                    }
+                                }
+                                else
+                                {
+                                    this.Busy = false;
                                 }
                             });
                         };
