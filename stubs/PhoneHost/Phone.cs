@@ -557,6 +557,7 @@ namespace DorreTor.Stubs.PhoneHost
             if (task == null) { Say("agent: no scheduled task registered"); return; }
             var instance = (ScheduledTaskAgent)Activator.CreateInstance(asm.GetType(agent.Attribute("Type").Value));
             Say("agent: " + task.Name);
+            BackgroundAgent.Done = (done, completed) => Say(completed ? "agent: complete" : "agent: aborted");
             instance.Invoke(task);
         }
 

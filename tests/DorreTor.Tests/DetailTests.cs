@@ -69,6 +69,20 @@ namespace DorreTor.Tests
         }
 
         [Fact]
+        public void A_slideshow_started_on_the_last_picture_and_stopped_at_once_returns_to_it()
+        {
+            var phone = Phone.Start();
+            phone.Run("pivot pivot 1", "item lbBrowsers 0", "pivot pivot1 5", "item luckList " + (AppServer.PageSize - 1));
+            var slide = (RadSlideView)phone.Find("slideView");
+            var last = slide.SelectedItem;
+            phone.Run("appbar Slideshow");
+            ((Slider)phone.Find("slid")).Value = 10;
+            phone.Run("tap btnStart", "back");
+            Assert.DoesNotContain("error:", Phone.Output.ToString());
+            Assert.Same(last, slide.SelectedItem);
+        }
+
+        [Fact]
         public void Downloading_without_VIP_saves_the_original_counts_it_and_asks_before_saving_it_again()
         {
             var phone = Phone.Start();
@@ -130,6 +144,9 @@ namespace DorreTor.Tests
             Assert.Equal("No. " + item.number, Text(phone, "txtNumber"));
             Assert.Contains("Favorite:" + item.counts.loved, Texts(phone, "loves"));
             Assert.Equal(pic.Tags.Select(t => Phone.Store.TagById(t).Name), Texts(phone, "lbTagsDetial"));
+            phone.Run("pivot pivot 1", "pivot pivot 0", "pivot pivot 1");
+            Assert.Equal(Texts(phone, "lbTags").Distinct(), Texts(phone, "lbTags"));
+            phone.Run("pivot pivot 0");
 
             phone.Run("appbar Add tag", "text txtTag   ", "appbar Add tag");
                         Assert.Equal("标签不能为空", Phone.LastMessage());

@@ -75,7 +75,7 @@ namespace DorreTor.Tests
             {
                 phone.Run("appbar Download", "flick slideView -500 0", "appbar Download", "back", "pivot pivot 5", "item etcList 1");
                 Assert.Equal(2, Texts(phone, "radBack").Length);
-                phone.Run("item radBack 1", "item radBack 1 删除");
+                phone.Run("item radBack 0", "item radBack 1 删除");
                 Assert.Equal(new[] { item.number + ".jpg" }, Texts(phone, "radBack"));
                 phone.Run("appbar Pause all");
                 Phone.Until(() => App.Current.backs[0].isPause);
@@ -142,6 +142,8 @@ namespace DorreTor.Tests
                 SettingHelper.AddOrUpdateValue("LevelTime", DateTime.MinValue);   // the pinned tiles' 45 minutes have passed
                 phone.Run("agent");
                 Phone.Until(() => ((StandardTileData)tile.Data).BackContent == "新壁纸" && Iso.GetFileNames("welcome/*").Length == 3);
+                Phone.Until(() => Phone.Output.ToString().Contains("agent: complete"));
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(Phone.Output.ToString(), "agent: complete"));
                 Assert.Equal("新壁纸", ((StandardTileData)ShellTile.ActiveTiles.First().Data).BackContent);
                 Assert.Contains("二级磁贴更新成功", Log());
             }

@@ -40,10 +40,17 @@ namespace DorreTor.Tests
             Assert.Equal("该专辑下有图片，不能删除！", Account.LastPopup());
             phone.Run("item radList 0");
             Assert.Equal(pic.Id, Account.Items<ImgState.ISte>(phone, "sliderView").Single().group_id);
+            Phone.Online = false;
+            try { phone.Run("appbar 下载", "wait 500"); }
+            finally { Phone.Online = true; }
+            Assert.DoesNotContain("error:", Phone.Output.ToString());
             phone.Run("back", "appbar 选择", "item radList 0", "appbar 删除");
             Phone.Until(() => Phone.Store.Pic(pic.Id) == null);
             Assert.Empty(Account.Items<ImgState.ISte>(phone, "radList"));
             Assert.Contains(album, Phone.Store.Albums);
+            Assert.Equal("添加图片", ((Microsoft.Phone.Shell.ApplicationBarIconButton)phone.Page.ApplicationBar.Buttons[0]).Text);
+            phone.Run("appbar 选择", "back", "back");
+            Assert.IsType<UploadImg>(phone.Page);
             phone.Quit();
         }
 
@@ -68,6 +75,23 @@ namespace DorreTor.Tests
             // 60 * 255 / 600, and its last the photo's last.
             Assert.InRange(sent.Pixels[400 * 480] >> 16 & 0xFF, 25 - 6, 25 + 6);
             Assert.InRange(sent.Pixels[400 * 480 + 479] >> 16 & 0xFF, 254 - 6, 255);
+            phone.Quit();
+        }
+
+        [Fact]
+        public void A_corner_handle_resizes_the_frame_and_a_square_photo_gets_a_frame_inside_it()
+        {
+            var u = Account.NewUser();
+            Phone.Store.CreateAlbum(u, "方图", false);
+            var phone = Account.SignedIn(u);
+            phone.Run("item browseList 7", "item cateList 0 上传", "choose " + Account.Photo(600, 900, 4));
+            var right = (Rectangle)phone.Find("RightBack");
+            // The bottom-right handle of the 432x720 frame sits at 408,696.
+            phone.Run("drag CroppedImage 415 700 48 0");
+            Assert.Equal(0.0, right.Width);
+            phone.Run("back", "item cateList 0 上传", "choose " + Account.Photo(900, 900, 5));
+            // 900x900 shows as 480x480; the 480:800 frame is 288x480 at the left.
+            Assert.Equal((0.0, 192.0), (((Rectangle)phone.Find("LeftBack")).Width, ((Rectangle)phone.Find("RightBack")).Width));
             phone.Quit();
         }
 
