@@ -12,7 +12,7 @@ using Host = DorreTor.Stubs.PhoneHost.Phone;
 
 namespace DorreTor.Tests
 {
-    /// <summary>Home, categories, discovery, topics and image-text stories (issue 4).</summary>
+    /// <summary>Home, categories, discovery, topics and image-text stories.</summary>
     public class BrowseTests
     {
         internal static List<T> Items<T>(Host phone, string list) => ((ItemsControl)phone.Find(list)).CurrentItems().Cast<T>().ToList();

@@ -9,7 +9,7 @@ using static DorreTor.Tests.BrowseTests;
 
 namespace DorreTor.Tests
 {
-    /// <summary>Search by tag, keyword, number and image (issue 5).</summary>
+    /// <summary>Search by tag, keyword, number and image.</summary>
     public class SearchTests
     {
         [Fact]
