@@ -157,7 +157,7 @@ namespace DorreTor
 
                         // Only JPEG is accepted. Smaller pictures are refused. Exactly 480x800
                         // goes straight to upload; anything larger goes to cropping first.
-                        if (info.format != ImageType.Jepg)
+                        if (info.format != ImageType.Jpeg)
                         {
                             Common.ShowMsg("您当前上传的图片不是JPG格式的");
                             return;

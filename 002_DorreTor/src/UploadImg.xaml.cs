@@ -188,7 +188,7 @@ namespace DorreTor
                         }
                     }
 
-                    if (info.format != ImageType.Jepg)
+                    if (info.format != ImageType.Jpeg)
                     {
                         Common.ShowMsg("您当前上传的图片不是JPG格式的");
                         return;

@@ -3,7 +3,7 @@ namespace prirelor
     public enum ImageType
     {
         Unknown = 0,
-        Jepg = 1,
+        Jpeg = 1,
         Png = 2,
         Webp = 3,
         Webpx = 4

@@ -39,7 +39,7 @@ namespace DorreTor.module
                 // SOF0..SOF15 hold the frame size; C4, C8 and CC are other segments.
                 if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
                 {
-                    info.format = ImageType.Jepg;
+                    info.format = ImageType.Jpeg;
                     info.bits = reader.ReadByte();
                     info.height = BigEndian(reader.ReadBytes(2));
                     info.width = BigEndian(reader.ReadBytes(2));

@@ -10,7 +10,7 @@ namespace DorreTor.module
     public enum ImageType
     {
         Unknown,
-        Jepg,
+        Jpeg,
         Png,
         Webp
     }
