@@ -313,18 +313,18 @@ namespace DorreTor
                     this.minHeight = renderSize.Width / num;
                 }
             }
-            double torp = this.offset.X;
-            double leftp = this.offset.Y;
-            this.PinTL.RealLeft = torp;
-            this.PinTL.RealTop = leftp;
-            this.PinBL.RealLeft = torp;
+            double frameLeft = this.offset.X;
+            double frameTop = this.offset.Y;
+            this.PinTL.RealLeft = frameLeft;
+            this.PinTL.RealTop = frameTop;
+            this.PinBL.RealLeft = frameLeft;
             // The bottom and right pins sit 24 pixels inside the frame edge, since each pin's
             // position is its top-left.
-            this.PinBL.RealTop = leftp + this.minHeight - 24.0;
-            this.PinTR.RealLeft = torp + this.minWidth - 24.0;
-            this.PinTR.RealTop = leftp;
-            this.PinBR.RealLeft = torp + this.minWidth - 24.0;
-            this.PinBR.RealTop = leftp + this.minHeight - 24.0;
+            this.PinBL.RealTop = frameTop + this.minHeight - 24.0;
+            this.PinTR.RealLeft = frameLeft + this.minWidth - 24.0;
+            this.PinTR.RealTop = frameTop;
+            this.PinBR.RealLeft = frameLeft + this.minWidth - 24.0;
+            this.PinBR.RealTop = frameTop + this.minHeight - 24.0;
             // Draws the shading and computes startX/realWidth for the initial frame before any
             // touch.
             this.Image_MouseMove(null, null);
