@@ -177,8 +177,8 @@ namespace DorreTor
                         is_vip = SettingHelper.GetValueOrDefault<int>("Is_Vip", 0),
                         screen_height = 800,
                         screen_width = 480,
-                        version = "3.6.3",
-                        versionCode = 39,
+                        version = App.version,
+                        versionCode = App.versionCode,
                         folder = "WelFolder",
                         model = Uri.EscapeDataString(DeviceStatus.DeviceName),
                         width = App.Current.Host.Content.ActualWidth,
@@ -385,16 +385,16 @@ namespace DorreTor
                     {
                         url += "?";
                     }
-                    url += "version=3.6.3";
-                    url += "&version_code=" + 39;
-                    url += "&client_id=1003";
-                    url += "&platform=" + Uri.EscapeDataString("wp");
+                    url += "version=" + App.version;
+                    url += "&version_code=" + App.versionCode;
+                    url += "&client_id=" + App.clientId;
+                    url += "&platform=" + Uri.EscapeDataString(App.platform);
                     url += "&uuid=" + Common.GetUUID();
                     url += "&channel=" + Common.GetChannel();
                     url += "&brand=" + Uri.EscapeDataString(DeviceStatus.DeviceManufacturer);
                     url += "&model=" + Uri.EscapeDataString(DeviceStatus.DeviceName);
                     url += "&manufacturer=" + Uri.EscapeDataString(DeviceStatus.DeviceManufacturer);
-                    url += "&os=" + Uri.EscapeDataString("wp7");
+                    url += "&os=" + Uri.EscapeDataString(App.os);
                     url += "&os_version=" + Uri.EscapeDataString(Environment.OSVersion.ToString());
                     url += "&screen_width=" + width;
                     url += "&screen_height=" + height;
@@ -561,7 +561,7 @@ namespace DorreTor
             url += "model_id=" + App.Current.ApiInit.model_id;
             url += "&width=" + width;
             url += "&height=" + height;
-            url += "&client_id=1003";
+            url += "&client_id=" + App.clientId;
             url += "&channel_id=" + channel;
             url += "&uuid=" + uuid;
             url += "&language=" + AppResource.Culture.Name;
@@ -569,7 +569,7 @@ namespace DorreTor
             url += "&bizhi_height=" + App.Current.ApiInit.bizhi_height;
             url += "&screen_width=" + App.Current.ApiInit.bizhi_width;
             url += "&screen_height=" + App.Current.ApiInit.bizhi_height;
-            url += "&version_code=" + 39;
+            url += "&version_code=" + App.versionCode;
             return url;
         }
 

@@ -37,7 +37,7 @@ namespace DorreTor
                 var mem_limit = (DeviceStatus.DeviceTotalMemory / 1024 / 1024) + "MB";
                 txtMem.Text = lang.AppResource.MemoryType + ": " + mem_current + mem_top + mem_all + mem_limit;
 
-                version.Text = "3.6.3";
+                version.Text = App.version;
             }
         }
 

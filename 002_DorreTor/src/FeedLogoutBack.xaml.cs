@@ -52,8 +52,8 @@ namespace DorreTor
                     IDictionary<string, string> postDic = new Dictionary<string, string>();
                     postDic.Add("uuid", Common.GetUUID());
                     // Version and client id are fixed values sent with every feedback.
-                    postDic.Add("version", "3.6.3");
-                    postDic.Add("client_id", "1003");
+                    postDic.Add("version", App.version);
+                    postDic.Add("client_id", App.clientId);
                     postDic.Add("content", txContent.Text.Trim());
                     postDic.Add("contact", txContact.Text.Trim());
                     if (System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())

@@ -47,9 +47,9 @@ namespace DorreTor
                             // The base address ends in "?" so the parameters can be appended
                             // directly.
                             string lai = this.baseUrl;
-                            lai += "version=3.6.3";
-                            lai += "&version_code=" + 39;
-                            lai += "&client_id=1003";
+                            lai += "version=" + App.version;
+                            lai += "&version_code=" + App.versionCode;
+                            lai += "&client_id=" + App.clientId;
                             irUrl = lai;
                             this.web1.Source = new Uri(lai);
                         }

@@ -519,7 +519,7 @@ namespace DorreTor
 
                                 // A prompt appears only when the server's version_code is above
                                 // 39.
-                                if (version != null && version.version_code > 39)
+                                if (version != null && version.version_code > App.versionCode)
                                 {
                                     this.Dispatcher.BeginInvoke(() =>
                                     {

@@ -215,16 +215,16 @@ namespace DorreTor.module
                 {
                     url += "?";
                 }
-                url += "version=3.6.3";
-                url += "&version_code=" + 39;
-                url += "&client_id=1003";
-                url += "&platform=" + System.Uri.EscapeDataString("wp");
+                url += "version=" + App.version;
+                url += "&version_code=" + App.versionCode;
+                url += "&client_id=" + App.clientId;
+                url += "&platform=" + System.Uri.EscapeDataString(App.platform);
                 url += "&uuid=" + GetUUID();
                 url += "&channel=" + GetChannel();
                 url += "&brand=" + System.Uri.EscapeDataString(DeviceStatus.DeviceManufacturer);
                 url += "&model=" + System.Uri.EscapeDataString(DeviceStatus.DeviceName);
                 url += "&manufacturer=" + System.Uri.EscapeDataString(DeviceStatus.DeviceManufacturer);
-                url += "&os=wp7";
+                url += "&os=" + App.os;
                 url += "&os_version=" + Environment.OSVersion.Version;
                 url += "&os_apilevel=0";
                 var size = GetDisplaySize();

@@ -50,7 +50,7 @@ namespace DorreTor.module
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 
                 request.Headers[HttpRequestHeader.AcceptEncoding] = "gzip";
-                request.Headers[HttpRequestHeader.UserAgent] = string.Format("DorreTorHD/{0}/{1}/480*800", "1003", "3.6.3");
+                request.Headers[HttpRequestHeader.UserAgent] = string.Format("DorreTorHD/{0}/{1}/480*800", App.clientId, App.version);
                 if (App.Current.Cookie != null)
                 {
                     // A new container is made per request, holding only the session cookie.
@@ -86,7 +86,7 @@ namespace DorreTor.module
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 
                 request.Headers[HttpRequestHeader.AcceptEncoding] = "gzip";
-                request.Headers[HttpRequestHeader.UserAgent] = string.Format("DorreTorHD/{0}/{1}/480*800", "1003", "3.6.3");
+                request.Headers[HttpRequestHeader.UserAgent] = string.Format("DorreTorHD/{0}/{1}/480*800", App.clientId, App.version);
                 if (App.Current.Cookie != null)
                 {
                     request.CookieContainer = new CookieContainer();

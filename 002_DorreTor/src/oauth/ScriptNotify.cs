@@ -25,8 +25,8 @@ namespace DorreTor.oauth
             }
             public WebInfo()
             {
-                this.client_id = "1003";
-                this.version_code = 39;
+                this.client_id = App.clientId;
+                this.version_code = App.versionCode;
                 this.channel_id = "20001";
                 this.screen = new Screen
                 {
@@ -63,7 +63,7 @@ namespace DorreTor.oauth
 
         public void get_version(string[] args)
         {
-            InvokeScript(args[0], 39.ToString());
+            InvokeScript(args[0], App.versionCode.ToString());
         }
 
         public void login_succeeded(string[] args)
