@@ -244,8 +244,8 @@ namespace DorreTor
             // Within three items of the end of the loaded list, the next page is requested; with
             // 20 items loaded, reaching index 17 triggers it. A negative index (item not in the
             // list) also meets this test only when the list has two items or fewer.
-            int sddii = Data.list.IndexOf(item);
-            if (sddii >= Data.list.Count - 3)
+            int itemIndex = Data.list.IndexOf(item);
+            if (itemIndex >= Data.list.Count - 3)
             {
                 RequestNextData();
             }
@@ -578,8 +578,8 @@ namespace DorreTor
             library = new MediaLibrary();
             // A picture with the same name in the phone library triggers a prompt that shows its
             // thumbnail before saving again.
-            var isha = library.SavedPictures.FirstOrDefault(a => a.Name == name);
-            if (isha != null)
+            var savedPicture = library.SavedPictures.FirstOrDefault(a => a.Name == name);
+            if (savedPicture != null)
             {
                 try
                 {
@@ -613,7 +613,7 @@ namespace DorreTor
                         }
                     };
                     BitmapImage bb = new BitmapImage();
-                    bb.SetSource(isha.GetThumbnail());
+                    bb.SetSource(savedPicture.GetThumbnail());
                     ShowHasImg sh = new ShowHasImg();
                     sh.img.Source = bb;
                     msg.Content = sh;

@@ -129,7 +129,7 @@ namespace DorreTor
                                         list.Add(item);
                                     }
                                 }
-                                Scrvoid();
+                                ScrollToEnd();
                             }
 
                         });
@@ -156,14 +156,14 @@ namespace DorreTor
                 post.PostUrl(baseUrl, postDic);
             }
           
-            Scrvoid();
+            ScrollToEnd();
             txtInput.Text = "";
             lbChat.Focus();
         }
         /// <summary>
         /// 滚动到底部
         /// </summary>
-        private void Scrvoid()
+        private void ScrollToEnd()
         {
             this.Dispatcher.BeginInvoke(() =>
                 {

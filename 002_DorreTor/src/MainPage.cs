@@ -103,9 +103,9 @@ namespace DorreTor
                     goLogin.Click += this.ApplicationBarMenuItem_Click;
                     this.ApplicationBar.MenuItems.Add(goLogin);
 
-                    var goRe = new ApplicationBarMenuItem(AppResource.MainEtcRegist);
-                    goRe.Click += this.ApplicationBarMenuItem_Click;
-                    this.ApplicationBar.MenuItems.Add(goRe);
+                    var registerItem = new ApplicationBarMenuItem(AppResource.MainEtcRegist);
+                    registerItem.Click += this.ApplicationBarMenuItem_Click;
+                    this.ApplicationBar.MenuItems.Add(registerItem);
 
 
                     var Set = new ApplicationBarMenuItem(AppResource.MainEtcSettings);

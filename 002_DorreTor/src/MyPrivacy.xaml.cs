@@ -209,8 +209,8 @@ namespace DorreTor
             {
                 IDictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("album_id", item.album_id);
-                HttpPost hmp = new HttpPost();
-                hmp.BackJson += (backJson) =>
+                HttpPost removePost = new HttpPost();
+                removePost.BackJson += (backJson) =>
                     {
                         var r = JsonTryParse.Parse<ApiResult>(backJson);
                         if (r != null)
@@ -225,7 +225,7 @@ namespace DorreTor
                             Common.ShowMsg(r.info);
                         }
                     };
-                hmp.PostUrl(App.Current.ApiRoot.user.cloud.album.remove, dic);
+                removePost.PostUrl(App.Current.ApiRoot.user.cloud.album.remove, dic);
             }
             else
             {

@@ -54,11 +54,11 @@ namespace DorreTor
                 post.PostUrl(Data.sendUrl, para);
             }
             // Scroll is queued on the dispatcher so it runs after the new item has been laid out.
-            Scrvoid();
+            ScrollToEnd();
             txtInput.Text = "";
             this.Focus();
         }
-        void Scrvoid()
+        void ScrollToEnd()
         {
             this.Dispatcher.BeginInvoke(() =>
             {

@@ -75,7 +75,7 @@ namespace DorreTor
                             return;
                         }
                         //ad
-                        ElviRix.Advertising.AdControl a1 = new ElviRix.Advertising.AdControl()
+                        ElviRix.Advertising.AdControl adControl = new ElviRix.Advertising.AdControl()
                         {
                             IsBackgroundTransparent = true,
                             IsCloseIconEnabled = true,
@@ -86,8 +86,8 @@ namespace DorreTor
                         };
                         // Row 2 of LayoutRoot is the Auto row below the content, which keeps the
                         // ad at the bottom.
-                        Grid.SetRow(a1, 2);
-                        LayoutRoot.Children.Add(a1);
+                        Grid.SetRow(adControl, 2);
+                        LayoutRoot.Children.Add(adControl);
                     }
                     break;
             }
@@ -167,8 +167,8 @@ namespace DorreTor
         //appbar
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
         {
-            ApplicationBarIconButton bnt = sender as ApplicationBarIconButton;
-            if (bnt.Text == AppResource.BarReflash)
+            ApplicationBarIconButton button = sender as ApplicationBarIconButton;
+            if (button.Text == AppResource.BarReflash)
             {
                 if (App.Current.ApiRoot == null || App.Current.ApiRoot.tag == null)
                     return;
@@ -179,7 +179,7 @@ namespace DorreTor
                 this.data.TagData.Clear();
                 this.data.RequestTags(App.Current.ApiRoot.tag.cloud, true);
             }
-            else if (bnt.Text == AppResource.BarIdSearch)
+            else if (button.Text == AppResource.BarIdSearch)
             {
                 //展示界面
                 popup = new Popup();

@@ -72,9 +72,9 @@ namespace DorreTor
                     if (a != null)
                     {
                         int index = this.data.irList.IndexOf(a);
-                        var a2 = irList.GetContainerFromIndex(index) as RadDataBoundListBoxItem;
+                        var container = irList.GetContainerFromIndex(index) as RadDataBoundListBoxItem;
 
-                        var img = Common.FindFirstElementInVisualTree<Image>(a2);
+                        var img = Common.FindFirstElementInVisualTree<Image>(container);
                         // Sets an empty bitmap and then null, to make the image drop its current
                         // bitmap.
                         var bi = new BitmapImage();

@@ -102,9 +102,9 @@ namespace DorreTor
 					{
 						App.Current.Put("Process", this.data);
 						UploadFaceImg faceImg = new UploadFaceImg();
-						faceImg.BackJson += new PostBackJson((jon) =>
+						faceImg.BackJson += new PostBackJson((backJson) =>
 						{
-							var sta = JsonTryParse.Parse<ApiResult>(jon);
+							var sta = JsonTryParse.Parse<ApiResult>(backJson);
 							Dispatcher.BeginInvoke(() =>
 							{
 								if (sta != null && sta.state == 0)

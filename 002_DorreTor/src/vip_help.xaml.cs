@@ -37,7 +37,7 @@ namespace DorreTor
 
     public class VipHelpData
     {
-        public IList<Dill> HelpList { get; set; }
+        public IList<HelpImage> HelpList { get; set; }
 
         /// <summary>
         /// Four help pictures in order; only the last has opti 1 and tag 4, matching the button
@@ -45,16 +45,16 @@ namespace DorreTor
         /// </summary>
         public VipHelpData()
         {
-            HelpList = new ObservableCollection<Dill>();
+            HelpList = new ObservableCollection<HelpImage>();
 
-            HelpList.Add(new Dill { url = "/vip/imgs/1.jpg", opti = 0,tag=1 });
-            HelpList.Add(new Dill { url = "/vip/imgs/2.jpg", opti = 0, tag = 2 });
-            HelpList.Add(new Dill { url = "/vip/imgs/3.jpg", opti = 0, tag = 3 });
-            HelpList.Add(new Dill { url = "/vip/imgs/4.jpg", opti = 1, tag = 4 });
+            HelpList.Add(new HelpImage { url = "/vip/imgs/1.jpg", opti = 0,tag=1 });
+            HelpList.Add(new HelpImage { url = "/vip/imgs/2.jpg", opti = 0, tag = 2 });
+            HelpList.Add(new HelpImage { url = "/vip/imgs/3.jpg", opti = 0, tag = 3 });
+            HelpList.Add(new HelpImage { url = "/vip/imgs/4.jpg", opti = 1, tag = 4 });
         }
     }
 
-    public class Dill
+    public class HelpImage
     {
         public string url { get; set; }
 

@@ -18,8 +18,8 @@ namespace ElviRix.Advertising
         }
         internal static bool IsWp7OS()
         {
-            Version o_v = Environment.OSVersion.Version;
-            return (o_v.Major <= 7);
+            Version osVersion = Environment.OSVersion.Version;
+            return (osVersion.Major <= 7);
         }
 
         /// <summary>

@@ -100,17 +100,17 @@ namespace DorreTor.oauth
                 tl.Add(CreateFieldData("tags[]", tagList[i].text));
             }
             //合并tag
-            int tlMl = 0;
-            int tlPa = 0;
+            int tagsLength = 0;
+            int tagsOffset = 0;
             foreach (var item in tl)
             {
-                tlMl += item.Length;
+                tagsLength += item.Length;
             }
-            byte[] tlByte = new byte[tlMl];
+            byte[] tlByte = new byte[tagsLength];
             foreach (var item in tl)
             {
-                item.CopyTo(tlByte, tlPa);
-                tlPa += item.Length;
+                item.CopyTo(tlByte, tagsOffset);
+                tagsOffset += item.Length;
             }
             massList.Add(tlByte);
 

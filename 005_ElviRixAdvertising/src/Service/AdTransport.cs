@@ -137,8 +137,8 @@ namespace ElviRix.Advertising.Service
                         }
                         catch (Exception)
                         {
-                            AsyncProcessResult staults = ErrorHandler.MakeErrorResult(1);
-                            EndRequest(staults, "");
+                            AsyncProcessResult processResult = ErrorHandler.MakeErrorResult(ErrorHandler.HttpError);
+                            EndRequest(processResult, "");
 
                         }
                     });

@@ -89,7 +89,7 @@ namespace ElviRix.Advertising.Service
         /// </summary>
         protected void RequestCallback(IAsyncResult asynchronousResult)
         {
-            AsyncProcessResult staults = null;
+            AsyncProcessResult processResult = null;
             HttpWebResponse myHttpWebResponse = null;
             Stream myHttpWebResponseStream = null;
             string result = "";
@@ -113,20 +113,20 @@ namespace ElviRix.Advertising.Service
                 if (response != null)
                 {
                     HttpStatusCode code = response.StatusCode;
-                    staults = new AsyncProcessResult() { ErrorCode = (int)code, ErrorMessage = ex.Message, InnerException = ex };
+                    processResult = new AsyncProcessResult() { ErrorCode = (int)code, ErrorMessage = ex.Message, InnerException = ex };
                 }
                 else
                 {
-                    staults = ErrorHandler.MakeErrorResult(1);
+                    processResult = ErrorHandler.MakeErrorResult(ErrorHandler.HttpError);
                 }
             }
             catch (Exception ex)
             {
-                staults = ErrorHandler.MakeErrorResult(4104);
-                if (staults != null)
+                processResult = ErrorHandler.MakeErrorResult(ErrorHandler.ExceptionError);
+                if (processResult != null)
                 {
-                    staults.ErrorMessage = ex.Message;
-                    staults.InnerException = ex;
+                    processResult.ErrorMessage = ex.Message;
+                    processResult.InnerException = ex;
                 }
 
             }
@@ -139,7 +139,7 @@ namespace ElviRix.Advertising.Service
                     myHttpWebResponseStream.Close();
             }
 
-            EndRequest(staults, result);
+            EndRequest(processResult, result);
         }
     }
 }

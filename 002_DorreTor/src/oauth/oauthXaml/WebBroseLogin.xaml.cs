@@ -17,13 +17,13 @@ namespace DorreTor.oauth.oauthXaml
     public partial class WebBroseLogin : PhoneApplicationPage
     {
         public ScriptNotify sn;
-        private ViCla data;
+        private LoadingState data;
         String refashUr;
         private Uri currentUri;
         public WebBroseLogin()
         {
             InitializeComponent();
-            this.data = new ViCla();
+            this.data = new LoadingState();
             this.DataContext = this.data;
             Common.LoaclizedApplicationBar(this.ApplicationBar);
         }
@@ -95,8 +95,8 @@ namespace DorreTor.oauth.oauthXaml
             {
                 return;
             }
-            byte[] byt = System.Text.Encoding.UTF8.GetBytes(e.Value);
-            using (MemoryStream ms = new MemoryStream(byt))
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(e.Value);
+            using (MemoryStream ms = new MemoryStream(bytes))
             {
                 DataContractJsonSerializer canDeserial = new DataContractJsonSerializer(typeof(UserItem));
                 UserItem canItem = canDeserial.ReadObject(ms) as UserItem;
@@ -183,7 +183,7 @@ namespace DorreTor.oauth.oauthXaml
     /// Holds the loading flag as a dependency property so the progress bar binding updates when
     /// Vier changes.
     /// </summary>
-    public class ViCla : DependencyObject
+    public class LoadingState : DependencyObject
     {
         /// <summary>
         /// 显示进度条
@@ -195,7 +195,7 @@ namespace DorreTor.oauth.oauthXaml
         }
 
         public static readonly DependencyProperty VierProperty =
-            DependencyProperty.Register("Vier", typeof(bool), typeof(ViCla), null);
+            DependencyProperty.Register("Vier", typeof(bool), typeof(LoadingState), null);
 
 
     }
