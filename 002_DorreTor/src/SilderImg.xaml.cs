@@ -60,11 +60,11 @@ namespace DorreTor
     {
       this.InitializeComponent();
       this.data = new SilderData();
-      this.DataContext = (object) this.data;
+      this.DataContext = this.data;
       // The stored "Index" must be a valid position in the copied list; an empty or shorter list
       // throws here, before the page is shown.
       this.steItem = this.data.list[App.Current.Get<int>("Index")];
-      this.sliderView.SelectedItem = (object) this.steItem;
+      this.sliderView.SelectedItem = this.steItem;
     }
 
     protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -78,7 +78,7 @@ namespace DorreTor
       {
         // Pages that pass "from" get the ap3 bar, shown only for enterable items, and never go
         // through InitAppBar's status handling.
-        this.ApplicationBar = (IApplicationBar) (ApplicationBar) this.Resources[(object) "ap3"];
+        this.ApplicationBar = (ApplicationBar) this.Resources["ap3"];
         if (!this.steItem.enterable)
         {
           this.ApplicationBar.IsVisible = false;
@@ -105,17 +105,17 @@ namespace DorreTor
     {
       if (this.steItem.enterable)
       {
-        this.ApplicationBar = (IApplicationBar) (ApplicationBar) this.Resources[(object) "ap1"];
+        this.ApplicationBar = (ApplicationBar) this.Resources["ap1"];
         this.ApplicationBar.IsVisible = true;
         switch (this.steItem.status)
         {
           case 0:
             // Status 0 and 4 take the first menu item out and keep it in this.menu so a later
             // status-1 item can put it back; while it is already out, nothing more is removed.
-            if (this.menu == null || this.ApplicationBar.MenuItems.Contains((object) this.menu))
+            if (this.menu == null || this.ApplicationBar.MenuItems.Contains(this.menu))
             {
               this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
-              this.ApplicationBar.MenuItems.Remove((object) this.menu);
+              this.ApplicationBar.MenuItems.Remove(this.menu);
             }
             ApplicationBarIconButton applicationBarIconButton1 = this.ApplicationBar.Buttons[2] as ApplicationBarIconButton;
             applicationBarIconButton1.Text = "设为私密";
@@ -123,10 +123,10 @@ namespace DorreTor
             Common.ShowMsg(this.steItem.reject);
             break;
           case 4:
-            if (this.menu == null || this.ApplicationBar.MenuItems.Contains((object) this.menu))
+            if (this.menu == null || this.ApplicationBar.MenuItems.Contains(this.menu))
             {
               this.menu = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
-              this.ApplicationBar.MenuItems.Remove((object) this.menu);
+              this.ApplicationBar.MenuItems.Remove(this.menu);
             }
             ApplicationBarIconButton applicationBarIconButton2 = this.ApplicationBar.Buttons[2] as ApplicationBarIconButton;
             applicationBarIconButton2.Text = "设为私密";
@@ -137,7 +137,7 @@ namespace DorreTor
             // Count == 1 is taken to mean the item was removed earlier; ap1 is one shared
             // resource, so removals persist across swipes.
             if (this.ApplicationBar.MenuItems.Count == 1 && this.menu != null)
-              this.ApplicationBar.MenuItems.Insert(0, (object) this.menu);
+              this.ApplicationBar.MenuItems.Insert(0, this.menu);
             this.ApplicationBar.IsVisible = true;
             // Button index 2 is reused: "设为私密" for status 0 and 4, favourite or cancel for status
             // 1. The click handler dispatches on this text, so changing the labels here changes
@@ -176,7 +176,7 @@ namespace DorreTor
           this.ApplicationBar.IsVisible = false;
           return;
         }
-        this.ApplicationBar = (IApplicationBar) (ApplicationBar) this.Resources[(object) "ap2"];
+        this.ApplicationBar = (ApplicationBar) this.Resources["ap2"];
         this.ApplicationBar.IsVisible = true;
         Common.ShowMsg(this.steItem.reject);
       }
@@ -207,7 +207,7 @@ namespace DorreTor
           {
             if (stream.Length != 0L)
             {
-              library.SavePicture(((object) item.image.big).GetHashCode().ToString(), stream);
+              library.SavePicture(item.image.big.GetHashCode().ToString(), stream);
               UmengAnalytics.onEvent("107", "下载");
               Common.ShowSaveMessage(true);
               HttpHelper.Request(item.dlview, (HttpHelper.ComplateDelegate) ((request, response, obj) =>
@@ -299,7 +299,7 @@ namespace DorreTor
         else
         {
           this.canvas.Visibility = Visibility.Visible;
-          this.txtWeek.Text = CultureInfo.CurrentUICulture.DateTimeFormat.DayNames[System.Convert.ToInt32((object) DateTime.Now.DayOfWeek)];
+          this.txtWeek.Text = CultureInfo.CurrentUICulture.DateTimeFormat.DayNames[System.Convert.ToInt32(DateTime.Now.DayOfWeek)];
           this.txtDate.Text = DorreTor.data.Convert.Instance.ConvertMethod(DateTime.Now.ToShortDateString()).Substring(5);
           string[] strArray = DateTime.Now.ToShortTimeString().Split(' ');
           // Some zh cultures put a period marker before the time, for example "下午 3:05"; then the
@@ -395,7 +395,7 @@ namespace DorreTor
             break;
           case "下载":
             this.radBusy.IsRunning = true;
-            this.radBusy.Content = (object) AppResource.DetailDownloading;
+            this.radBusy.Content = AppResource.DetailDownloading;
             this.DowloadImg(apiItem);
             break;
           case "设为私密":
@@ -443,7 +443,7 @@ namespace DorreTor
               {
                 // The "New" flag is set on the UI thread, since the callback thread is not
                 // guaranteed.
-                this.Dispatcher.BeginInvoke((Action) (() => App.Current.Put("New", (object) true)));
+                this.Dispatcher.BeginInvoke((Action) (() => App.Current.Put("New", true)));
                 Common.ShowMsg("删除成功");
               }
               else if (apiResult != null)
@@ -499,7 +499,7 @@ namespace DorreTor
       if (this._contentLoaded)
         return;
       this._contentLoaded = true;
-      Application.LoadComponent((object) this, new Uri("/DorreTor;component/pages/SilderImg.xaml", UriKind.Relative));
+      Application.LoadComponent(this, new Uri("/DorreTor;component/pages/SilderImg.xaml", UriKind.Relative));
       this.sb1 = (Storyboard) this.FindName("sb1");
       this.menuS = (Storyboard) this.FindName("menuS");
       this.menuS2 = (Storyboard) this.FindName("menuS2");
