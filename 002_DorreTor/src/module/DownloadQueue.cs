@@ -27,7 +27,7 @@ namespace DorreTor.module
         /// True while no transfer is running; every path sets it false before calling DownImgFile,
         /// which keeps downloads to one at a time.
         /// </summary>
-        public static bool b = true;
+        public static bool isIdle = true;
         public static IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication();
         public static IsolatedStorageFileStream fs;
         public static HttpWebRequest Myrq;
@@ -46,12 +46,12 @@ namespace DorreTor.module
             App.Current.backs.Add(item);
             // Starts only when idle, and takes the first unpaused item, which may be an earlier
             // entry rather than the one just added.
-            if (b && App.Current.backs.Count > 0)
+            if (isIdle && App.Current.backs.Count > 0)
             {
                 var t = App.Current.backs.FirstOrDefault(a => a.isPause == false);
                 if (t != null)
                 {
-                    b = false;
+                    isIdle = false;
                     DownImgFile(t);
                 }
             }
@@ -64,7 +64,7 @@ namespace DorreTor.module
             var t= App.Current.backs.FirstOrDefault(a => a.isPause == false);
             if (t != null)
             {
-                b = false;
+                isIdle = false;
                 DownImgFile(t);
             }
         }
@@ -124,9 +124,9 @@ namespace DorreTor.module
                 {
                     item.isPause = false;
                     var t = App.Current.backs.FirstOrDefault(a => a.isPause == false);
-                    if (t != null && b)
+                    if (t != null && isIdle)
                     {
-                        b = false;
+                        isIdle = false;
                         DownImgFile(item);
                     }
                 }
@@ -158,7 +158,7 @@ namespace DorreTor.module
         {
             try {
                 // Aborting makes the running transfer fail, and its catch handler pauses that item
-                // and resets b.
+                // and resets isIdle.
                 Myrq.Abort();
                 foreach (var item in App.Current.backs)
                 {
@@ -180,10 +180,10 @@ namespace DorreTor.module
                 }
 
                 var t = App.Current.backs.FirstOrDefault(a => a.isPause == false);
-                // Starts only if b already shows the queue idle.
-                if (t != null && b)
+                // Starts only if isIdle already shows the queue idle.
+                if (t != null && isIdle)
                 {
-                    b = false;
+                    isIdle = false;
                     DownImgFile(t);
                 }
 
@@ -294,13 +294,13 @@ namespace DorreTor.module
                                         // The temporary file is deleted whether or not it was
                                         // saved.
                                         iso.DeleteFile(fileName);
-                                        b = true; 
+                                        isIdle = true; 
                                         if (App.Current.backs.Count > 0)
                                         {
                                             var t2 = App.Current.backs.FirstOrDefault(c => c.isPause == false);
                                             if (t2 != null)
                                             {
-                                                b = false;
+                                                isIdle = false;
                                                 DownImgFile(t2);
                                             }
                                         }
@@ -312,14 +312,14 @@ namespace DorreTor.module
                                 {
                                     // A failure pauses the item and keeps its partial file, so a
                                     // later resume continues from its length.
-                                    b = true;
+                                    isIdle = true;
                                     Myrq.Abort();
                                     fs.Close();
                                     item.isPause = true;
                                     var t = App.Current.backs.FirstOrDefault(c => c.isPause == false);
-                                    if (t != null && b)
+                                    if (t != null && isIdle)
                                     {
-                                        b = false;
+                                        isIdle = false;
                                         DownImgFile(t);
                                     }
                                 }
@@ -332,14 +332,14 @@ namespace DorreTor.module
                         catch
                         {
                             // Same handling when the request cannot be created or started.
-                            b = true;
+                            isIdle = true;
                             Myrq.Abort();
                             fs.Close();
                             item.isPause = true;
                             var t = App.Current.backs.FirstOrDefault(a => a.isPause == false);
                             if (t != null)
                             {
-                                b = false;
+                                isIdle = false;
                                 DownImgFile(t);
                             }
                         }
