@@ -25,7 +25,7 @@ namespace DorreTor.module
             /// True allows one retry; Request2 sends with false, so a failing call is repeated at
             /// most once.
             /// </summary>
-            public bool b = true;
+            public bool canRetry = true;
 
             public ComplateDelegate complate;
 
@@ -99,7 +99,7 @@ namespace DorreTor.module
                     complate = dele,
                     state = args,
                     url = url,
-                    b = false
+                    canRetry = false
                 });
             }
             catch { }
@@ -134,7 +134,7 @@ namespace DorreTor.module
 
             // No response on the first try: retry once after one second; the callback is not
             // called for this failure.
-            if (response == null && state.b)
+            if (response == null && state.canRetry)
             {
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
