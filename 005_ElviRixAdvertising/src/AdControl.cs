@@ -41,6 +41,11 @@ namespace ElviRix.Advertising
 
         public AdControl()
         {
+            InitializeControl();
+        }
+
+        private void InitializeControl()
+        {
             this.DefaultStyleKey = typeof(AdControl);
             this.Loaded += new RoutedEventHandler(AdControl_Loaded);
             Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated += new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
@@ -115,20 +120,7 @@ namespace ElviRix.Advertising
         public AdControl(string applicationId, string adUnitId, bool isAutoRefreshEnabled, AdType type)
             : base(applicationId, adUnitId, isAutoRefreshEnabled, type)
         {
-            this.DefaultStyleKey = typeof(AdControl);
-            this.Loaded += new RoutedEventHandler(AdControl_Loaded);
-            Microsoft.Phone.Shell.PhoneApplicationService.Current.Deactivated += new EventHandler<Microsoft.Phone.Shell.DeactivatedEventArgs>(Current_Deactivated);
-            Microsoft.Phone.Shell.PhoneApplicationService.Current.Activated += new EventHandler<Microsoft.Phone.Shell.ActivatedEventArgs>(Current_Activated);
-            if (!DesignerProperties.IsInDesignTool)
-            {
-                this.Unloaded += new RoutedEventHandler(AdControl_Unloaded);
-                this.LayoutUpdated += new EventHandler(AdControl_LayoutUpdated);
-                this.SizeChanged += new SizeChangedEventHandler(AdControl_SizeChanged);
-
-                PropertyMonitor monitor = new PropertyMonitor(this);
-                monitor.OpacityChanged += new PropertyChangedEventHandler<PropertyChangedEventArgs<double>>(_Monitor_OpacityChanged);
-                monitor.VisibilityChanged += new PropertyChangedEventHandler<PropertyChangedEventArgs<Visibility>>(_Monitor_VisibilityChanged);
-            }
+            InitializeControl();
         }
         #endregion
 
