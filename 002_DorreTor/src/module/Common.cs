@@ -511,6 +511,19 @@ namespace DorreTor.module
         }
 
         /// <summary>
+        /// Registers the tile for category tid with the push channel's uri.
+        /// </summary>
+        static void PostSubscription(int tid, Uri channelUri, Uri uri)
+        {
+            var http = new HttpPost();
+            var dic = new Dictionary<string, string>();
+            dic.Add("ctid", tid.ToString());
+            dic.Add("url", channelUri.ToString());
+            dic.Add("tile", uri.ToString());
+            http.PostUrl2(App.Current.ApiRoot.mpns.api.mpns, dic);
+        }
+
+        /// <summary>
         /// The channel name is shared with CheckTile, so both work on the same push channel. An
         /// existing channel with a uri registers at once with it. A new channel, or one whose uri
         /// has not arrived yet, registers only when its uri arrives in ChannelUriUpdated.
@@ -524,32 +537,17 @@ namespace DorreTor.module
                 {
                     channel.ChannelUriUpdated += new EventHandler<NotificationChannelUriEventArgs>((s, e) =>
                     {
-                        var post = new HttpPost();
-                        var args = new Dictionary<string, string>();
-                        args.Add("ctid", tid.ToString());
-                        args.Add("url", e.ChannelUri.ToString());
-                        args.Add("tile", uri.ToString());
-                        post.PostUrl2(App.Current.ApiRoot.mpns.api.mpns, args);
+                        PostSubscription(tid, e.ChannelUri, uri);
                     });
                     return;
                 }
-                var http = new HttpPost();
-                var dic = new Dictionary<string, string>();
-                dic.Add("ctid", tid.ToString());
-                dic.Add("url", channel.ChannelUri.ToString());
-                dic.Add("tile", uri.ToString());
-                http.PostUrl2(App.Current.ApiRoot.mpns.api.mpns, dic);
+                PostSubscription(tid, channel.ChannelUri, uri);
                 return;
             }
             channel = new HttpNotificationChannel("www.selrovio.com");
             channel.ChannelUriUpdated += new EventHandler<NotificationChannelUriEventArgs>((s, e) =>
             {
-                var http = new HttpPost();
-                var dic = new Dictionary<string, string>();
-                dic.Add("ctid", tid.ToString());
-                dic.Add("url", e.ChannelUri.ToString());
-                dic.Add("tile", uri.ToString());
-                http.PostUrl2(App.Current.ApiRoot.mpns.api.mpns, dic);
+                PostSubscription(tid, e.ChannelUri, uri);
             });
             channel.Open();
             var uris = new Collection<Uri>();
