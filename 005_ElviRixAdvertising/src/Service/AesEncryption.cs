@@ -12,12 +12,10 @@ namespace ElviRix.Advertising.Service
     /// </summary>
     internal static class AesEncryption
     {
-        private const string DefaultAesKey = "AES_KEY_PLACEHOLDER_32_CHARS_XXX";
-
         /// <summary>
         /// encyption string use aes 
         /// </summary>
-        public static string EncryptAes(string plainText, string iv, string key = DefaultAesKey)
+        public static string EncryptAes(string plainText, string iv, string key)
         {
             try
             {
