@@ -346,13 +346,13 @@ namespace DorreTor
             if (ly < 0)
                 y = true;
 
-            // The snap target is the positive limit px, py whenever either axis is out of range,
-            // even if that axis went out on the negative side.
+            // Whenever either axis is out of range, both snap to the animation's targets, which
+            // keep an in-range axis where it is.
             if (x || y)
             {
                 rest_t.Begin();
-                transform.TranslateX = px;
-                transform.TranslateY = py;
+                transform.TranslateX = rest_x_t.To.Value;
+                transform.TranslateY = rest_y_t.To.Value;
             }
         }
 
