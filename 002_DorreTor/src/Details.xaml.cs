@@ -430,8 +430,9 @@ namespace DorreTor
         {
             saving = false;
             // Removing a newly created delegate works because delegate equality is by target and
-            // method.
+            // method. Both handlers go, so the next save does not add a second pair.
             this.data.SaveSource.ImageFailed -= new EventHandler<ExceptionRoutedEventArgs>(bitmap_ImageFailed);
+            this.data.SaveSource.ImageOpened -= new EventHandler<RoutedEventArgs>(bitmap_ImageOpened);
             this.ShowSaveMessage(false);
         }
 
@@ -486,6 +487,7 @@ namespace DorreTor
             saving = false;
             BitmapImage bitmap = sender as BitmapImage;
             this.data.SaveSource.ImageOpened -= new EventHandler<RoutedEventArgs>(bitmap_ImageOpened);
+            this.data.SaveSource.ImageFailed -= new EventHandler<ExceptionRoutedEventArgs>(bitmap_ImageFailed);
 
             MediaLibrary mediaLib = new MediaLibrary();
             var wbitmap = new WriteableBitmap(bitmap);
