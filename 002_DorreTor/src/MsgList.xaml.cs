@@ -99,9 +99,10 @@ namespace DorreTor
                             JsonTryParse.Write<ApiMoreMsg>("message", arg.id, arg);
                             var tifyTile = App.Current.Get<Coding4Fun.Toolkit.Controls.TileNotification>("tify");
                             int count = App.Current.Get<int>("MsgCount");
-                            // The new count is shown on the tile but not stored back under
-                            // "MsgCount" here.
+                            // The new count is stored back under "MsgCount", so the next
+                            // unread message counts down from it.
                             --count;
+                            App.Current.Put("MsgCount", count);
                             if (count == 0)
                             {
                                 // At zero the badge is hidden rather than showing 0.
