@@ -71,17 +71,17 @@ namespace DorreTor.ctrls
         public List<I_Text.Urls> Items { get; set; }
 
         /// <summary>
-        /// Reads the item that the previous page put under "item". The field copy into image and
-        /// text runs before the null test below.
+        /// Reads the item that the previous page put under "item". Without one, the overlay stays
+        /// empty.
         /// </summary>
         public ImageMainData()
         {
             ApiItem it = App.Current.Get<ApiItem>("item");
-            this.image = it.image_text.image;
-            this.text = it.image_text.info_text;
 
             if (it != null)
             {
+                this.image = it.image_text.image;
+                this.text = it.image_text.info_text;
                 if (it.image_text.urls != null)
                 {
                     this.Items = new List<I_Text.Urls>();
