@@ -82,8 +82,8 @@ namespace DorreTor.data
                                 if (response != null)
                                 {
                                     ApiList list = JsonTryParse.Parse<ApiList>(response);
-                                    // Busy stays set only after an empty page; a null response or a
-                                    // failed parse clears it.
+                                    // Busy is cleared after any reply: a page, an empty page, a null
+                                    // response or a failed parse.
                                     if (((list != null) && (list.data != null)) && (list.data.Count > 0))
                                     {
                                         foreach (ApiItem item in list.data)
@@ -99,7 +99,7 @@ namespace DorreTor.data
                                         }
                                         this.Busy = false;
                                     }
-                                    else if (list == null)
+                                    else
                                     {
                                         this.Busy = false;
                                     }
@@ -130,8 +130,10 @@ namespace DorreTor.data
             {
                 if (!this.Busy)
                 {
-                    this.Busy = true;
+                    // The address is read before Busy is set, so a missing "more" section
+                    // does not leave Busy set.
                     string url = App.Current.ApiRoot.more.weifengke;
+                    this.Busy = true;
                     if (complate == null)
                     {
                         complate = delegate (HttpWebRequest request, string response, object[] args) {
@@ -337,8 +339,9 @@ namespace DorreTor.data
                                     {
                                         ApiHomeCate[] cateArray = JsonTryParse.Parse<ApiHomeCate[]>(response);
                                         // Checked again inside the callback because request() may
-                                        // have filled Categories in the meantime.
-                                        if (this.Categories.Count == 0)
+                                        // have filled Categories in the meantime. A failed parse
+                                        // adds nothing.
+                                        if (cateArray != null && this.Categories.Count == 0)
                                         {
                                             // "cate_order" holds the user's saved ordering. Saved
                                             // entries still offered by the server come first, then
@@ -379,9 +382,8 @@ namespace DorreTor.data
                                             }
                                         }
                                     }
-                                    // Busy is reset even when the response was null. A failed
-                                    // parse makes cateArray null, and the first loop then throws
-                                    // on the dispatcher.
+                                    // Busy is reset even when the response was null or failed to
+                                    // parse.
                                     this.Busy = false;
                                 });
                             };
@@ -573,40 +575,40 @@ namespace DorreTor.data
                         string url = str2;
                         if (delegate3 == null)
                         {
-                            // The category lists are changed directly in the HTTP callback rather
-                            // than through the dispatcher. Only the Busy reset is marshalled. No
-                            // urlEmpty(10) is raised on this path.
+                            // The category lists are changed on the dispatcher, as bound
+                            // collections must be. No urlEmpty(10) is raised on this path.
                             delegate3 = delegate (HttpWebRequest request, string response, object[] args) {
-                                if (response != null)
-                                {
-                                    ApiHomeCate[] cateArray = JsonTryParse.Parse<ApiHomeCate[]>(response);
-                                    if (this.Categories.Count == 0)
+                                Deployment.Current.Dispatcher.BeginInvoke(delegate {
+                                    if (response != null)
                                     {
-                                        List<ApiHomeCate> valueOrDefault = SettingHelper.GetValueOrDefault<List<ApiHomeCate>>("cate_order", new List<ApiHomeCate>());
-                                        List<ApiHomeCate> list2 = new List<ApiHomeCate>();
-                                        foreach (ApiHomeCate item in cateArray.Take<ApiHomeCate>(0x24))
+                                        ApiHomeCate[] cateArray = JsonTryParse.Parse<ApiHomeCate[]>(response);
+                                        // A failed parse adds nothing.
+                                        if (cateArray != null && this.Categories.Count == 0)
                                         {
-                                            ApiHomeCate current = item;
-                                            if (valueOrDefault.FirstOrDefault<ApiHomeCate>(a => a.tid == current.tid) == null)
+                                            List<ApiHomeCate> valueOrDefault = SettingHelper.GetValueOrDefault<List<ApiHomeCate>>("cate_order", new List<ApiHomeCate>());
+                                            List<ApiHomeCate> list2 = new List<ApiHomeCate>();
+                                            foreach (ApiHomeCate item in cateArray.Take<ApiHomeCate>(0x24))
                                             {
-                                                list2.Add(current);
+                                                ApiHomeCate current = item;
+                                                if (valueOrDefault.FirstOrDefault<ApiHomeCate>(a => a.tid == current.tid) == null)
+                                                {
+                                                    list2.Add(current);
+                                                }
                                             }
-                                        }
-                                        foreach (ApiHomeCate item in valueOrDefault)
-                                        {
-                                            ApiHomeCate saved = item;
-                                            if (cateArray.FirstOrDefault<ApiHomeCate>(a => a.tid == saved.tid) != null)
+                                            foreach (ApiHomeCate item in valueOrDefault)
                                             {
-                                                this.Categories.Add(saved);
+                                                ApiHomeCate saved = item;
+                                                if (cateArray.FirstOrDefault<ApiHomeCate>(a => a.tid == saved.tid) != null)
+                                                {
+                                                    this.Categories.Add(saved);
+                                                }
                                             }
-                                        }
-                                        foreach (ApiHomeCate cate in list2)
-                                        {
-                                            this.Categories.Add(cate);
+                                            foreach (ApiHomeCate cate in list2)
+                                            {
+                                                this.Categories.Add(cate);
+                                            }
                                         }
                                     }
-                                }
-                                Deployment.Current.Dispatcher.BeginInvoke(delegate {
                                     this.Busy = false;
                                 });
                             };
