@@ -319,13 +319,13 @@ namespace DorreTor.module
 		}
 
 		/// <summary>
-		/// Dispatch compares the button's current Text. A button whose label has been changed only
-		/// matches the branch for its new label.
+		/// Dispatch compares the button's current Text. The love button, once labelled Cancel,
+		/// still goes to LoveImg.
 		/// </summary>
 		private static void Bar_Click(object sender, EventArgs e)
 		{
 			ApplicationBarIconButton applicationBarIconButton = sender as ApplicationBarIconButton;
-			bool flag = applicationBarIconButton.Text == AppResource.BarLove;
+			bool flag = applicationBarIconButton.Text == AppResource.BarLove || applicationBarIconButton.Text == AppResource.Cancel;
 			if (flag)
 			{
 				HelperOperate.LoveImg(applicationBarIconButton);
