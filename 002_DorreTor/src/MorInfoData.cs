@@ -71,14 +71,14 @@ namespace DorreTor
             }
         }
         /// <summary>
-        /// Sets the backing field directly so the clearing in HasInfo does not run and the existing
-        /// tags stay.
+        /// Goes through HasInfo, so the earlier info and tags are cleared before the reply adds
+        /// them again.
         /// </summary>
         public void RequestInfo(ApiItem item)
         {
             if (Busy) return;
             UmengAnalytics.onEvent("107", "信息");
-            hasInfo = false;
+            HasInfo = false;
             // With no detail url, no request is made and Busy is never set.
             if (!string.IsNullOrWhiteSpace(item.detail))
             {
