@@ -10,6 +10,7 @@ using System.Windows;
 using DorreTor.api;
 using DorreTor.lang;
 using DorreTor.module;
+using UmengSDK.Third.Gzip;
 
 namespace DorreTor.oauth
 {
@@ -99,8 +100,9 @@ namespace DorreTor.oauth
 
                 using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 {
-                    // 取得服务器返回的数据
-                    string responseText = reader.ReadToEnd();
+                    // 取得服务器返回的数据; a gzip reply (PostUrl2 asks for one) is unpacked as in HttpHelper.
+                    string responseText = response.Headers[HttpRequestHeader.ContentEncoding] == null ? reader.ReadToEnd()
+                        : GZipStream.UncompressString(((MemoryStream)HttpHelper.ConvertStreamToMemory(reader.BaseStream)).ToArray());
                     if (BackJson != null)
                     {
                         BackJson(responseText);
