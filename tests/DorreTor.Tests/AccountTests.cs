@@ -222,15 +222,15 @@ namespace DorreTor.Tests
                 Assert.Equal(Phone.Store.Messages.Count, Account.Items<ApiMoreMsg>(phone, "radMsg").Length);
                 phone.Run("item radMsg 0");
                 Assert.Contains(Account.Items<ApiMoreMsg>(phone, "radMsg")[0].content, Account.Texts(phone.Find("window")));
-                phone.Run("back", "back");
-                Assert.Equal(Phone.Store.Messages.Count - 1, tify.Content);
+                phone.Run("back", "item radMsg 1", "back", "back");
+                Assert.Equal(Phone.Store.Messages.Count - 2, tify.Content);
                 phone.Quit();
 
                 lock (Phone.Store.Sync) Phone.Store.Messages.Add(added);
                 phone = Phone.Launch();
                 tify = (ContentControl)phone.Find("tify");
                 Phone.Until(() => tify.Opacity == 1);
-                Assert.Equal(Phone.Store.Messages.Count - 1, tify.Content);
+                Assert.Equal(Phone.Store.Messages.Count - 2, tify.Content);
                 phone.Quit();
             }
             finally

@@ -122,6 +122,27 @@ namespace DorreTor.Tests
         }
 
         [Fact]
+        public void The_home_notice_bars_favourite_button_also_works_once_it_reads_Cancel()
+        {
+            var u = NewUser();
+            SignedIn(u).Quit();
+            var notice = Phone.Store.Articles[0];
+            u.Favorites.Add(notice.Wallpaper);
+            notice.Notice = true;
+            try
+            {
+                var phone = Phone.Launch();
+                Phone.Until(() => ((Grid)phone.Find("LayoutRoot")).Children.Last() is ctrls.ImageMain && phone.Page.ApplicationBar.Buttons.Count == 4);
+                phone.Run("appbar Favorite");
+                Phone.Until(() => !u.Favorites.Contains(notice.Wallpaper));
+                phone.Run("appbar Cancel");
+                Phone.Until(() => u.Favorites.Contains(notice.Wallpaper));
+                phone.Quit();
+            }
+            finally { notice.Notice = false; }
+        }
+
+        [Fact]
         public void A_favourite_the_server_refuses_with_state_0_shows_its_reason_and_changes_nothing()
         {
             var u = NewUser();
